@@ -9,14 +9,14 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using ZoomLa.Common;
-using ZoomLa.BLL;
-using ZoomLa.BLL.Helper;
-using ZoomLa.Model;
+using EvreTix.Common;
+using EvreTix.BLL;
+using EvreTix.BLL.Helper;
+using EvreTix.Model;
 using System.Data.OleDb;
-using ZoomLa.BLL.Payment;
-using ZoomLa.BLL.User;
-using ZoomLa.BLL.Shop;
+using EvreTix.BLL.Payment;
+using EvreTix.BLL.User;
+using EvreTix.BLL.Shop;
 using System.Data.SqlClient;
 public partial class WebShop_UserOrderlist : System.Web.UI.Page
 {
@@ -213,7 +213,7 @@ public partial class WebShop_UserOrderlist : System.Web.UI.Page
             {
                 ListItem li = new ListItem("默认信息");
                 dddizhi.Items.Add(li);
-                ZoomLa.Model.M_Uinfo mup = this.buser.GetUserBaseByuserid(mif.UserID);
+                EvreTix.Model.M_Uinfo mup = this.buser.GetUserBaseByuserid(mif.UserID);
                 Receiver.Text = mup.TrueName;
                 Email.Text = mif.Email;
                 Jiedao.Text = mup.Address;

@@ -8,11 +8,11 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Xml;
 using System.Text;
-using ZoomLa.BLL;
-using ZoomLa.Model;
-using ZoomLa.Common;
+using EvreTix.BLL;
+using EvreTix.Model;
+using EvreTix.Common;
 using System.Data.SqlClient;
-using ZoomLa.Components;
+using EvreTix.Components;
 
 public partial class ShopAuction : System.Web.UI.Page
 {

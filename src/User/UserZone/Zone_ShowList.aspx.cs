@@ -5,11 +5,11 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using ZoomLa.Sns;
-using ZoomLa.Common;
-using ZoomLa.Model;
-using ZoomLa.BLL;
-using ZoomLa.Components;
+using EvreTix.Sns;
+using EvreTix.Common;
+using EvreTix.Model;
+using EvreTix.BLL;
+using EvreTix.Components;
 
 
     public partial class Zone_ShowList :System.Web.UI.Page
@@ -91,7 +91,7 @@ using ZoomLa.Components;
                     mlog.lookip = System.Web.HttpContext.Current.Request.UserHostAddress;
                     mlog.lookid = DataConverter.CLng(Request.QueryString["id"]);
                     mlog.looktime = DateTime.Now;
-                    ZoomLa.BLL.B_Sns_LookLog.GetInsertOrUpdate(mlog);
+                    EvreTix.BLL.B_Sns_LookLog.GetInsertOrUpdate(mlog);
                 }
             }
             string filePath = "";
@@ -147,11 +147,11 @@ using ZoomLa.Components;
                             else
                             {
                                 int postID = Request.QueryString["ItemID"] == null ? 0 : int.Parse(Request.QueryString["ItemID"]);
-                                string strcontent = ZoomLa.Common.FileSystemObject.ReadFile(filePath);
+                                string strcontent = EvreTix.Common.FileSystemObject.ReadFile(filePath);
                                 html = bll.CreateHtml(strcontent, 0, postID, "1");
                                 if (html.IndexOf("$Zone_") > -1)
                                 {
-                                    html = ZoomLa.Sns.ZoneFun.MessageReplace(html, this.id,this.cid,this.sid);
+                                    html = EvreTix.Sns.ZoneFun.MessageReplace(html, this.id,this.cid,this.sid);
                                 }
                             }
                         }

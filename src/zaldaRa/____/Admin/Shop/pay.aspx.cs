@@ -5,9 +5,9 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
-using ZoomLa.Common;
-using ZoomLa.Model;
-using ZoomLa.BLL;
+using EvreTix.Common;
+using EvreTix.Model;
+using EvreTix.BLL;
 
 public partial class pay : System.Web.UI.Page
 {

@@ -1,0 +1,62 @@
+using System;
+using System.Data.SqlClient;
+using System.Web;
+using EvreTix.Common;
+using EvreTix.Model;
+using EvreTix.SQLDAL;
+
+namespace EvreTix.BLL
+{
+    /// <summary>会员:登录状态存于Cookie UserState(用户名与密码MD5),每次请求与库中密码核对</summary>
+    public class B_User
+    {
+        public M_UserInfo GetUserByName(string userName)
+        {
+            return SqlHelper.GetModel<M_UserInfo>("SELECT * FROM ZL_User WHERE UserName=@UserName", new SqlParameter("@UserName", userName ?? ""));
+        }
+
+        public M_UserInfo GetUserByUserID(int userId)
+        {
+            return SqlHelper.GetModel<M_UserInfo>("SELECT * FROM ZL_User WHERE UserID=@UserID", new SqlParameter("@UserID", userId));
+        }
+
+        /// <summary>核对用户名密码,正确时写入登录Cookie</summary>
+        public bool Login(string userName, string password)
+        {
+            M_UserInfo info = GetUserByName(userName);
+            string pwd = StringHelper.MD5A(password, 0, 32);
+            if (info.UserID == 0 || info.UserPwd != pwd)
+                return false;
+            HttpCookie cookie = new HttpCookie("UserState");
+            cookie["UserName"] = HttpUtility.UrlEncode(info.UserName);
+            cookie["Password"] = pwd;
+            HttpContext.Current.Response.Cookies.Add(cookie);
+            return true;
+        }
+
+        /// <summary>当前登录会员,未登录时为空会员(UserID为0)</summary>
+        public M_UserInfo GetLogin()
+        {
+            HttpCookie cookie = HttpContext.Current.Request.Cookies["UserState"];
+            if (cookie != null && !string.IsNullOrEmpty(cookie["UserName"]))
+            {
+                M_UserInfo info = GetUserByName(HttpUtility.UrlDecode(cookie["UserName"]));
+                if (info.UserID > 0 && info.UserPwd == cookie["Password"])
+                    return info;
+            }
+            return new M_UserInfo();
+        }
+
+        public bool CheckLogin()
+        {
+            return GetLogin().UserID > 0;
+        }
+
+        /// <summary>未登录时转到登录页</summary>
+        public void CheckIsLogin()
+        {
+            if (!CheckLogin())
+                HttpContext.Current.Response.Redirect("/User/Login.aspx?ReturnUrl=" + HttpUtility.UrlEncode(HttpContext.Current.Request.RawUrl));
+        }
+    }
+}

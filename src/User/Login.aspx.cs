@@ -1,0 +1,28 @@
+using System;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using EvreTix.BLL;
+
+/// <summary>会员登录:成功后回到ReturnUrl</summary>
+public partial class User_Login : System.Web.UI.Page
+{
+    protected TextBox TxtUserName;
+    protected TextBox TxtPassword;
+    protected Label LblMessage;
+
+    protected virtual bool Login(string userName, string password)
+    {
+        return new B_User().Login(userName, password);
+    }
+
+    protected void BtnLogin_Click(object sender, EventArgs e)
+    {
+        if (!Login(TxtUserName.Text.Trim(), TxtPassword.Text))
+        {
+            LblMessage.Text = "用户名或密码错误！";
+            return;
+        }
+        string returnUrl = Request.QueryString["ReturnUrl"];
+        Response.Redirect(string.IsNullOrEmpty(returnUrl) ? "/" : returnUrl);
+    }
+}
