@@ -20,6 +20,33 @@ namespace EvreTix.BLL
             return SqlHelper.GetModel<M_UserInfo>("SELECT * FROM ZL_User WHERE UserID=@UserID", new SqlParameter("@UserID", userId));
         }
 
+        public M_UserInfo GetUserIDByUserName(string userName)
+        {
+            return GetUserByName(userName);
+        }
+
+        public bool FoundUser(int userId)
+        {
+            return GetUserByUserID(userId).UserID > 0;
+        }
+
+        /// <summary>会员的基本资料(表ZL_UserBase)</summary>
+        public M_Uinfo GetUserBaseByuserid(int userId)
+        {
+            return SqlHelper.GetModel<M_Uinfo>("SELECT * FROM ZL_UserBase WHERE UserID=@UserID", new SqlParameter("@UserID", userId));
+        }
+
+        /// <summary>从会员的虚拟币中扣除money</summary>
+        public bool MinusDummyPurse(int userId, double money)
+        {
+            return SqlHelper.ExecuteSql("UPDATE ZL_User SET DummyPurse=DummyPurse-@Money WHERE UserID=@UserID", new SqlParameter("@Money", money), new SqlParameter("@UserID", userId)) > 0;
+        }
+
+        public bool UpDateUser(M_UserInfo info)
+        {
+            return SqlHelper.Update("ZL_User", info, "UserID");
+        }
+
         /// <summary>核对用户名密码,正确时写入登录Cookie</summary>
         public bool Login(string userName, string password)
         {

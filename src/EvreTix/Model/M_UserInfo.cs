@@ -13,6 +13,9 @@ namespace EvreTix.Model
         public string Email { get; set; }
         public int UserExp { get; set; }
         public int UserPoint { get; set; }
+        /// <summary>虚拟币</summary>
         public double DummyPurse { get; set; }
+        /// <summary>没有此会员</summary>
+        public bool IsNull { get { return UserID == 0; } }
     }
 }

@@ -107,7 +107,7 @@ namespace EvreTix.SQLDAL
                 return info;
             foreach (DataColumn col in dt.Columns)
             {
-                PropertyInfo pi = typeof(T).GetProperty(col.ColumnName, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+                PropertyInfo pi = Property(typeof(T), col.ColumnName);
                 object value = dt.Rows[0][col];
                 if (pi == null || !pi.CanWrite || value == DBNull.Value)
                     continue;
@@ -120,6 +120,18 @@ namespace EvreTix.SQLDAL
                     pi.SetValue(info, Convert.ChangeType(value, type), null);
             }
             return info;
+        }
+
+        /// <summary>实体的同名属性(不分大小写),派生类隐藏的属性优先</summary>
+        private static PropertyInfo Property(Type type, string name)
+        {
+            for (; type != null; type = type.BaseType)
+            {
+                PropertyInfo pi = type.GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase | BindingFlags.DeclaredOnly);
+                if (pi != null)
+                    return pi;
+            }
+            return null;
         }
 
         private static List<string> Columns(string table)
@@ -142,7 +154,7 @@ namespace EvreTix.SQLDAL
             List<SqlParameter> list = new List<SqlParameter>();
             foreach (string col in Columns(table))
             {
-                PropertyInfo pi = info.GetType().GetProperty(col, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+                PropertyInfo pi = Property(info.GetType(), col);
                 if (pi == null || string.Equals(col, key, StringComparison.OrdinalIgnoreCase))
                     continue;
                 object value = pi.GetValue(info, null);
@@ -167,7 +179,7 @@ namespace EvreTix.SQLDAL
         {
             List<SqlParameter> sp = Parameters(table, info, key);
             List<string> sets = sp.ConvertAll(p => p.ParameterName.Substring(1) + "=" + p.ParameterName);
-            sp.Add(new SqlParameter("@" + key, info.GetType().GetProperty(key, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase).GetValue(info, null)));
+            sp.Add(new SqlParameter("@" + key, Property(info.GetType(), key).GetValue(info, null)));
             return ExecuteSql("UPDATE " + table + " SET " + string.Join(",", sets) + " WHERE " + key + "=@" + key, sp.ToArray()) > 0;
         }
     }
