@@ -40,7 +40,10 @@ namespace EvreTix.Tests
                     Browser b = new Browser();
                     b.Get("/User/Login.aspx");
                     if (b.Response.StatusCode == HttpStatusCode.OK)
+                    {
+                        b.Login("member", "member123"); // creates the database before any test reads it
                         return;
+                    }
                 }
                 catch (WebException) { }
                 System.Threading.Thread.Sleep(500);
