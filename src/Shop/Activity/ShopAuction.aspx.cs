@@ -260,7 +260,7 @@ public partial class ShopAuction : System.Web.UI.Page
             }
             else
             {
-                this.Page.ClientScript.RegisterStartupScript(this.GetType(), "", "showmsg('对不起！你的" + SiteConfig.UserConfig.PointName + "不够支付这次竞拍！','ShopAuction.aspx?ID=" + this.pid + "');", true);
+                this.Page.ClientScript.RegisterStartupScript(this.GetType(), "msg", "showmsg('对不起！你的" + SiteConfig.UserConfig.PointName + "不够支付这次竞拍！','ShopAuction.aspx?ID=" + this.pid + "');", true);
             }
         }   
     }
@@ -299,11 +299,11 @@ public partial class ShopAuction : System.Web.UI.Page
                 FileSystemObject.WriteAppend(urpath,str);
                 
             }
-            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "", "showmsg('你已经成功提交了价格！','ShopAuction.aspx?id=" + this.pid + "');", true);
+            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "msg", "showmsg('你已经成功提交了价格！','ShopAuction.aspx?id=" + this.pid + "');", true);
         }
         else
         {
-            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "", "showmsg('你的价格低于起始价格！请重新输入！','ShopAuction.aspx?id=" + this.pid + "');", true);
+            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "msg", "showmsg('你的价格低于起始价格！请重新输入！','ShopAuction.aspx?id=" + this.pid + "');", true);
         }
     }
 }
