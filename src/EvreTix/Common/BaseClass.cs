@@ -44,14 +44,13 @@ namespace EvreTix.Common
         public static string Decode(string s, string key)
         {
             byte[] hash = MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(key ?? ""));
+            byte[] key8 = new byte[8], iv = new byte[8];
+            Array.Copy(hash, 0, key8, 0, 8);
+            Array.Copy(hash, 8, iv, 0, 8);
             using (DES des = DES.Create())
             {
-                des.Key = new byte[8];
-                des.IV = new byte[8];
-                Array.Copy(hash, 0, des.Key, 0, 8);
-                Array.Copy(hash, 8, des.IV, 0, 8);
                 byte[] data = Convert.FromBase64String(s ?? "");
-                return Encoding.UTF8.GetString(des.CreateDecryptor(des.Key, des.IV).TransformFinalBlock(data, 0, data.Length));
+                return Encoding.UTF8.GetString(des.CreateDecryptor(key8, iv).TransformFinalBlock(data, 0, data.Length));
             }
         }
 
