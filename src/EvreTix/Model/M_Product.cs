@@ -49,5 +49,12 @@ namespace EvreTix.Model
         public int Sold { get; set; }
         public int GuessType { get; set; }
         public string GuessXML { get; set; }
+
+        /// <summary>商品类别(ProClass)</summary>
+        public enum ClassType
+        {
+            /// <summary>云购物车商品</summary>
+            Cart = 5
+        }
     }
 }

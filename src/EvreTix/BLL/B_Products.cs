@@ -1,0 +1,28 @@
+using System;
+using System.Data.SqlClient;
+using System.Reflection;
+using EvreTix.Model;
+using EvreTix.SQLDAL;
+
+namespace EvreTix.BLL
+{
+    /// <summary>站外商品(表ZL_Commodities),其余操作同B_Product</summary>
+    public class B_Products : B_Product
+    {
+        public new M_Products GetproductByid(int id)
+        {
+            return SqlHelper.GetModel<M_Products>("SELECT * FROM ZL_Commodities WHERE ID=@ID", new SqlParameter("@ID", id));
+        }
+
+        /// <summary>添加商品,返回新商品ID;未填的文字字段存为空串</summary>
+        public int AddCommodities(M_Products info)
+        {
+            foreach (PropertyInfo pi in info.GetType().GetProperties())
+            {
+                if (pi.PropertyType == typeof(string) && pi.GetValue(info, null) == null)
+                    pi.SetValue(info, "", null);
+            }
+            return SqlHelper.Insert("ZL_Commodities", info, "ID");
+        }
+    }
+}
