@@ -153,6 +153,7 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                     {
                         string mclcartno = mcl.Cartid;
                         System.Web.HttpContext.Current.Response.Cookies["Shopby"]["OrderNo"] = mclcartno;
+                        Request.Cookies.Set(Response.Cookies["Shopby"]);
                     }
                 }
                 // 判断是否已经有这个表体了，如果没有，那么新建一个表体
@@ -176,6 +177,7 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                     string NewGuid = MD5AStr + "-" + MDATimeStr + "-" + MD5ANameStr;
                     //设置购物车Cookies编号
                     System.Web.HttpContext.Current.Response.Cookies["Shopby"]["OrderNo"] = NewGuid;
+                    Request.Cookies.Set(Response.Cookies["Shopby"]);
                 }
                 string NoCart = System.Web.HttpContext.Current.Request.Cookies["Shopby"]["OrderNo"];
                 DataTable shoptable = ACl.FondCartno(NoCart);
@@ -292,6 +294,7 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
             {
                 string mclcartno = mcl.Cartid;
                 System.Web.HttpContext.Current.Response.Cookies["Shopby"]["OrderNo"] = mclcartno;
+                Request.Cookies.Set(Response.Cookies["Shopby"]);
             }
         }
         if (System.Web.HttpContext.Current.Request.Cookies["Shopby"] != null && System.Web.HttpContext.Current.Request.Cookies["Shopby"]["OrderNo"] != null)
