@@ -325,6 +325,7 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                 string dl = StringHelper.MD5A(UserName, 5, 10);
                 string CardNumber = Eshopby + "-" + strTemp2 + "-" + dl;
                 System.Web.HttpContext.Current.Response.Cookies["Shopby"]["OrderNo"] = CardNumber;
+                Request.Cookies.Set(Response.Cookies["Shopby"]);
             }
             string Cartno = System.Web.HttpContext.Current.Request.Cookies["Shopby"]["OrderNo"];
             DataTable Cartnodt = ACl.FondCartno(Cartno);
@@ -1203,7 +1204,7 @@ public class WebShop_UserCartOne : System.Web.UI.Page
             Dictionary<string, int> allpoint = exoman.GetUserPoint();
             if (allpoint != null)
             {
-                int allp = allpoint["blogpoint"] + allpoint["dizpoint"];
+                int allp = allpoint["userpoint"] + allpoint["blogpoint"] + allpoint["dizpoint"];
                 if (DataConverter.CDouble(alljiage.Text) > (allp))
                 {
                     ClientScript.RegisterClientScriptBlock(this.GetType(), "scri", "<script>alert('对不起,您积分不够,赶快去充值吧！');</script>");

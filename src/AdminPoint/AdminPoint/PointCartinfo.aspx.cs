@@ -248,6 +248,7 @@ public partial class PointCartinfo : System.Web.UI.Page
                 string str5 = StringHelper.MD5A(username, 5, 10);
                 Cookieid = str2 + "-" + str4 + "-" + str5;
                 Response.Cookies["PointShopby"]["PointOrderNo"] = Cookieid;
+                Request.Cookies.Set(Response.Cookies["PointShopby"]);
             }
             string CookieStr = Request.Cookies["PointShopby"]["PointOrderNo"];
             DataTable ptable;
