@@ -257,6 +257,7 @@ ClearCache();
             {
                 Response.Cookies["Shopby"]["OrderNo"] = GenerateCookie();
                 Response.Cookies.Add(Response.Cookies["Shopby"]);
+                Request.Cookies.Set(Response.Cookies["Shopby"]);
                 
             }
 
