@@ -25,15 +25,10 @@ namespace EvreTix.BLL
             return SqlHelper.ExecuteSql("UPDATE ZL_Cart SET " + setSql + " WHERE " + whereSql, sp) > 0;
         }
 
-        /// <summary>按购物车编号查购物车;ID列为Int32,同SQL Server的int</summary>
+        /// <summary>按购物车编号查购物车</summary>
         public DataTable FondCartno(string cartNo)
         {
-            DataTable dt = SqlHelper.ExecuteTable("SELECT * FROM ZL_Cart WHERE Cartid=@Cartid", new SqlParameter("@Cartid", cartNo ?? ""));
-            DataTable result = dt.Clone();
-            result.Columns["ID"].DataType = typeof(int);
-            foreach (DataRow dr in dt.Rows)
-                result.ImportRow(dr);
-            return result;
+            return SqlHelper.ExecuteTable("SELECT * FROM ZL_Cart WHERE Cartid=@Cartid", new SqlParameter("@Cartid", cartNo ?? ""));
         }
 
         /// <summary>会员最近的购物车;游客的购物车不属于任何会员,userId为0时返回空实体</summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Data.SqlClient;
-using System.Reflection;
 using EvreTix.Model;
 using EvreTix.SQLDAL;
 
@@ -14,14 +13,9 @@ namespace EvreTix.BLL
             return SqlHelper.GetModel<M_Products>("SELECT * FROM ZL_Commodities WHERE ID=@ID", new SqlParameter("@ID", id));
         }
 
-        /// <summary>添加商品,返回新商品ID;未填的文字字段存为空串</summary>
+        /// <summary>添加商品,返回新商品ID</summary>
         public int AddCommodities(M_Products info)
         {
-            foreach (PropertyInfo pi in info.GetType().GetProperties())
-            {
-                if (pi.PropertyType == typeof(string) && pi.GetValue(info, null) == null)
-                    pi.SetValue(info, "", null);
-            }
             return SqlHelper.Insert("ZL_Commodities", info, "ID");
         }
     }

@@ -75,7 +75,16 @@ namespace EvreTix.SQLDAL
             {
                 DataTable dt = new DataTable();
                 da.Fill(dt);
-                return dt;
+                // SQLite的整数读出为Int64,按SQL Server的int列改为Int32
+                DataTable result = dt.Clone();
+                foreach (DataColumn col in result.Columns)
+                {
+                    if (col.DataType == typeof(long))
+                        col.DataType = typeof(int);
+                }
+                foreach (DataRow dr in dt.Rows)
+                    result.ImportRow(dr);
+                return result;
             }
         }
 
@@ -165,10 +174,10 @@ namespace EvreTix.SQLDAL
             return list;
         }
 
-        /// <summary>按实体中与表同名的属性插入一行,返回新行的主键</summary>
+        /// <summary>按实体中与表同名的属性插入一行(值为null的列取其默认值),返回新行的主键</summary>
         public static int Insert(string table, object info, string key)
         {
-            List<SqlParameter> sp = Parameters(table, info, key);
+            List<SqlParameter> sp = Parameters(table, info, key).FindAll(p => p.Value != null);
             List<string> names = sp.ConvertAll(p => p.ParameterName.Substring(1));
             string sql = "INSERT INTO " + table + " (" + string.Join(",", names) + ") VALUES (@" + string.Join(",@", names) + "); SELECT last_insert_rowid();";
             return Convert.ToInt32(ExecuteScalar(sql, sp.ToArray()));
