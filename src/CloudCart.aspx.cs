@@ -1347,7 +1347,7 @@ ClearCache();
         string Request_path;
         if (buser.CheckLogin() == false)//如果用户状态没有登录
         {
-            Request_path = "/user/login.aspx?returnUrl=" + HttpContext.Current.Request.Url.AbsoluteUri;
+            Request_path = "/user/login.aspx?returnUrl=" + HttpUtility.UrlEncode(HttpContext.Current.Request.Url.AbsoluteUri);
             HttpContext.Current.Response.Redirect(Request_path);
         }
         if (string.IsNullOrEmpty(Allnum.Text.Trim()) || Allnum.Text == "0")

@@ -199,7 +199,16 @@ namespace EvreTix.Tests
         }
 
         [Fact]
-        public void UserCartOnesPointsPurchaseUsesTheCouponAndGoesOnToTheOrderList()
+        public void PointCartinfoRefusesAGuestsOrder()
+        {
+            Browser guest = new Browser();
+            Add(guest, PC, Product("游客积分袋", 0, 30, 10, 3), 1);
+            Assert.Contains("alert('对不起,您积分不够,赶快去充值吧！')", Submit(guest));
+            Assert.Equal(0L, Lines(guest, PC).Rows[0]["Orderlistid"]);
+        }
+
+        [Fact]
+        public void UserCartOnesPointsPurchaseUsesTheCouponAndIsOrderedOnTheOrderForm()
         {
             long bag = Product("兑换袋", 0, 30, 10, 3);
             Browser b = Buyer("够积分", 60);
@@ -208,6 +217,11 @@ namespace EvreTix.Tests
             Submit(b, "yhqtext", "T-CHECKOUT", "yhqpwd", "pw");
             Assert.Equal("/FrontPage/UserOrderlist.aspx?Proclass=3", b.Address.PathAndQuery);
             Assert.Equal(1L, Site.Scalar("SELECT State FROM ZL_Arrive WHERE ArriveNO='T-CHECKOUT'"));
+            Assert.Contains("填写订单信息", b.Html);
+            b.Postback(new Dictionary<string, string> { { "Button1", "提交订单" }, { "DropDownList1", "110000" }, { "DropDownList2", "110000:110100" }, { "Receiver", "李四" }, { "txt_Linkman", "李四" } });
+            Assert.Equal("/Shop/OrderOver.aspx", b.Address.AbsolutePath);
+            Assert.Equal(4L, Site.Scalar("SELECT Ordertype FROM ZL_OrderInfo WHERE AddUser='够积分'"));
+            Assert.Equal(0L, Site.Scalar("SELECT COUNT(*) FROM ZL_CartPro WHERE Orderlistid=0 AND Proname='兑换袋'"));
         }
     }
 }

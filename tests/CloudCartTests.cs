@@ -206,6 +206,8 @@ namespace EvreTix.Tests
             Add(guest, Product("云测：游客品", 50), 1);
             Submit(guest);
             Assert.Equal("/user/login.aspx", guest.Address.AbsolutePath.ToLower());
+            guest.Login("member", "member123", null);
+            Assert.Equal(Page, guest.Address.AbsolutePath);
 
             Browser member = Member();
             Assert.Contains("购物车没有需要支付的商品！", Submit(member));

@@ -96,9 +96,11 @@ namespace EvreTix.Tests
             Assert.Equal("noaddress@example.com", Value(b, "Email"));
 
             Browser guest = new Browser();
-            guest.Get(Page);
+            Cart(guest, ("游客品", 1, 150, 1, 10));
             Assert.Equal("/user/login.aspx", guest.Address.AbsolutePath);
-            Assert.Contains("TxtUserName", guest.Html);
+            guest.Login("member", "member123", null);
+            Assert.Equal(Page, guest.Address.AbsolutePath);
+            Assert.Contains("<span id=\"lblYunFei\">10元</span>", guest.Html);
         }
 
         [Fact]
@@ -163,7 +165,7 @@ namespace EvreTix.Tests
             Assert.Equal(new object[] { "李四", "体育西路9号", "li@example.com", "020-8888", "13600000000", "510620", 2L, 3L, 1L, "某公司" },
                 new[] { order["Receiver"], order["Jiedao"], order["Email"], order["Phone"], order["MobileNum"], order["ZipCode"], order["Delivery"], order["Deliverytime"], order["Invoiceneeds"], order["Invoice"] });
             Assert.Equal(new object[] { "110000", "110000:110100", "北京", "北京", "朝阳区" }, new[] { order["province"], order["city"], order["Shengfen"], order["Chengshi"], order["Diqu"] });
-            Assert.Equal(new object[] { 90.0, 1L, 1L, "member" }, new[] { order["Ordersamount"], order["IsCount"], order["Userid"], order["AddUser"] });
+            Assert.Equal(new object[] { 90.0, 1L, 1L, "member", 0L }, new[] { order["Ordersamount"], order["IsCount"], order["Userid"], order["AddUser"], order["Mobile"] });
 
             Assert.Equal(8L, Site.Scalar("SELECT Stock FROM ZL_Commodities WHERE Proname='下单品'"));
             Assert.Equal("下单品 2,赠品 1", Site.Scalar("SELECT group_concat(Proname || ' ' || Pronum) FROM ZL_CartPro WHERE Orderlistid=" + order["id"]));

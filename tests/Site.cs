@@ -106,9 +106,11 @@ namespace EvreTix.Tests
             return Send(Address.PathAndQuery, form);
         }
 
+        /// <summary>Logs in on the login page, or on the one the browser was sent to (loginPage null).</summary>
         public void Login(string userName, string password, string loginPage = "/User/Login.aspx")
         {
-            Get(loginPage);
+            if (loginPage != null)
+                Get(loginPage);
             Postback(new Dictionary<string, string> { { "TxtUserName", userName }, { "TxtPassword", password }, { "BtnLogin", "登录" } });
         }
 

@@ -1,4 +1,4 @@
-// Namespaces the pages import without using anything from them.
+// 页面引用而未使用其中内容的命名空间
 namespace EvreTix.BLL.Shop { }
 namespace EvreTix.BLL.Helper { }
 namespace EvreTix.BLL.Payment { }
@@ -8,6 +8,6 @@ namespace EvreTix.Master { }
 
 namespace ASP
 {
-    /// <summary>The application class the pages name; the site has no Global.asax.</summary>
+    /// <summary>页面引用的应用程序类(本站无Global.asax)</summary>
     public class global_asax : System.Web.HttpApplication { }
 }

@@ -46,7 +46,7 @@ public partial class WebShop_UserOrderlist : System.Web.UI.Page
     {
         if (!buser.CheckLogin())
         {
-            string returnUrl = "/user/login.aspx?returnUrl=" + HttpContext.Current.Request.Url.AbsoluteUri;
+            string returnUrl = "/user/login.aspx?returnUrl=" + HttpUtility.UrlEncode(HttpContext.Current.Request.Url.AbsoluteUri);
             HttpContext.Current.Response.Redirect(returnUrl);
         }
         if (!IsPostBack)
@@ -263,7 +263,7 @@ public partial class WebShop_UserOrderlist : System.Web.UI.Page
         if (ProID > 0)
         {
             string OrderCode = "";
-            if (DataConverter.CLng(hfproclass.Value) == 3)
+            if (DataConverter.CLng(hfproclass.Value) == 3 && HttpContext.Current.Request.Cookies["PointShopby"] != null)
             {
                 OrderCode = HttpContext.Current.Request.Cookies["PointShopby"]["PointOrderNo"].ToString();
             }
@@ -299,7 +299,7 @@ public partial class WebShop_UserOrderlist : System.Web.UI.Page
             userName = "";
         }
         string OrderCode1 = "";
-        if (DataConverter.CLng(hfproclass.Value) == 3)
+        if (DataConverter.CLng(hfproclass.Value) == 3 && HttpContext.Current.Request.Cookies["PointShopby"] != null)
         {
             OrderCode1 = HttpContext.Current.Request.Cookies["PointShopby"]["PointOrderNo"].ToString(); //订单号
         }

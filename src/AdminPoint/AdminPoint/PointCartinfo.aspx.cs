@@ -1195,7 +1195,7 @@ public partial class PointCartinfo : System.Web.UI.Page
         ExpOrderMan ACalc = new ExpOrderMan();
         Dictionary<string, int> userExpDic = ACalc.GetUserPoint();
         int allScore = 0;
-        allScore = userExpDic["userpoint"] + userExpDic["blogpoint"] + userExpDic["dizpoint"];
+        if (userExpDic != null) allScore = userExpDic["userpoint"] + userExpDic["blogpoint"] + userExpDic["dizpoint"];
         if (userExpDic == null || DataConverter.CDouble(alljiage.Text) > allScore)//实际金额大于所有账户可用积分总和提示积分不够
         {
             this.ClientScript.RegisterClientScriptBlock(this.GetType(), "scri", "<script>alert('对不起,您积分不够,赶快去充值吧！');</script>");

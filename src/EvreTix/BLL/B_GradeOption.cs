@@ -1,5 +1,5 @@
 namespace EvreTix.BLL
 {
-    /// <summary>Constructed by the pages, never called: nothing more is needed.</summary>
+    /// <summary>页面中创建,未调用其成员</summary>
     public class B_GradeOption { }
 }

@@ -9,11 +9,10 @@ namespace EvreTix.BLL
     /// <summary>会员的收货地址(表ZL_UserRecei)</summary>
     public class B_UserRecei
     {
-        /// <summary>会员的收货地址;isDefault为-1时不论是否默认</summary>
+        /// <summary>会员的全部收货地址(调用方的isDefault均为-1:不论是否默认)</summary>
         public DataTable Select_userID(int userId, int isDefault)
         {
-            return SqlHelper.ExecuteTable("SELECT * FROM ZL_UserRecei WHERE UserID=@UserID AND (@isDefault=-1 OR isDefault=@isDefault) ORDER BY ID",
-                new SqlParameter("@UserID", userId), new SqlParameter("@isDefault", isDefault));
+            return SqlHelper.ExecuteTable("SELECT * FROM ZL_UserRecei WHERE UserID=@UserID ORDER BY ID", new SqlParameter("@UserID", userId));
         }
 
         public M_UserRecei GetSelect(int id)

@@ -12,7 +12,8 @@ namespace EvreTix.Common
                 return 0;
             if (int.TryParse(value.ToString(), out result))
                 return result;
-            return (int)CDouble(value);
+            double number = CDouble(value);
+            return number > int.MaxValue || number < int.MinValue ? 0 : (int)number;
         }
 
         public static double CDouble(object value)

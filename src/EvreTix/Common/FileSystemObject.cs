@@ -6,7 +6,6 @@ namespace EvreTix.Common
 {
     public enum FsoMethod
     {
-        Folder,
         File
     }
 
@@ -27,17 +26,12 @@ namespace EvreTix.Common
         public static bool IsExist(string path, FsoMethod method)
         {
             path = Local(path);
-            return method == FsoMethod.File ? File.Exists(path) : Directory.Exists(path);
+            return File.Exists(path);
         }
 
         public static void Create(string path, FsoMethod method)
         {
             path = Local(path);
-            if (method == FsoMethod.Folder)
-            {
-                Directory.CreateDirectory(path);
-                return;
-            }
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.Create(path).Close();
         }

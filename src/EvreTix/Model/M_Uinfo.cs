@@ -5,7 +5,6 @@ namespace EvreTix.Model
     /// <summary>会员基本资料(表ZL_UserBase)</summary>
     public class M_Uinfo
     {
-        public int UserID { get; set; }
         public string TrueName { get; set; }
         public string Province { get; set; }
         public string City { get; set; }

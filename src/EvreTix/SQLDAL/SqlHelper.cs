@@ -120,13 +120,7 @@ namespace EvreTix.SQLDAL
                 object value = dt.Rows[0][col];
                 if (pi == null || !pi.CanWrite || value == DBNull.Value)
                     continue;
-                Type type = pi.PropertyType;
-                if (type.IsEnum)
-                    pi.SetValue(info, Enum.ToObject(type, Convert.ToInt32(value)), null);
-                else if (type == typeof(Guid))
-                    pi.SetValue(info, new Guid(value.ToString()), null);
-                else
-                    pi.SetValue(info, Convert.ChangeType(value, type), null);
+                pi.SetValue(info, Convert.ChangeType(value, pi.PropertyType), null);
             }
             return info;
         }
@@ -166,10 +160,7 @@ namespace EvreTix.SQLDAL
                 PropertyInfo pi = Property(info.GetType(), col);
                 if (pi == null || string.Equals(col, key, StringComparison.OrdinalIgnoreCase))
                     continue;
-                object value = pi.GetValue(info, null);
-                if (value != null && (pi.PropertyType.IsEnum || pi.PropertyType == typeof(Guid)))
-                    value = pi.PropertyType.IsEnum ? (object)Convert.ToInt32(value) : value.ToString();
-                list.Add(new SqlParameter("@" + col, value));
+                list.Add(new SqlParameter("@" + col, pi.GetValue(info, null)));
             }
             return list;
         }
