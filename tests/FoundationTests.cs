@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
+using System.Security.Cryptography;
+using System.Text;
 using Xunit;
 
 namespace EvreTix.Tests
@@ -52,7 +54,9 @@ namespace EvreTix.Tests
 
             b.Login(name, password, page + "?ReturnUrl=" + Uri.EscapeDataString(returnUrl));
             Assert.Equal(returnUrl, b.Address.AbsolutePath);
-            Assert.NotNull(b.Cookies.GetCookies(new Uri(Site.Url("/")))[cookie]);
+            Cookie state = b.Cookies.GetCookies(new Uri(Site.Url("/")))[cookie];
+            string md5 = BitConverter.ToString(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(password))).Replace("-", "").ToLower();
+            Assert.DoesNotContain(md5, state.Value); // the cookie carries a sealed ticket, not the stored hash
         }
     }
 }

@@ -7,7 +7,7 @@ using EvreTix.SQLDAL;
 
 namespace EvreTix.BLL
 {
-    /// <summary>管理员:登录状态存于Cookie ManageState(管理员名与密码MD5),每次请求与表ZL_Manager核对</summary>
+    /// <summary>管理员:登录状态存于Cookie ManageState(管理员名与加密签名的登录票据,见B_User.Seal),每次请求与表ZL_Manager核对</summary>
     public class B_Admin
     {
         private DataTable GetAdmin(string adminName, string password)
@@ -22,7 +22,7 @@ namespace EvreTix.BLL
                 return false;
             HttpCookie cookie = new HttpCookie("ManageState");
             cookie["AdminName"] = HttpUtility.UrlEncode(adminName);
-            cookie["Password"] = pwd;
+            cookie["Password"] = B_User.Seal(adminName, pwd);
             HttpContext.Current.Response.Cookies.Add(cookie);
             return true;
         }
@@ -30,7 +30,8 @@ namespace EvreTix.BLL
         public bool CheckLogin()
         {
             HttpCookie cookie = HttpContext.Current.Request.Cookies["ManageState"];
-            return cookie != null && GetAdmin(HttpUtility.UrlDecode(cookie["AdminName"]), cookie["Password"]).Rows.Count > 0;
+            string adminName = cookie == null ? "" : HttpUtility.UrlDecode(cookie["AdminName"]);
+            return cookie != null && GetAdmin(adminName, B_User.Unseal(adminName, cookie["Password"])).Rows.Count > 0;
         }
 
         /// <summary>未登录时转到管理员登录页</summary>

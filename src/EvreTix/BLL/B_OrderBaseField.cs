@@ -56,7 +56,7 @@ namespace EvreTix.BLL
             DataTable order = new B_OrderList().GetOrderbyOrderNo(orderNo);
             if (order.Rows.Count == 0)
                 return "订单" + orderNo + "不存在";
-            UpdateOrderFile(DataConverter.CLng(order.Rows[0]["id"]), DataConverter.CLng(fields.Rows[0]["Type"]), fields);
+            UpdateOrderFile(DataConverter.CLng(order.Rows[0]["id"]), fields.Rows.Count == 0 ? 0 : DataConverter.CLng(fields.Rows[0]["Type"]), fields);
             return "";
         }
     }

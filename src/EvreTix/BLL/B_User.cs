@@ -1,13 +1,14 @@
 using System;
 using System.Data.SqlClient;
 using System.Web;
+using System.Web.Security;
 using EvreTix.Common;
 using EvreTix.Model;
 using EvreTix.SQLDAL;
 
 namespace EvreTix.BLL
 {
-    /// <summary>会员:登录状态存于Cookie UserState(用户名与密码MD5),每次请求与库中密码核对</summary>
+    /// <summary>会员:登录状态存于Cookie UserState(用户名与加密签名的登录票据,票据内为密码MD5),每次请求与库中密码核对</summary>
     public class B_User
     {
         public M_UserInfo GetUserByName(string userName)
@@ -56,7 +57,7 @@ namespace EvreTix.BLL
                 return false;
             HttpCookie cookie = new HttpCookie("UserState");
             cookie["UserName"] = HttpUtility.UrlEncode(info.UserName);
-            cookie["Password"] = pwd;
+            cookie["Password"] = Seal(info.UserName, pwd);
             HttpContext.Current.Response.Cookies.Add(cookie);
             return true;
         }
@@ -68,10 +69,27 @@ namespace EvreTix.BLL
             if (cookie != null && !string.IsNullOrEmpty(cookie["UserName"]))
             {
                 M_UserInfo info = GetUserByName(HttpUtility.UrlDecode(cookie["UserName"]));
-                if (info.UserID > 0 && info.UserPwd == cookie["Password"])
+                if (info.UserID > 0 && info.UserPwd == Unseal(info.UserName, cookie["Password"]))
                     return info;
             }
             return new M_UserInfo();
+        }
+
+        /// <summary>用户名与密码MD5封为登录票据(以机器密钥加密并签名),Cookie中不再出现密码MD5</summary>
+        internal static string Seal(string name, string pwd)
+        {
+            return HttpUtility.UrlEncode(FormsAuthentication.Encrypt(new FormsAuthenticationTicket(1, name, DateTime.Now, DateTime.MaxValue, false, pwd)));
+        }
+
+        /// <summary>票据中的密码MD5;票据无效或不属于name时为空串</summary>
+        internal static string Unseal(string name, string ticket)
+        {
+            try
+            {
+                FormsAuthenticationTicket t = FormsAuthentication.Decrypt(HttpUtility.UrlDecode(ticket));
+                return t != null && t.Name == name ? t.UserData : "";
+            }
+            catch (Exception) { return ""; }
         }
 
         public bool CheckLogin()
