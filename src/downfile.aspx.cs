@@ -8,6 +8,8 @@ using System.Web.UI.HtmlControls;
 using EvreTix.BLL;
 using EvreTix.Common;
 using EvreTix.Model;
+using EvreTix.Components;
+using System.IO;
 
 public partial class downfile : System.Web.UI.Page
 {
@@ -100,7 +102,7 @@ public partial class downfile : System.Web.UI.Page
                 DataConverter.CLng(strmodid);
                 DataConverter.CLng(strItemId);
                 DataConverter.CLng(strFid);
-                BaseClass.DownloadFile(Server.MapPath(decode), "");
+                BaseClass.DownloadFile(MapUploadPath(decode), "");
 
             }
         }
@@ -112,7 +114,15 @@ public partial class downfile : System.Web.UI.Page
             DataConverter.CLng(strmodid);
             DataConverter.CLng(strItemId);
             DataConverter.CLng(strFid);
-            BaseClass.DownloadFile(Server.MapPath(url1), "");
+            BaseClass.DownloadFile(MapUploadPath(url1), "");
         }
+    }
+
+    /// <summary>站内地址的物理路径,只限上传目录内的文件;其外的返回空(文件不存在)</summary>
+    private string MapUploadPath(string url)
+    {
+        string folder = Path.GetFullPath(Server.MapPath("~/" + SiteConfig.SiteOption.UploadDir.Trim('/') + "/"));
+        string path = Path.GetFullPath(Server.MapPath(url));
+        return path.StartsWith(folder) ? path : "";
     }
 }

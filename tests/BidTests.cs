@@ -35,6 +35,7 @@ namespace EvreTix.Tests
         {
             long id = NewContent(1, "5", 0);
             Browser b = new Browser();
+            b.Login("admin", "admin888", "/zaldaRa/____/Login.aspx");
             string url = SetBid + "?ContentID=" + id + "&UserID=1&menu=";
             Assert.Contains("设置成功!", b.Get(url + "Comp"));
             Assert.Equal("5,1", Column(id, "ComplianceUserList"));
@@ -49,10 +50,14 @@ namespace EvreTix.Tests
         }
 
         [Fact]
-        public void SetBidRefusesANonBiddingItemAnUnknownMenuMemberAndItem()
+        public void SetBidRefusesAGuestANonBiddingItemAnUnknownMenuMemberAndItem()
         {
             long id = NewContent(0, "", 0);
             Browser b = new Browser();
+            b.Get(SetBid + "?ContentID=" + id + "&UserID=1&menu=Sett");
+            Assert.Equal("/zaldaRa/____/Login.aspx", b.Address.AbsolutePath);
+            Assert.Equal(0L, Column(id, "IsBid"));
+            b.Login("admin", "admin888", "/zaldaRa/____/Login.aspx");
             Assert.Contains("非竞标项目不允许提交！", b.Get(SetBid + "?ContentID=" + id + "&UserID=1&menu=Comp"));
             Assert.Equal("", Column(id, "ComplianceUserList"));
             Assert.Contains("提交失败！此参数系统不接受！", b.Get(SetBid + "?ContentID=" + id + "&UserID=1&menu=Nothing"));
@@ -68,12 +73,12 @@ namespace EvreTix.Tests
             b.Login("admin", "admin888", "/zaldaRa/____/Login.aspx");
             Assert.Contains("操作成功！张三扣除5元！", b.Get(Pay + "?live=add&id=" + id + "&num=5&name=" + Uri.EscapeDataString("张三")));
             Assert.Equal(95.0, Convert.ToDouble(Column(id, "BidMoney")));
-            Assert.Contains("操作成功！张三加3元！", b.Get(Pay + "?live=minus&id=" + id + "&num=3&name=" + Uri.EscapeDataString("张三")));
+            Assert.Contains("操作成功！O\\u0027Brien加3元！", b.Get(Pay + "?live=minus&id=" + id + "&num=3&name=O'Brien"));
             Assert.Equal(98.0, Convert.ToDouble(Column(id, "BidMoney")));
             var log = Site.Query("SELECT num, title, type, userID FROM ZL_BigLog WHERE Cid=" + id + " ORDER BY ID");
             Assert.Equal(2, log.Rows.Count);
             Assert.Equal(new object[] { 5L, "张三扣除5元", "add", 1L }, log.Rows[0].ItemArray);
-            Assert.Equal(new object[] { 3L, "张三加3元", "minus", 1L }, log.Rows[1].ItemArray);
+            Assert.Equal(new object[] { 3L, "O'Brien加3元", "minus", 1L }, log.Rows[1].ItemArray);
         }
 
         [Fact]
@@ -131,12 +136,14 @@ namespace EvreTix.Tests
         }
 
         [Fact]
-        public void DownfileRefusesAnExpiredLinkAndAGroupOutsideReadRoot()
+        public void DownfileRefusesAnExpiredLinkAGroupOutsideReadRootAndAFileOutsideTheUploads()
         {
             Browser b = new Browser();
             Assert.Contains("您的权限不够,无法下载此文件！", b.Get(Link(4, File + Stamp(0))));
             b.Login("member", "member123");
             Assert.Contains("文件读取错误！", b.Get(Link(4, File + Stamp(31))));
+            Assert.Contains("文件不存在！", b.Get(Link(4, "/web.config" + Stamp(0))));
+            Assert.Contains("文件不存在！", b.Get(Link(1, "/web.config")));
             Assert.Null(b.Response.Headers["Content-Disposition"]);
         }
     }

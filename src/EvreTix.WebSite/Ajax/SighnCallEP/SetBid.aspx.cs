@@ -16,6 +16,7 @@ public partial class SetBid : System.Web.UI.Page
     B_Content cll = new B_Content();
     protected void Page_Load(object sender, EventArgs e)
     {
+        new B_Admin().CheckIsLogin();
         function.SetPageNoCache();
         //功能判断
         int contentId = DataConverter.CLng(Request.QueryString["ContentID"]);

@@ -55,7 +55,7 @@ public partial class pay : System.Web.UI.Page
                 blog.type = live;
                 blog.userID = mid;
                 bll.GetInsert(blog);
-                Response.Write("<script>alert('操作成功！" + title + "！');</script>");
+                Response.Write("<script>alert('操作成功！" + HttpUtility.JavaScriptStringEncode(title) + "！');</script>");
             }
             else
             {
