@@ -53,6 +53,7 @@ namespace EvreTix.Tests
             Assert.Contains("<span id=\"lblProState\">12.5</span>", html);
             Assert.Contains("'timer_main.aspx?type=Countdown&ID=" + id + "'", html);
             Assert.Contains("name=\"txtMoney\"", html);
+            Assert.Contains("document.getElementById(\"Button1\").disabled=true;", html);
             Assert.DoesNotMatch("<input[^>]*name=\"Button1\"[^>]*disabled", html);
         }
 
@@ -118,12 +119,16 @@ namespace EvreTix.Tests
             Assert.Equal(0, Bids(id));
         }
 
-        [Fact]
-        public void PriceUnderTheStartPriceIsAnswered()
+        [Theory]
+        [InlineData("2", "99.99")]
+        [InlineData("1", null)]
+        public void PriceUnderTheStartPriceIsAnsweredAndCostsNothing(string pattern, string money)
         {
-            int id = Auction("2", "100");
-            string html = Bid(Member(5), id, "99.99");
+            int id = Auction(pattern, "100");
+            string html = Bid(Member(5), id, money);
             Assert.Contains("showmsg('你的价格低于起始价格！请重新输入！','ShopAuction.aspx?id=" + id + "')", html);
+            Assert.Equal(5, Points());
+            Assert.Equal(0, Bids(id));
         }
 
         [Theory]

@@ -96,7 +96,7 @@ public partial class ShopAuction : System.Web.UI.Page
                         sbstr.Append(" str = obj.responseText;\r\n");
                         sbstr.Append(" if(str=='竞拍结束！'||str=='请等待！')\r\n");
                         sbstr.Append("    {\r\n");
-                        sbstr.Append("       document.getElementById(\"Button1\").disabled=false; \r\n");
+                        sbstr.Append("       document.getElementById(\"Button1\").disabled=true; \r\n");
                         sbstr.Append("    }\r\n");
                         sbstr.Append("document.getElementById(\"lblTimer\").innerHTML = str;\r\n");
                         sbstr.Append("}\r\n");
@@ -252,11 +252,16 @@ public partial class ShopAuction : System.Web.UI.Page
             }
             if (pointflag)
             {
-                userinfo.UserPoint = userinfo.UserPoint - point;
-                buser.UpDateUser(userinfo);
-                ms.UserID = userinfo.UserID;
-                insert(ms);
-                GetXML(xmlDoc, nodeLists);
+                //低于起始价格的出价不扣积分、不记录
+                bool priceflag = DataConverter.CDouble(function.GetXmlNode(nodeLists.ChildNodes, "StartPrice")) <= ms.PMoney;
+                if (priceflag)
+                {
+                    userinfo.UserPoint = userinfo.UserPoint - point;
+                    buser.UpDateUser(userinfo);
+                    ms.UserID = userinfo.UserID;
+                    insert(ms);
+                }
+                GetXML(xmlDoc, nodeLists, priceflag);
             }
             else
             {
@@ -265,9 +270,9 @@ public partial class ShopAuction : System.Web.UI.Page
         }   
     }
 
-    private void GetXML(XmlDocument xmlDoc, XmlNode nodeList)
+    private void GetXML(XmlDocument xmlDoc, XmlNode nodeList, bool priceflag)
     {
-        if (DataConverter.CDouble(function.GetXmlNode(nodeList.ChildNodes, "StartPrice")) <= DataConverter.CDouble(txtMoney.Text.ToString()))
+        if (priceflag)
         {
             bool flag = false;
             string urpath = Server.MapPath("/Config/" + function.GetXmlNode(nodeList.ChildNodes, "Number") + ".config");
