@@ -25,8 +25,9 @@ public partial class test_OutToWord : System.Web.UI.Page
     }
     public void ReplyWord(string templateName, string[] jsonData)
     {
-        string filePath = Server.MapPath("~/UploadFiles/Template/" + templateName + ".xml");
-        if (!File.Exists(filePath) )
+        string folder = Path.GetFullPath(Server.MapPath("~/UploadFiles/Template/"));
+        string filePath = Path.GetFullPath(Path.Combine(folder, templateName + ".xml"));
+        if (!File.Exists(filePath) || !filePath.StartsWith(folder))
         {
             function.WriteErrMsg("模板:" + templateName + "不存在");
         }

@@ -30,19 +30,21 @@ namespace EvreTix.Tests
             Assert.DoesNotContain("$OrderNo", b.Html);
         }
 
-        [Fact]
-        public void OutToWordAnswersAnUnknownTemplate()
+        [Theory]
+        [InlineData("Nothing")]
+        [InlineData("../../config/FreePost")]
+        public void OutToWordAnswersATemplateNotInItsFolder(string template)
         {
             Browser b = new Browser();
-            b.Get("/OutToWord.aspx?template=Nothing&jsonData=a:1");
-            Assert.Contains("模板:Nothing不存在", b.Html);
+            b.Get("/OutToWord.aspx?template=" + template + "&jsonData=a:1");
+            Assert.Contains("模板:" + template + "不存在", b.Html);
             Assert.NotEqual("application/msword", b.Response.ContentType);
         }
 
         [Theory]
         [InlineData("/user/login.aspx", "member", "member123", "UserState")]
         [InlineData("/zaldaRa/____/Login.aspx", "admin", "admin888", "ManageState")]
-        public void LoginRefusesAWrongPasswordAndReturnsAfterAGoodOne(string page, string name, string password, string cookie)
+        public void LoginRefusesAWrongPasswordAndReturnsWithinTheSiteAfterAGoodOne(string page, string name, string password, string cookie)
         {
             string returnUrl = "/User/CallCounter.aspx";
             Browser b = new Browser();
@@ -53,6 +55,9 @@ namespace EvreTix.Tests
             b.Login(name, password, page + "?ReturnUrl=" + Uri.EscapeDataString(returnUrl));
             Assert.Equal(returnUrl, b.Address.AbsolutePath);
             Assert.NotNull(b.Cookies.GetCookies(new Uri(Site.Url("/")))[cookie]);
+
+            b.Login(name, password, page + "?ReturnUrl=" + Uri.EscapeDataString(Site.Url(returnUrl).Replace("127.0.0.1", "localhost")));
+            Assert.Equal(Site.Url("/"), b.Address.AbsoluteUri);
         }
     }
 }

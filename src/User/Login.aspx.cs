@@ -23,6 +23,16 @@ public partial class User_Login : System.Web.UI.Page
             return;
         }
         string returnUrl = Request.QueryString["ReturnUrl"];
-        Response.Redirect(string.IsNullOrEmpty(returnUrl) ? "/" : returnUrl);
+        Uri target;
+        //只回到本站的地址(相对地址或本站主机),其余回首页
+        if (string.IsNullOrEmpty(returnUrl) || !Uri.TryCreate(Request.Url, returnUrl, out target) || target.Host != Request.Url.Host)
+        {
+            returnUrl = "/";
+        }
+        else
+        {
+            returnUrl = target.AbsoluteUri;
+        }
+        Response.Redirect(returnUrl);
     }
 }
