@@ -165,7 +165,7 @@ ClearCache();
 
         if (!String.IsNullOrEmpty(info))
         {
-            Label1.Text = info;
+            Label1.Text = HttpUtility.HtmlEncode(info);
         }
         if (pronum > 0 && id > 0 && bll.GetProductByUid(id).Rows.Count > 0)
         {
@@ -373,9 +373,9 @@ ClearCache();
                 }
                 if (wholesales == 1)
                 {
-                    if (usegpronum < threeitem)
+                    if (usegpronum < threeitem || wholesalesinfoThreeSplit.Length < 2)
                     {
-                        if (usegpronum < twoitem)
+                        if (usegpronum < twoitem || wholesalesinfoTwoSplit.Length < 2)
                         {
                             if (usegpronum < Wholesalespice)
                             {
@@ -804,6 +804,7 @@ ClearCache();
             case "del":
                 EvreTix.Model.M_CartPro m_CartPro = b_CartPro.GetCartProByid(cid);
                 int fcid = m_CartPro.CartID;
+                if (Request.Cookies["Shopby"] == null || fcid != CartID) { break; }//只删除本购物车的商品
                 int fpronum = m_CartPro.Pronum;
                 int fproid = m_CartPro.ProID;
                 EvreTix.Model.M_Cart fcartinfo = b_Cart.GetCartByid(fcid);
@@ -1046,7 +1047,7 @@ ClearCache();
             if (dr.Wholesales == 1)
             {
                 string wholesalesinfo = dr.Wholesalesinfo; //批发属性
-                string[] strsplit = wholesalesinfo.Split(',');
+                string[] strsplit = (wholesalesinfo + ",,").Split(',');//不足三级时，缺少的级别为空
                 string[] wholesalesinfoOneSplit = strsplit[0].Split('|');//一级属性
                 string[] wholesalesinfoTwoSplit = strsplit[1].Split('|');
                 string[] wholesalesinfoThreeSplit = strsplit[2].Split('|');
@@ -1055,11 +1056,11 @@ ClearCache();
                 {
                     pricestr = wholesalesinfoOneSplit[1]; //根据数量获取批发价格
                 }
-                if (usegpronum >= DataConverter.CLng(wholesalesinfoTwoSplit[0]))
+                if (wholesalesinfoTwoSplit.Length > 1 && usegpronum >= DataConverter.CLng(wholesalesinfoTwoSplit[0]))
                 {
                     pricestr = wholesalesinfoTwoSplit[1];
                 }
-                if (usegpronum >= DataConverter.CLng(wholesalesinfoThreeSplit[0]))
+                if (wholesalesinfoThreeSplit.Length > 1 && usegpronum >= DataConverter.CLng(wholesalesinfoThreeSplit[0]))
                 {
                     pricestr = wholesalesinfoThreeSplit[1];
                 }
@@ -1225,7 +1226,7 @@ ClearCache();
             discount = DataConverter.CLng(SchmeDT.Rows[0]["SIAgio"].ToString());
         }
 
-        return (discount / 10).ToString();
+        return (discount / 10d).ToString();
     }
 
     /// <summary>
@@ -1249,7 +1250,7 @@ ClearCache();
             //并且替换掉cart中的数据
             //已经定义好了，根据批发价格排序
             string wholesalesinfo = proInfo.Wholesalesinfo; //批发属性
-            string[] strsplit = wholesalesinfo.Split(',');
+            string[] strsplit = (wholesalesinfo + ",,").Split(',');//不足三级时，缺少的级别为空
             string[] wholesalesinfoOneSplit = strsplit[0].Split('|');//一级属性
             string[] wholesalesinfoTwoSplit = strsplit[1].Split('|');
             string[] wholesalesinfoThreeSplit = strsplit[2].Split('|');
@@ -1258,11 +1259,11 @@ ClearCache();
             {
                 cartProInfo.Shijia = Convert.ToDouble(wholesalesinfoOneSplit[1]);
             }
-            if (usegpronum >= DataConverter.CLng(wholesalesinfoTwoSplit[0]))
+            if (wholesalesinfoTwoSplit.Length > 1 && usegpronum >= DataConverter.CLng(wholesalesinfoTwoSplit[0]))
             {
                 cartProInfo.Shijia = Convert.ToDouble(wholesalesinfoTwoSplit[1]);
             }
-            if (usegpronum >= DataConverter.CLng(wholesalesinfoThreeSplit[0]))
+            if (wholesalesinfoThreeSplit.Length > 1 && usegpronum >= DataConverter.CLng(wholesalesinfoThreeSplit[0]))
             {
                 cartProInfo.Shijia = Convert.ToDouble(wholesalesinfoThreeSplit[1]);
             }
@@ -1387,7 +1388,7 @@ ClearCache();
 
         if (rows.Length > 0)
         {
-            int oid = System.Convert.ToInt16(dt.Rows[0]["id"]);
+            int oid = DataConverter.CLng(dt.Rows[0]["id"]);
             b_Order.DeleteByID(oid);
         }
 
@@ -1473,7 +1474,7 @@ ClearCache();
                 model.AddTime = System.DateTime.Now;
                 model.AddUser = username;
                 model.Userid = DataConverter.CLng(p_userid);
-                model.Integral = DataConverter.CLng(Request.Form["jifen"]);
+                model.Integral = DataConverter.CLng(jifen.Value);
                 model.Freight_remark = "";
                 model.Balance_price = 0;
                 model.Balance_remark = "";

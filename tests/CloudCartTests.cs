@@ -69,9 +69,10 @@ namespace EvreTix.Tests
             return b;
         }
 
-        static string Submit(Browser b, string linkman = "")
+        static string Submit(Browser b, string linkman = "", bool reload = true)
         {
-            b.Get(Page);
+            if (reload)
+                b.Get(Page);
             return b.Postback(new Dictionary<string, string> { { "Button1", "提交订单" }, { "txt_Linkman", linkman }, { "txt_Remark", "请尽快发货" } });
         }
 
@@ -128,6 +129,9 @@ namespace EvreTix.Tests
             Add(festival, id, 10);
             Assert.Equal("购物车提示：商品已按批发数量放入购物车。", Message(festival));
             Assert.Equal(new object[] { 11L, 55.0, 590.0 }, new[] { Lines(festival).Rows[0]["Pronum"], Lines(festival).Rows[0]["Shijia"], Lines(festival).Rows[0]["AllMoney"] });
+
+            Site.Query("UPDATE ZL_Commodities SET Wholesalesinfo='10|55' WHERE ID=" + id + "; INSERT INTO ZL_Scheme (SName, ObjectID) VALUES ('云测八五折', " + id + "); INSERT INTO ZL_SchemeInfo (SchemeID, SINum, SIAgio) SELECT MAX(ID), 1, 85 FROM ZL_Scheme");
+            Assert.Contains("<td>1100.00</td><td>8.5</td><td>935.00</td>", Add(new Browser(), id, 20));
         }
 
         [Fact]
@@ -182,6 +186,7 @@ namespace EvreTix.Tests
             html = b.Get(Page + "?CurrentPage=2");
             Assert.Equal(1, Regex.Matches(html, "云测：分页\\d+").Count);
             Assert.Contains("<span id=\"Nowpage\">2</span>", html);
+            Assert.Contains(">&lt;满减&gt;活动</span>", b.Get(Page + "?message=" + HttpUtility.UrlEncode("<满减>活动")));
         }
 
         [Fact]
@@ -191,6 +196,8 @@ namespace EvreTix.Tests
             Add(b, Product("云测：留下的", 30), 2);
             Add(b, Product("云测：删掉的", 15.5), 1);
             long cid = (long)Lines(b).Rows[1]["ID"];
+            new Browser().Get(Page + "?menu=del&cid=" + cid + "&Proclass=5");
+            Assert.Equal(2, Lines(b).Rows.Count);
 
             string html = b.Get(Page + "?menu=del&cid=" + cid + "&Proclass=5");
             Assert.Equal("已从购物车删除编号为" + cid + "的商品！", Message(b));
@@ -229,8 +236,9 @@ namespace EvreTix.Tests
             Add(b, uncounted, 1);
             Site.Query("UPDATE ZL_Commodities SET Preset=(SELECT ID FROM ZL_Promotions WHERE Promoname='满百送积分') WHERE ID=" + counted);
             long cartId = (long)Cart(b).Rows[0]["ID"];
+            Site.Query("INSERT INTO ZL_OrderInfo (id, OrderNo) VALUES (40000, '未付'); UPDATE ZL_CartPro SET Orderlistid=40000 WHERE CartID=" + cartId);
 
-            Submit(b, "李四");
+            Submit(b, "李四", false); // from the page shown before the offer applied
             Assert.Equal("/OrderOver.aspx", b.Address.AbsolutePath);
             string orderNo = b.Address.Query.Replace("?OrderCode=", "");
             Assert.StartsWith("CT", orderNo);
@@ -240,6 +248,7 @@ namespace EvreTix.Tests
             Assert.Equal(new object[] { 7L, 10L }, new[] { Site.Scalar("SELECT Stock FROM ZL_Commodities WHERE ID=" + counted), Site.Scalar("SELECT Stock FROM ZL_Commodities WHERE ID=" + uncounted) });
             Assert.Equal(2L, Site.Scalar("SELECT COUNT(*) FROM ZL_CartPro WHERE CartID=" + cartId + " AND Orderlistid=" + order["id"]));
             Assert.Equal(0, Cart(b).Rows.Count);
+            Assert.Null(Site.Scalar("SELECT id FROM ZL_OrderInfo WHERE id=40000"));
         }
     }
 }
