@@ -158,7 +158,7 @@ namespace EvreTix.Tests
             Add(b, page, cup, 2);
             string cartNo = CartNo(b, page);
             string html = Submit(b, "DeliverID", ems.ToString(), "PayPlatID", bank.ToString(), "qh", "1", "cbInv", "on", "InvType", inv.ToString(), "txtInvinfo", "某公司",
-                "prodectid", gift.ToString(), "projectjiage", "1", "txt_Linkman", "骗子王", "txt_Remark", "周末送");
+                "prodectid", gift.ToString(), "projectjiage", "50", "txt_Linkman", "骗子王", "txt_Remark", "周末送");
 
             DataRow order = Site.Query("SELECT * FROM ZL_OrderInfo WHERE id=(SELECT Orderlistid FROM ZL_CartPro WHERE ProID=" + cup + ")").Rows[0];
             Assert.Contains("location.href='OrderOver.aspx?OrderCode=" + order["OrderNo"] + "&", html);
@@ -166,7 +166,7 @@ namespace EvreTix.Tests
             Assert.Equal(220.0, (double)order["Ordersamount"], 4);
             Assert.Equal(new object[] { 8L, 9L }, new[] { Stock(cup), Stock(gift) });
             DataRow giftLine = Site.Query("SELECT * FROM ZL_CartPro WHERE ProID=" + gift).Rows[0];
-            Assert.Equal(new object[] { order["id"], 1.0 }, new[] { giftLine["Orderlistid"], giftLine["Shijia"] });
+            Assert.Equal(new object[] { order["id"], 50.0 }, new[] { giftLine["Orderlistid"], giftLine["Shijia"] });
             Assert.Equal(0L, Site.Scalar("SELECT COUNT(*) FROM ZL_Cart WHERE Cartid='" + cartNo + "'"));
             DataTable fields = Site.Query("SELECT FieldName, FieldValue FROM ZL_OrderFieldValue WHERE OrderID=" + order["id"] + " ORDER BY FieldName");
             Assert.Equal(new object[] { "Linkman", "**王", "Remark", "周末送" }, new[] { fields.Rows[0][0], fields.Rows[0][1], fields.Rows[1][0], fields.Rows[1][1] });
@@ -179,7 +179,7 @@ namespace EvreTix.Tests
         {
             long pro = Product("紧俏品" + tag, 20, 20, 2);
             Browser b = Buyer("缺货" + tag, 1000);
-            Add(b, page, pro, 2);
+            Add(b, page, pro, 3);
             string html = Submit(b);
             Assert.Contains("对不起，以下商品库存不足：紧俏品" + tag + "、请修改购买数量后再提交！", html);
             Assert.Matches("name=\"Button1\"[^>]* disabled=\"disabled\"", html);
@@ -220,8 +220,58 @@ namespace EvreTix.Tests
             Assert.Contains("填写订单信息", b.Html);
             b.Postback(new Dictionary<string, string> { { "Button1", "提交订单" }, { "DropDownList1", "110000" }, { "DropDownList2", "110000:110100" }, { "Receiver", "李四" }, { "txt_Linkman", "李四" } });
             Assert.Equal("/Shop/OrderOver.aspx", b.Address.AbsolutePath);
-            Assert.Equal(4L, Site.Scalar("SELECT Ordertype FROM ZL_OrderInfo WHERE AddUser='够积分'"));
+            Assert.Equal(new object[] { 4L, 40.0 }, Site.Query("SELECT Ordertype, Ordersamount FROM ZL_OrderInfo WHERE AddUser='够积分'").Rows[0].ItemArray);
             Assert.Equal(0L, Site.Scalar("SELECT COUNT(*) FROM ZL_CartPro WHERE Orderlistid=0 AND Proname='兑换袋'"));
+        }
+
+        [Fact]
+        public void UserCartOneShowsARefusedCouponsAlert()
+        {
+            Browser b = Buyer("错券", 60);
+            Add(b, UC, Product("兑换袋二", 0, 30, 10, 3), 2);
+            Assert.Contains("alert('优惠券编号或密码错误！')", Submit(b, "yhqtext", "T-NONE", "yhqpwd", "pw"));
+        }
+
+        [Fact]
+        public void UserCartOneShowsQueryValuesAsText()
+        {
+            Browser b = new Browser();
+            Add(b, UC, Product("提示杯", 10, 0, 10), 1);
+            string html = b.Get(UC + "?message=1%3C2&Proclass=a%22b");
+            Assert.Contains(">1&lt;2</span>", html);
+            Assert.Contains("&amp;Proclass=a%22b\">", html);
+        }
+
+        [Fact]
+        public void UserCartOnesLineToPayTakesTheRateAsSetAndTheFullPackageDiscount()
+        {
+            long pro = Product("八五折杯", 20, 0, 10);
+            Site.Query("UPDATE ZL_Commodities SET Rateset=1, Rate=10 WHERE ID=" + pro);
+            Site.Query("INSERT INTO ZL_Scheme (SName, ObjectID) VALUES ('八五折', " + pro + ")");
+            Site.Query("INSERT INTO ZL_SchemeInfo (SchemeID, SINum, SIAgio) SELECT MAX(ID), 1, 85 FROM ZL_Scheme");
+            Assert.Contains("<td>2</td><td>36.00</td><td>30.6</td>", Add(new Browser(), UC, pro, 2));
+        }
+
+        [Fact]
+        public void UserCartOnesOrderTakesTheServersGiftPriceAndPointsAndTheWholeStock()
+        {
+            long gift = Product("换购品", 50, 0, 10);
+            Site.Query("INSERT INTO ZL_Promotions (Promoname, Pricetop, Priceend, GetPresent, Presentmoney, IntegralTure, Integral, PromoProlist, Promostart, Promoend) VALUES ('满十换购', 10, 100000, 1, 2, 1, 7, '" + gift + "', '2020-01-01', '2099-01-01')");
+            long pro = Product("末批杯", 30, 0, 2, 1, Site.Scalar("SELECT MAX(ID) FROM ZL_Promotions").ToString());
+            Browser b = Buyer("换购客");
+            Add(b, UC, pro, 2);
+            Submit(b, "prodectid", gift.ToString(), "projectjiage", "0.01");
+            Assert.Equal(new object[] { 7L, 0L, 50.0 }, new[] { Site.Scalar("SELECT Integral FROM ZL_OrderInfo WHERE AddUser='换购客'"), Stock(pro), Site.Scalar("SELECT Shijia FROM ZL_CartPro WHERE ProID=" + gift) });
+        }
+
+        [Fact]
+        public void UserCartOneChecksTheRequiredFieldBeforeWritingTheOrder()
+        {
+            long pro = Product("缺项杯", 30, 0, 10);
+            Browser b = Buyer("缺项客");
+            Add(b, UC, pro, 1);
+            Assert.Contains("联系人不能为空!", Submit(b, "txt_Linkman", ""));
+            Assert.Equal(new object[] { 0L, 10L, 0L }, new[] { Site.Scalar("SELECT COUNT(*) FROM ZL_OrderInfo WHERE AddUser='缺项客'"), Stock(pro), Lines(b, UC).Rows[0]["Orderlistid"] });
         }
     }
 }

@@ -142,7 +142,7 @@ public class WebShop_UserCartOne : System.Web.UI.Page
 
         if (!string.IsNullOrEmpty(message))
         {
-            Label1.Text = message;
+            Label1.Text = HttpUtility.HtmlEncode(message);
         }
         
         #region 配送方式
@@ -1131,7 +1131,7 @@ public class WebShop_UserCartOne : System.Web.UI.Page
         {
             siagio = DataConverter.CLng(dt.Rows[0]["SIAgio"].ToString());
         }
-        return (siagio / 10).ToString();
+        return (siagio / 10d).ToString();
     }
     /// <summary>
     /// 读取购物车里价格
@@ -1143,6 +1143,10 @@ public class WebShop_UserCartOne : System.Web.UI.Page
         M_CartPro mprojiage = Cll.GetCartProByid(a_cid);
         M_Product mprojiage2 = bll.GetproductByid(mprojiage.ProID);
         double xj = DataConverter.CDouble(mprojiage2.Rate);
+        if (mprojiage2.Rateset != 3)        //按比例加;按比例减时为负,其余不计
+        {
+            xj = mprojiage2.Rateset == 1 ? -xj : 0;
+        }
         double cessa = 0.01;
         double jage = Math.Round(mprojiage.Shijia * mprojiage.Pronum + (((mprojiage.Shijia * mprojiage.Pronum) * xj) * cessa), 2);
         if (mprojiage2.ProClass == 3)        //说明为积分模式
@@ -1246,13 +1250,14 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                                         Response.Write("<script>alert('" + sdfds + "'); location=' /User/Shopfee/UserOrderinfo.aspx?ProClass=';</script>");
                                         Bll.UpdateState(sta);
                                         Bll.UpdateUseTime(sta);
+                                        ACl.Update("AllMoney=@AllMoney", "Cartid=@Cartid", new SqlParameter[] { new SqlParameter("@AllMoney", ted), new SqlParameter("@Cartid", Request.Cookies["Shopby"]["OrderNo"]) });   //优惠后的价格存为购物车总价,订单页按它下单
+                                        Response.Redirect("UserOrderlist.aspx?Proclass=" + hfproclass.Value);
                                     }
                                     else
                                     {
                                         Response.Write("<script>alert('优惠券面值高于商品总价，无法使用！')</script>");
                                     }
                             }
-                    Response.Redirect("UserOrderlist.aspx?Proclass=" + hfproclass.Value);
                 }
             }
             else
@@ -1269,6 +1274,65 @@ public class WebShop_UserCartOne : System.Web.UI.Page
 
         #region 生成订单
         string UserName = buser.GetLogin().UserName;
+        //读取订单扩展字段，判断是否为必填项（在写入任何数据之前），下单后写入
+        DataTable dt22 = borderBaseField.Select_Type(0);
+        DataTable dtfile = new DataTable();
+        dtfile.Columns.Add(new DataColumn("FieldName", typeof(string)));
+        dtfile.Columns.Add(new DataColumn("FieldType", typeof(string)));
+        dtfile.Columns.Add(new DataColumn("FieldValue", typeof(string)));
+        if (dt22 != null && dt22.Rows.Count > 0)
+        {
+            foreach (DataRow dr in dt22.Rows)
+            {
+                if (DataConverter.CBool(dr["IsNotNull"].ToString()))
+                {
+                    if (string.IsNullOrEmpty(this.Page.Request.Form["txt_" + dr["FieldName"].ToString()]) || this.Page.Request.Form["txt_" + dr["FieldName"].ToString()] == "")
+                    {
+                        function.WriteErrMsg(dr["FieldAlias"].ToString() + "不能为空!");
+                        Response.End();
+                    }
+                }
+                if (dr["FieldType"].ToString() == "FileType")
+                {
+                    string[] attr = dr["Content"].ToString().Split(',');
+                    bool isbig = DataConverter.CBool(attr[0].Split('=')[1]);//是否生成大小图
+                    string filename = attr[1].Split('=')[1];
+                    if (isbig && filename != "")
+                    {
+                        DataRow dr2 = dtfile.NewRow();
+                        dr2[0] = filename;
+                        dr2[1] = "FileSize";
+                        dr2[2] = this.Page.Request.Form["txt_" + filename];
+                        dtfile.Rows.Add(dr2);
+                    }
+                }
+                if (dr["FieldType"].ToString() == "MultiPicType")
+                {
+                    string[] attr = dr["Content"].ToString().Split(',');
+                    bool istb = DataConverter.CBool(attr[0].Split('=')[1]);//是否生成缩略图
+                    string filename = attr[1].Split('=')[1];
+                    if (istb && filename != "")
+                    {
+                        DataRow dr2 = dtfile.NewRow();
+                        dr2[0] = filename;
+                        dr2[1] = "ThumbField";
+                        dr2[2] = this.Page.Request.Form["txt_" + filename];
+                        dtfile.Rows.Add(dr2);
+                    }
+                }
+                DataRow dr1 = dtfile.NewRow();
+                dr1[0] = dr["FieldName"].ToString();
+                string type = dr["FieldType"].ToString();
+                dr1[1] = type;
+                string val = this.Page.Request.Form["txt_" + dr["FieldName"].ToString()];
+                if (type == "TextType" || type == "MultipleTextType" || type == "MultipleHtmlType")
+                {
+                    val = sll.ProcessSen(val);
+                }
+                dr1[2] = val;
+                dtfile.Rows.Add(dr1);
+            }
+        }
         //提交表单添加物品信息到产品清单
         int id = DataConverter.CLng(Request.Form["prodectid"]);
         if (id > 0)
@@ -1280,10 +1344,15 @@ public class WebShop_UserCartOne : System.Web.UI.Page
             cpromode.CartID = DataConverter.CLng(ACl.FondCartno(Cartno).Rows[0]["ID"]);
             cpromode.ProID = id;
             cpromode.Pronum = 1;
-            cpromode.Shijia = DataConverter.CDouble(Request.Form["projectjiage"]);
+            double giftjia = DataConverter.CDouble(Request.Form["projectjiage"]);
+            if (Getprojectjia(id.ToString()).IndexOf("<option value=" + giftjia + ">") == -1)   //须为页面所列的换购价,否则按商品价
+            {
+                giftjia = GetShiPrice(id.ToString());
+            }
+            cpromode.Shijia = giftjia;
             cpromode.Danwei = Pro.ProUnit;
             cpromode.Proname = Pro.Proname;
-            cpromode.AllMoney = DataConverter.CDouble(Request.Form["projectjiage"]);
+            cpromode.AllMoney = giftjia;
             cpromode.Username = UserName;
             cpromode.Attribute = Request.Form["Attribute"];
             cpromode.Bindpro = "";
@@ -1326,7 +1395,7 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                 if (deproid4.JisuanFs == 1 && soldout == 0)
                 {
                     int shengyu2 = deproid4.Stock - Pronum1;
-                    if (shengyu2 <= 0)
+                    if (shengyu2 < 0)
                     {
                         snum++;
                         SoldOutinfo += ssdt.Rows[a]["Proname"] + "、";
@@ -1422,7 +1491,7 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                 mOrderList.AddTime = System.DateTime.Now;
                 mOrderList.AddUser = UserName;
                 mOrderList.Userid = DataConverter.CLng(userid);
-                mOrderList.Integral = DataConverter.CLng(Request.QueryString["jifen"]);
+                mOrderList.Integral = DataConverter.CLng(jifen.Value);
                 mOrderList.Freight_remark = " ";
                 mOrderList.Balance_remark = "";  //结算人
 
@@ -1457,66 +1526,6 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                         OrderID = DataConverter.CLng(dtOrder.Rows[0]["id"]);
                         Cll.UpCartProorcode(OrderID, CartUserID);
                         ACl.DeleteByID(CartUserID);
-
-                        //读取订单扩展字段，判断是否为必填项，并写入
-                        DataTable dt22 = borderBaseField.Select_Type(0);
-                        DataTable dtfile = new DataTable();
-                        dtfile.Columns.Add(new DataColumn("FieldName", typeof(string)));
-                        dtfile.Columns.Add(new DataColumn("FieldType", typeof(string)));
-                        dtfile.Columns.Add(new DataColumn("FieldValue", typeof(string)));
-                        if (dt22 != null && dt22.Rows.Count > 0)
-                        {
-                            foreach (DataRow dr in dt22.Rows)
-                            {
-                                if (DataConverter.CBool(dr["IsNotNull"].ToString()))
-                                {
-                                    if (string.IsNullOrEmpty(this.Page.Request.Form["txt_" + dr["FieldName"].ToString()]) || this.Page.Request.Form["txt_" + dr["FieldName"].ToString()] == "")
-                                    {
-                                        function.WriteErrMsg(dr["FieldAlias"].ToString() + "不能为空!");
-                                        Response.End();
-                                    }
-                                }
-                                if (dr["FieldType"].ToString() == "FileType")
-                                {
-                                    string[] attr = dr["Content"].ToString().Split(',');
-                                    bool isbig = DataConverter.CBool(attr[0].Split('=')[1]);//是否生成大小图
-                                    string filename = attr[1].Split('=')[1];
-                                    if (isbig && filename != "")
-                                    {
-                                        DataRow dr2 = dtfile.NewRow();
-                                        dr2[0] = filename;
-                                        dr2[1] = "FileSize";
-                                        dr2[2] = this.Page.Request.Form["txt_" + filename];
-                                        dtfile.Rows.Add(dr2);
-                                    }
-                                }
-                                if (dr["FieldType"].ToString() == "MultiPicType")
-                                {
-                                    string[] attr = dr["Content"].ToString().Split(',');
-                                    bool istb = DataConverter.CBool(attr[0].Split('=')[1]);//是否生成缩略图
-                                    string filename = attr[1].Split('=')[1];
-                                    if (istb && filename != "")
-                                    {
-                                        DataRow dr2 = dtfile.NewRow();
-                                        dr2[0] = filename;
-                                        dr2[1] = "ThumbField";
-                                        dr2[2] = this.Page.Request.Form["txt_" + filename];
-                                        dtfile.Rows.Add(dr2);
-                                    }
-                                }
-                                DataRow dr1 = dtfile.NewRow();
-                                dr1[0] = dr["FieldName"].ToString();
-                                string type = dr["FieldType"].ToString();
-                                dr1[1] = type;
-                                string val = this.Page.Request.Form["txt_" + dr["FieldName"].ToString()];
-                                if (type == "TextType" || type == "MultipleTextType" || type == "MultipleHtmlType")
-                                {
-                                    val = sll.ProcessSen(val);
-                                }
-                                dr1[2] = val;
-                                dtfile.Rows.Add(dr1);
-                            }
-                        }
                         if (dtfile != null && dtfile.Rows.Count > 0)
                         {
                             borderBaseField.UpdateOrderFile(OrderID, 0, dtfile);
