@@ -14,11 +14,11 @@ namespace EvreTix.Tests
         const string Page = "/views/shopshow/User/Shop/ShopCar.aspx";
 
         /// <summary>Posts an outside product to the cart as another site would.</summary>
-        static string Add(Browser b, string name, int stock, string price, string proClass = "")
+        static string Add(Browser b, string name, int stock, string price, string proClass = "", string query = "", string picture = "")
         {
-            return b.Post(Page, new Dictionary<string, string> {
+            return b.Post(Page + query, new Dictionary<string, string> {
                 { "Stock", stock.ToString() }, { "Proname", name }, { "Proinfo", name + "说明" }, { "Wholesaleone", price },
-                { "ProUrl", "http://example.com/" + name }, { "ProSeller", "外站" }, { "ProClass", proClass } });
+                { "ProUrl", "http://example.com/" + name }, { "ProSeller", "外站" }, { "ProClass", proClass }, { "Thumbnails", picture } });
         }
 
         static string CartNo(Browser b)
@@ -54,7 +54,7 @@ namespace EvreTix.Tests
         {
             Browser b = new Browser();
             Add(b, "蓝牙耳机", 2, "30");
-            string html = Add(b, "充电器", 1, "15.5");
+            string html = Add(b, "充电器", 1, "15.5", "", "?message=" + HttpUtility.UrlEncode("满100<减10"), "up/my pic.jpg");
 
             DataRow cart = Cart(b);
             Assert.Equal(0L, cart["userid"]);
@@ -69,6 +69,15 @@ namespace EvreTix.Tests
             Assert.Equal("http://example.com/蓝牙耳机", pro["Procontent"]);
             Assert.Equal(1L, pro["ProClass"]);
             Assert.Contains("<span id=\"alljiage\">75.5</span>", html);
+            Assert.Contains("满100&lt;减10", html);
+            Assert.Contains("<img src=\"../../up/my pic.jpg\"", html);
+
+            // 95折的方案价,小计带角分
+            Site.Query("INSERT INTO ZL_Scheme (SName, ObjectID) VALUES ('九五折', " + lines.Rows[0]["ProID"] + ")");
+            Site.Query("INSERT INTO ZL_SchemeInfo (SchemeID, SINum, SIAgio) SELECT MAX(ID), 1, 95 FROM ZL_Scheme");
+            html = b.Get(Page);
+            Assert.Contains("<td>57.00</td>", html);
+            Assert.Contains("<td>15.50</td>", html);
         }
 
         [Fact]
@@ -100,7 +109,7 @@ namespace EvreTix.Tests
             Assert.Contains("特价品", parts[1]);
             Assert.Contains("积分品", parts[2]);
             Assert.Contains("<td>12.00</td>", parts[2]);
-            Assert.Contains("<span id=\"Allnum\">12</span>", html);
+            Assert.Contains("<span id=\"Allnum\">13</span>", html);
             Assert.Contains("<span id=\"alljiage\">27.00</span>", html);
             Assert.Contains("<span id=\"alljifen\">36.00</span>", html);
 
@@ -138,6 +147,11 @@ namespace EvreTix.Tests
             Add(b, "留下的", 2, "30");
             Add(b, "删掉的", 1, "15.5");
             long cid = (long)Lines(b).Rows[1]["ID"];
+            Browser other = new Browser();
+            Add(other, "别人的", 1, "9");
+            other.Get(Page + "?menu=del&cid=" + cid);
+            Assert.Equal(2, Lines(b).Rows.Count);
+            Assert.Equal(75.5, Cart(b)["AllMoney"]);
 
             string html = b.Get(Page + "?menu=del&cid=" + cid);
             Assert.Equal(1, Lines(b).Rows.Count);
@@ -168,7 +182,8 @@ namespace EvreTix.Tests
             Site.Query("INSERT INTO ZL_Arrive (UserID, ArriveNO, ArrivePwd, Amount, State) VALUES (1, 'T-BIG', 'pw', 80, 0)");
             Add(member, "会员货", 1, "50");
             Assert.Contains("优惠券价格高于商品总价，无法使用！", Pay(member, "Button1", "T-BIG", "pw"));
-            Site.Query("UPDATE ZL_User SET UserPoint=49 WHERE UserID=1");
+            Add(member, "积分货", 1, "70", "3");
+            Site.Query("UPDATE ZL_User SET UserPoint=55 WHERE UserID=1");
             member.Get(Page + "?ProClass=3");
             Assert.Contains("对不起,您积分不够", Pay(member, "Button1"));
             Assert.Equal(0L, Site.Scalar("SELECT State FROM ZL_Arrive WHERE ArriveNO='T-BIG'"));
@@ -179,15 +194,27 @@ namespace EvreTix.Tests
         {
             Site.Query("INSERT INTO ZL_Arrive (UserID, ArriveNO, ArrivePwd, Amount, State) VALUES (1, 'T-GOOD', 'pw', 20, 0)");
             Browser b = Member();
-            Add(b, "好券货", 1, "50");
+            Assert.Contains("ProClass=1%27\">删除", Add(b, "好券货", 1, "50", "1'"));
             string html = Pay(b, "Button1", "T-GOOD", "pw");
             Assert.Contains("优惠券使用成功！您的优惠券面值为：20。商品原价为：50.00。现价为：30.00", html);
-            Assert.Contains("location='/User/Shopfee/Moneytop.aspx?ProClass=", html);
+            Assert.Contains("location='/User/Shopfee/Moneytop.aspx?ProClass=1\\u0027';", html);
             DataRow coupon = Site.Query("SELECT * FROM ZL_Arrive WHERE ArriveNO='T-GOOD'").Rows[0];
             Assert.Equal(1L, coupon["State"]);
             Assert.True(DateTime.Now - (DateTime)coupon["UseTime"] < TimeSpan.FromMinutes(1));
 
             Assert.Contains("优惠券编号或密码错误！", Pay(b, "Button1", "T-GOOD", "pw"));
+        }
+
+        [Fact]
+        public void APointsOnlyCartGoesToPayWithAsManyPoints()
+        {
+            Browser b = Member();
+            Add(b, "积分兑换", 1, "30", "3");
+            Site.Query("UPDATE ZL_User SET UserPoint=29 WHERE UserID=1");
+            Assert.Contains("对不起,您积分不够", Pay(b, "Button2"));
+            Site.Query("UPDATE ZL_User SET UserPoint=30 WHERE UserID=1");
+            Pay(b, "Button2");
+            Assert.Equal("/User/Shopfee/Moneytop.aspx", b.Address.AbsolutePath);
         }
     }
 }

@@ -13,7 +13,7 @@
 <asp:Repeater ID="cartinfo" runat="server"><ItemTemplate>
 <tr><td><%# getproimg(Eval("ProID").ToString()) %></td><td><%# Eval("Proname") %><%# GetProtype(Eval("ProID").ToString()) %> <%# formatnewstype(Eval("ProID").ToString()) %><br /><%# Eval("Attribute") %></td><td><%# Eval("ProSeller") %></td><td><%# Eval("Danwei") %></td>
 <td><%# getjiage("1", Eval("ProID").ToString()) %></td><td><%# shijia(Eval("Shijia").ToString()) %></td><td><%# getShu(Eval("Pronum").ToString()) %></td><td><%# shijia(Eval("AllMoney").ToString()) %></td>
-<td><%# getprojia(Eval("ID").ToString()) %></td><td><%# Getprojectjia(Eval("ProID").ToString()) %></td><td><a href="ShopCar.aspx?menu=del&amp;cid=<%# Eval("ID") %>&amp;ProClass=<%# ProClass.Value %>">删除</a></td></tr>
+<td><%# getprojia(Eval("ID").ToString()) %></td><td><%# Getprojectjia(Eval("ProID").ToString()) %></td><td><a href="ShopCar.aspx?menu=del&amp;cid=<%# Eval("ID") %>&amp;ProClass=<%# HttpUtility.UrlEncode(ProClass.Value) %>">删除</a></td></tr>
 </ItemTemplate></asp:Repeater>
 </table>
 <p>共 <asp:Label ID="Allnum" runat="server" /> 个商品批次　
@@ -28,7 +28,7 @@
 <asp:Repeater ID="cartinfo2" runat="server"><ItemTemplate>
 <tr><td><%# getproimg(Eval("ProID").ToString()) %></td><td><%# Eval("Proname") %> <%# formatnewstype(Eval("ProID").ToString()) %></td><td><%# Eval("ProSeller") %></td><td><%# Eval("Danwei") %></td>
 <td><%# getjiage("1", Eval("ProID").ToString()) %></td><td><%# shijia(Eval("Shijia").ToString()) %></td><td><%# Eval("Pronum") %></td><td><%# shijia(Eval("AllMoney").ToString()) %></td>
-<td><a href="ShopCar.aspx?menu=del&amp;cid=<%# Eval("ID") %>&amp;ProClass=<%# ProClass.Value %>">删除</a></td></tr>
+<td><a href="ShopCar.aspx?menu=del&amp;cid=<%# Eval("ID") %>&amp;ProClass=<%# HttpUtility.UrlEncode(ProClass.Value) %>">删除</a></td></tr>
 </ItemTemplate></asp:Repeater>
 </table>
 <span id="Label3" runat="server"></span>
@@ -41,7 +41,7 @@
 <asp:Repeater ID="cartinfo3" runat="server"><ItemTemplate>
 <tr><td><%# getproimg(Eval("ProID").ToString()) %></td><td><%# Eval("Proname") %> <%# formatnewstype(Eval("ProID").ToString()) %></td><td><%# Eval("ProSeller") %></td>
 <td><%# getjiage("3", Eval("ProID").ToString()) %></td><td><%# Eval("Pronum") %></td><td><%# shijia(Eval("AllMoney").ToString()) %></td>
-<td><a href="ShopCar.aspx?menu=del&amp;cid=<%# Eval("ID") %>&amp;ProClass=<%# ProClass.Value %>">删除</a></td></tr>
+<td><a href="ShopCar.aspx?menu=del&amp;cid=<%# Eval("ID") %>&amp;ProClass=<%# HttpUtility.UrlEncode(ProClass.Value) %>">删除</a></td></tr>
 </ItemTemplate></asp:Repeater>
 </table>
 </div>

@@ -124,7 +124,7 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
             }
             if (!string.IsNullOrEmpty(Error))
             {
-                Label1.Text = Error;
+                Label1.Text = Server.HtmlEncode(Error);
             }
             if (buycount > 0 && proid > 0 && bll.GetProductByUid(proid).Rows.Count > 0)
             {
@@ -367,7 +367,7 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
 
                     int newitems = newPagestable.DefaultView.Count;//普通批次个数
                     int tuijianitems = tejiatable.DefaultView.Count;//特间批次个数
-                    Allnum.Text = (newitems + tuijianitems).ToString();//共有多少个商品批次
+                    Allnum.Text = (newitems + tuijianitems + jifenpitable.DefaultView.Count).ToString();//共有多少个商品批次
 
                     //封装分页信息
                     int totalPageCount = pps_shop.PageCount;//总页数
@@ -579,6 +579,8 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                     int CPinfoprona = CPinfon.Pronum;
                     int dproid = CPinfon.ProID;
                     M_Cart Cartinfon = ACl.GetCartByid(CPinfocatid);
+                    if (Cartinfon.Cartid != Request.Cookies["Shopby"]["OrderNo"])//只能删除自己购物车的批次
+                        break;
                     int CartPcount = Cartinfon.Pronum;
                     int PValCount = CartPcount - CPinfoprona;
                     if (PValCount < 0)
@@ -647,7 +649,7 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
         {
             if ((classenglishname.IndexOf(".gif") > -1) || (classenglishname.IndexOf(".jpg") > -1) || (classenglishname.IndexOf(".png") > -1))
             {
-                bookhtml = "<img src=../../" + classenglishname + " width=60 height=45>";
+                bookhtml = "<img src=\"../../" + Server.HtmlEncode(classenglishname) + "\" width=60 height=45>";
             }
             else
             {
@@ -818,7 +820,7 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
         {
             zhekou = DataConverter.CLng(newstyletable.Rows[0]["SIAgio"].ToString());
         }
-        return (zhekou / 10).ToString();
+        return (zhekou / 10.0).ToString();
     }
     //批准折扣价的价格显示
     public string getprojia(string cid)
@@ -827,7 +829,7 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
         string result = "";
         M_CartPros CParr = Cll.GetCartProByid(cids);
         M_Products CPpro = bll.GetproductByid(CParr.ProID);
-        double CAl = System.Math.Round(CParr.AllMoney);//添加总价格
+        double CAl = System.Math.Round(CParr.AllMoney, 2);//添加总价格
         if (CPpro.ProClass == 3)
         {
             CAl = CParr.Shijia * CParr.Pronum;
@@ -925,7 +927,7 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
             if (usepoint != null)
             {
                 gerpoint = usepoint["userpoint"];
-                if (DataConverter.CDouble(alljiage.Text) > gerpoint)
+                if (DataConverter.CDouble(alljifen.Text) > gerpoint)
                 {
                     ClientScript.RegisterClientScriptBlock(GetType(), "scri", "<script>alert('对不起,您积分不够,赶快去充值吧！');</script>");
                     return;
@@ -989,7 +991,7 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                                 decimal ceping = System.Convert.ToDecimal(alljiage.Text) - medea;
                                 string ckckc = ceping.ToString();
                                 string asd = "优惠券使用成功！您的优惠券面值为：" + medea + "。商品原价为：" + alljiage.Text + "。现价为：" + ckckc;
-                                Response.Write("<script>alert('" + asd + "'); location='/User/Shopfee/Moneytop.aspx?ProClass=" + ProClass.Value+ "';</script>");
+                                Response.Write("<script>alert('" + asd + "'); location='/User/Shopfee/Moneytop.aspx?ProClass=" + HttpUtility.JavaScriptStringEncode(ProClass.Value)+ "';</script>");
                                 bed.UpdateState(arrivemoneyid);
                                 bed.UpdateUseTime(arrivemoneyid);
                             }
@@ -1068,7 +1070,7 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                             decimal ceping = System.Convert.ToDecimal(alljiage.Text) - medea;
                             string ckckc = ceping.ToString();
                             string asd = "优惠券使用成功！您的优惠券面值为：" + medea + "。商品原价为：" + alljiage.Text + "。现价为：" + ckckc;
-                            Response.Write("<script>alert('" + asd + "'); location='/User/Shopfee/Moneytop.aspx?ProClass=" + ProClass.Value + "';</script>");
+                            Response.Write("<script>alert('" + asd + "'); location='/User/Shopfee/Moneytop.aspx?ProClass=" + HttpUtility.JavaScriptStringEncode(ProClass.Value) + "';</script>");
                             bed.UpdateState(arrivemoneyid);
                             bed.UpdateUseTime(arrivemoneyid);
                         }
@@ -1094,7 +1096,7 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
             if (usepoint != null)
             {
                 gerpoint = usepoint["userpoint"];
-                if (DataConverter.CDouble(alljiage.Text) >= gerpoint)
+                if (DataConverter.CDouble(alljifen.Text) > gerpoint)
                 {
                     ClientScript.RegisterClientScriptBlock(GetType(), "scri", "<script>alert('对不起,您积分不够,赶快去充值吧！');</script>");
                     return;
@@ -1146,7 +1148,7 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                                 decimal ceping = System.Convert.ToDecimal(alljiage.Text) - medea;
                                 string ckckc = ceping.ToString();
                                 string asd = "优惠券使用成功！您的优惠券面值为：" + medea + "。商品原价为：" + alljiage.Text + "。现价为：" + ckckc;
-                                Response.Write("<script>alert('" + asd + "'); location='/User/Shopfee/Moneytop.aspx?ProClass=" + ProClass.Value + "';</script>");
+                                Response.Write("<script>alert('" + asd + "'); location='/User/Shopfee/Moneytop.aspx?ProClass=" + HttpUtility.JavaScriptStringEncode(ProClass.Value) + "';</script>");
                                 bed.UpdateState(arrivemoneyid);
                                 bed.UpdateUseTime(arrivemoneyid);
                             }
@@ -1214,7 +1216,7 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                             decimal ceping = System.Convert.ToDecimal(alljiage.Text) - medea;
                             string ckckc = ceping.ToString();
                             string asd = "优惠券使用成功！您的优惠券面值为：" + medea + "。商品原价为：" + alljiage.Text + "。现价为：" + ckckc;
-                            Response.Write("<script>alert('" + asd + "'); location='/User/Shopfee/Moneytop.aspx?ProClass=" + ProClass.Value + "';</script>");
+                            Response.Write("<script>alert('" + asd + "'); location='/User/Shopfee/Moneytop.aspx?ProClass=" + HttpUtility.JavaScriptStringEncode(ProClass.Value) + "';</script>");
                             bed.UpdateState(arrivemoneyid);
                             bed.UpdateUseTime(arrivemoneyid);
                         }
