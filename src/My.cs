@@ -137,15 +137,6 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
                             cuttpms.Pronum = CartProdt.Rows.Count;
                             ACl.Update(cuttpms);
 
-                            aCart.AllMoney = Currentprice - model.Deposit;
-                            aCart.Pronum = 0;
-                            aCart.Username = buser.GetLogin().UserName;
-                            aCart.Cartid = str4;
-                            aCart.userid = buser.GetLogin().UserID;
-                            aCart.Getip = getIP();
-                            aCart.Addtime = System.DateTime.Now;
-                            ACl.Add(aCart);
-
                             // 将购物车商品加入产品购物车中
                             for (int i = 0; i < CartProdt.Rows.Count; i++)
                             {
@@ -355,6 +346,20 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
     /// <param name="e"></param>
     protected void Button1_Click(object sender, EventArgs e)
     {
+        //附加属性项的必填项在写入购物车与订单之前检查
+        DataTable bfDT = borderBaseField.Select_Type(0);
+        foreach (DataRow dr in bfDT.Rows)
+        {
+            //如果是必填项,且值为空则返回|若支持会员输入
+            if (DataConverter.CBool(dr["IsNotNull"].ToString()))
+            {
+                if (string.IsNullOrEmpty(Page.Request.Form["txt_" + dr["FieldName"].ToString()]) || Page.Request.Form["txt_" + dr["FieldName"].ToString()] == "")
+                {
+                    function.WriteErrMsg(dr["FieldAlias"].ToString() + "不能为空!");
+                    Response.End();
+                }
+            }
+        }
         string userName = buser.GetLogin().UserName;
         int pid = DataConverter.CLng(Request.Form["prodectid"]);
 
@@ -374,13 +379,14 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
 
             M_CartPro aCartPro = new M_CartPro();
             aCartPro.Addtime = System.DateTime.Now;
-            aCartPro.CartID = DataConverter.CLng(ACl.FondCartno(orderNumber).Rows[0]["ID"]);
+            DataRow cartRow = ACl.FondCartno(orderNumber).Rows[0];
+            aCartPro.CartID = DataConverter.CLng(cartRow["ID"]);
             aCartPro.ProID = pid;
             aCartPro.Pronum = 1;
-            aCartPro.Shijia = DataConverter.CDouble(Request.Form["projectjiage"]);
+            aCartPro.Shijia = DataConverter.CDouble(cartRow["AllMoney"]); // 本团订的尾款,由服务端计算
             aCartPro.Danwei = product.ProUnit;
             aCartPro.Proname = product.Proname;
-            aCartPro.AllMoney = DataConverter.CDouble(Request.Form["projectjiage"]);
+            aCartPro.AllMoney = aCartPro.Shijia;
             aCartPro.Username = userName;
             aCartPro.Bindpro = "";
             aCartPro.Attribute = BaseClass.CheckInjection(Request.Form["Attribute"]);
@@ -419,12 +425,14 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
         {
             int Cartid = DataConverter.CLng(tempDT1.Rows[0]["id"]);
             DataTable tempDT = Cll.GetCartProCartID(Cartid);
+            int jifen = 0;
 
             for (int i = 0; i < tempDT.Rows.Count; i++)
             {
                 int Pronum = DataConverter.CLng(tempDT.Rows[i]["Pronum"]);
                 int proid = DataConverter.CLng(tempDT.Rows[i]["ProID"]);
                 M_Product proModel = bll.GetproductByid(proid);
+                jifen += proModel.Integral; // 所有产品的积分之和
                 int allowed = proModel.Allowed;
                 if (proModel.JisuanFs == 1 && allowed == 0)
                 {
@@ -517,10 +525,9 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
                 aOrderList.AddTime = DateTime.Now;
                 aOrderList.AddUser = userName;
                 aOrderList.Userid = DataConverter.CLng(tempusernum);
-                aOrderList.Integral = DataConverter.CLng(Request.QueryString["jifen"]);
+                aOrderList.Integral = jifen;
                 aOrderList.Freight_remark = " ";
                 aOrderList.Balance_remark = "";
-                int jifen = 0;
                 if (OCl.Add(aOrderList))
                 {
                     #region
@@ -542,7 +549,6 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
                             int proid = DataConverter.CLng(CartProdt.Rows[i]["ProID"].ToString());
 
                             M_Product product = bll.GetproductByid(proid);
-                            jifen += product.Integral; // 所有产品的积分之和
 
                             if (product.JisuanFs == 1)
                             {
@@ -555,7 +561,6 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
 
                         ACl.DeleteByID(cartID);
                         //处理附件属性项
-                        DataTable bfDT = borderBaseField.Select_Type(0);
                         //根据订单类型取出对应附加项
                         DataTable Ptable = new DataTable();
                         Ptable.Columns.Add(new DataColumn("FieldName", typeof(string)));
@@ -565,15 +570,6 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
                         {
                             foreach (DataRow dr in bfDT.Rows)
                             {
-                                //如果是必填项,且值为空则返回|若支持会员输入
-                                if (DataConverter.CBool(dr["IsNotNull"].ToString()))
-                                {
-                                    if (string.IsNullOrEmpty(Page.Request.Form["txt_" + dr["FieldName"].ToString()]) || Page.Request.Form["txt_" + dr["FieldName"].ToString()] == "")
-                                    {
-                                        function.WriteErrMsg(dr["FieldAlias"].ToString() + "不能为空!");
-                                        Response.End();
-                                    }
-                                }
                                 //处理大附件或单图或多副图
                                 if (dr["FieldType"].ToString() == "FileType")
                                 {

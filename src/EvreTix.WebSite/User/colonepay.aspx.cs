@@ -38,7 +38,7 @@ public partial class ColonePay : System.Web.UI.Page
                             if (DataConverter.CDate(times[0]) <= Convert.ToDateTime(System.DateTime.Now) && DataConverter.CDate(times[1]) > Convert.ToDateTime(System.DateTime.Now))
                             {
                                 //更新已购买数
-                                bool flag = bproduct.GetUpdateSold(proinfo.ID, proinfo.Sold + num);
+                                bool flag = num > 0 && bproduct.GetUpdateSold(proinfo.ID, num);
                                 if (flag)
                                 {
                                     Diverror.Visible = false;
@@ -100,7 +100,7 @@ public partial class ColonePay : System.Web.UI.Page
                     Diverror.Visible = false;
                     Divpay.Visible = true;
                     M_GroupBuyList info = bgl.GetSelect(DataConverter.CLng(Request.QueryString["GID"]));
-                    if (info != null && info.id > 0)
+                    if (info != null && info.id > 0 && info.UserID == buser.GetLogin().UserID)
                     {
                         hfGID.Value = info.id.ToString();
                         M_Product proinfo = bproduct.GetproductByid(info.ProID);
@@ -137,9 +137,11 @@ public partial class ColonePay : System.Web.UI.Page
     protected void BtnSubmit_Click(object sender, EventArgs e)
     {
 
-        decimal Money = DataConverter.CDecimal(hfMoney.Value);
         int PayWayID = DataConverter.CLng(Request.Form["DDLPayPlat"]);//充值方式
         int UserID = buser.GetLogin().UserID;
+        //订金取本人团购报名记录中的金额
+        M_GroupBuyList gbm = bgl.GetSelect(DataConverter.CLng(hfGID.Value));
+        decimal Money = gbm.UserID == UserID ? DataConverter.CDecimal(gbm.Deposit) : 0;
         M_PayPlat models = bll.GetPayPlatByid(PayWayID);
         string vMoney = "";
         //计算收取的实际金额
@@ -166,12 +168,11 @@ public partial class ColonePay : System.Web.UI.Page
         int paymentId = BPaymnet.Add(model);
 
         //更新团购订单的支付订单
-        M_GroupBuyList gbm = bgl.GetSelect(DataConverter.CLng(hfGID.Value));
         if (gbm != null && gbm.id > 0)
         {
             gbm.DepositPayID = paymentId;
             gbm.DepositTime = System.DateTime.Now;
-            gbm.Deposit = DataConverter.CDouble(hfMoney.Value);
+            gbm.Deposit = DataConverter.CDouble(Money);
             bgl.GetUpdate(gbm);
         }
         Response.Redirect("/Payonline/PayOnline.aspx?PayID=" + paymentId);

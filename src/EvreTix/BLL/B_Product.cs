@@ -35,10 +35,10 @@ namespace EvreTix.BLL
             return SqlHelper.ExecuteTable("SELECT * FROM ZL_Commodities WHERE ID IN (" + ids.Substring(1) + ")");
         }
 
-        /// <summary>把商品已售数设为sold</summary>
-        public bool GetUpdateSold(int proId, int sold)
+        /// <summary>商品已售数加上num(由数据库相加,同时报名不丢数)</summary>
+        public bool GetUpdateSold(int proId, int num)
         {
-            return SqlHelper.ExecuteSql("UPDATE ZL_Commodities SET Sold=@Sold WHERE ID=@ID", new SqlParameter("@Sold", sold), new SqlParameter("@ID", proId)) > 0;
+            return SqlHelper.ExecuteSql("UPDATE ZL_Commodities SET Sold=Sold+@Num WHERE ID=@ID", new SqlParameter("@Num", num), new SqlParameter("@ID", proId)) > 0;
         }
     }
 }
