@@ -137,6 +137,15 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
                             cuttpms.Pronum = CartProdt.Rows.Count;
                             ACl.Update(cuttpms);
 
+                            aCart.AllMoney = Currentprice - model.Deposit;
+                            aCart.Pronum = 0;
+                            aCart.Username = buser.GetLogin().UserName;
+                            aCart.Cartid = str4;
+                            aCart.userid = buser.GetLogin().UserID;
+                            aCart.Getip = getIP();
+                            aCart.Addtime = System.DateTime.Now;
+                            if (ACl.FondCartno(str4).Rows.Count == 0) { ACl.Add(aCart); }//该单号的购物车已建立,不再重复添加
+
                             // 将购物车商品加入产品购物车中
                             for (int i = 0; i < CartProdt.Rows.Count; i++)
                             {
