@@ -151,6 +151,7 @@ namespace EvreTix.Tests
         {
             Browser b = Login("member");
             string no = Cart(b, ("下单品", 1, 50, 2, 10));
+            Site.Query("UPDATE ZL_Commodities SET Integral=7 WHERE Proname='下单品'");
             Site.Query("INSERT INTO ZL_Commodities (Proname, ProUnit, ProClass, Stock) VALUES ('赠品', '个', 1, 5)");
             long gift = (long)Site.Scalar("SELECT MAX(ID) FROM ZL_Commodities");
             b.Post(Page, new Dictionary<string, string> { { "projuct", gift.ToString() }, { "projiectjiage" + gift, "5" } });
@@ -165,7 +166,7 @@ namespace EvreTix.Tests
             Assert.Equal(new object[] { "李四", "体育西路9号", "li@example.com", "020-8888", "13600000000", "510620", 2L, 3L, 1L, "某公司" },
                 new[] { order["Receiver"], order["Jiedao"], order["Email"], order["Phone"], order["MobileNum"], order["ZipCode"], order["Delivery"], order["Deliverytime"], order["Invoiceneeds"], order["Invoice"] });
             Assert.Equal(new object[] { "110000", "110000:110100", "北京", "北京", "朝阳区" }, new[] { order["province"], order["city"], order["Shengfen"], order["Chengshi"], order["Diqu"] });
-            Assert.Equal(new object[] { 90.0, 1L, 1L, "member", 0L }, new[] { order["Ordersamount"], order["IsCount"], order["Userid"], order["AddUser"], order["Mobile"] });
+            Assert.Equal(new object[] { 90.0, 1L, 1L, "member", 0L, 7L }, new[] { order["Ordersamount"], order["IsCount"], order["Userid"], order["AddUser"], order["Mobile"], order["Integral"] });
 
             Assert.Equal(8L, Site.Scalar("SELECT Stock FROM ZL_Commodities WHERE Proname='下单品'"));
             Assert.Equal("下单品 2,赠品 1", Site.Scalar("SELECT group_concat(Proname || ' ' || Pronum) FROM ZL_CartPro WHERE Orderlistid=" + order["id"]));
@@ -176,20 +177,28 @@ namespace EvreTix.Tests
         }
 
         [Fact]
-        public void AnOrderIsRefusedForALineShortOfStockOrAnEmptyRequiredField()
+        public void AnOrderIsRefusedForALineShortOfStockAnEmptyRequiredFieldOrNoCart()
         {
             Browser b = Login("refused");
             string no = Cart(b, ("紧缺品", 1, 30, 2, 2));
-            Postback(b, "", "Button1", "提交订单");
+            Postback(b, "", "Button1", "提交订单", "txt_Linkman", "王");
             Assert.Contains("对不起，以下商品库存不足：紧缺品、请修改购买数量后再提交！", b.Html);
             Assert.Contains("disabled=\"disabled\"", b.Html);
             Assert.Equal(0L, Site.Scalar("SELECT COUNT(*) FROM ZL_OrderInfo WHERE AddUser='refused'"));
             Assert.Equal(1L, Site.Scalar("SELECT COUNT(*) FROM ZL_Cart WHERE Cartid='" + no + "'"));
 
-            Cart(b, ("充足品", 1, 30, 1, 9));
+            no = Cart(b, ("充足品", 1, 30, 1, 9));
             Postback(b, "", "Button1", "提交订单", "cbAdd", "on", "txt_Linkman", "");
             Assert.Contains("联系人不能为空!", b.Html);
+            Assert.Equal(0L, Site.Scalar("SELECT COUNT(*) FROM ZL_OrderInfo WHERE AddUser='refused'"));
+            Assert.Equal(9L, Site.Scalar("SELECT Stock FROM ZL_Commodities WHERE Proname='充足品'"));
+            Assert.Equal(1L, Site.Scalar("SELECT COUNT(*) FROM ZL_Cart WHERE Cartid='" + no + "'"));
             Assert.Equal(0L, Site.Scalar("SELECT COUNT(*) FROM ZL_UserRecei r JOIN ZL_User u ON r.UserID=u.UserID WHERE u.UserName='refused'"));
+
+            Browser none = Login("refused");
+            none.Get(Page);
+            Postback(none, "", "Button1", "提交订单", "txt_Linkman", "王");
+            Assert.Contains("对不起，您的购物车中没有商品！", none.Html);
         }
     }
 }

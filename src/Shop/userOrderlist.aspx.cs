@@ -57,7 +57,7 @@ public partial class WebShop_UserOrderlist : System.Web.UI.Page
             {
                 OrderCode = HttpContext.Current.Request.Cookies["Shopby"]["OrderNo"]; //订单号
             }
-            catch { OrderCode = HttpContext.Current.Request.Cookies["PointShopby"]["PointOrderNo"]; }
+            catch { OrderCode = HttpContext.Current.Request.Cookies["PointShopby"]?["PointOrderNo"]; }
             double AllMoney = 0; //购物车总额
             double XfMoney = 0;
             XmlDocument doc = new XmlDocument();
@@ -259,6 +259,18 @@ public partial class WebShop_UserOrderlist : System.Web.UI.Page
     protected void Button1_Click(object sender, EventArgs e)
     {
         string userName = this.buser.GetLogin().UserName;
+        DataTable dt_fields = borderBaseField.Select_Type(0);
+        foreach (DataRow dr in dt_fields.Rows)
+        {
+            if (DataConverter.CBool(dr["IsNotNull"].ToString()))
+            {
+                if (string.IsNullOrEmpty(this.Page.Request.Form["txt_" + dr["FieldName"].ToString()]) || this.Page.Request.Form["txt_" + dr["FieldName"].ToString()] == "")
+                {
+                    function.WriteErrMsg(dr["FieldAlias"].ToString() + "不能为空!");
+                    Response.End();
+                }
+            }
+        }
         int ProID = DataConverter.CLng(Request.Form["prodectid"]);
         if (ProID > 0)
         {
@@ -277,10 +289,10 @@ public partial class WebShop_UserOrderlist : System.Web.UI.Page
             cpinfo.CartID = DataConverter.CLng(ACl.FondCartno(OrderCode).Rows[0]["ID"]);
             cpinfo.ProID = ProID;
             cpinfo.Pronum = 1;
-            cpinfo.Shijia = DataConverter.CDouble(Request.Form["projectjiage"]);
+            cpinfo.Shijia = new B_Promotions().GetPresentmoney(ProID, prodata.LinPrice);
             cpinfo.Danwei = prodata.ProUnit;
             cpinfo.Proname = prodata.Proname;
-            cpinfo.AllMoney = DataConverter.CDouble(Request.Form["projectjiage"]);
+            cpinfo.AllMoney = cpinfo.Shijia;
             cpinfo.Username = userName;
             cpinfo.Bindpro = "";
             cpinfo.Attribute = Request.Form["Attribute"];
@@ -305,19 +317,21 @@ public partial class WebShop_UserOrderlist : System.Web.UI.Page
         }
         else
         {
-            OrderCode1 = HttpContext.Current.Request.Cookies["Shopby"]["OrderNo"].ToString(); //订单号
+            OrderCode1 = HttpContext.Current.Request.Cookies["Shopby"]?["OrderNo"]; //订单号
         }
         DataTable dt = ACl.FondCartno(OrderCode1);
         if (dt.Rows.Count > 0)
         {
             int CartID = DataConverter.CLng(dt.Rows[0]["id"]);
             DataTable cartdt = Cll.GetCartProCartID(CartID);
+            int pintegral = 0;
             for (int i = 0; i < cartdt.Rows.Count; i++)
             {
                 int pronum = DataConverter.CLng(cartdt.Rows[i]["Pronum"]);
                 int proid = DataConverter.CLng(cartdt.Rows[i]["ProID"]);
                 M_Product prinfo = bll.GetproductByid(proid);
-                int secv = prinfo.Allowed;//是否为虚拟商品 0：虚拟 1，实物
+                pintegral = pintegral + prinfo.Integral;
+                int secv = prinfo.Allowed;//缺货时是否允许购买 0：不允许 1，允许
                 if (prinfo.JisuanFs == 1 && secv == 0)//判断商品是否减库存 1，减 0 不减
                 {
                     int kcsl = prinfo.Stock - pronum;
@@ -404,7 +418,7 @@ public partial class WebShop_UserOrderlist : System.Web.UI.Page
                 orderlistInfo.AddTime = DateTime.Now;
                 orderlistInfo.AddUser = userName;
                 orderlistInfo.Userid = DataConverter.CLng(UserID);
-                orderlistInfo.Integral = DataConverter.CLng(Request.QueryString["jifen"]);
+                orderlistInfo.Integral = pintegral;
                 orderlistInfo.Freight_remark = " ";
                 orderlistInfo.Balance_remark = "";
                 try
@@ -417,7 +431,6 @@ public partial class WebShop_UserOrderlist : System.Web.UI.Page
                 {
                     orderlistInfo.Promoter = 0;
                 }
-                int pintegral = 0;
                 if (OCl.Add(orderlistInfo))
                 {
                     DataTable ddt = OCl.GetOrderbyOrderNo(userlistNum);
@@ -433,7 +446,6 @@ public partial class WebShop_UserOrderlist : System.Web.UI.Page
                             int cpronum = DataConverter.CLng(cartdt1.Rows[j]["Pronum"].ToString());
                             int cproid = DataConverter.CLng(cartdt1.Rows[j]["ProID"].ToString());
                             M_Product cprinfo = bll.GetproductByid(cproid);
-                            pintegral = pintegral + cprinfo.Integral;
                             if (cprinfo.JisuanFs == 1)
                             {
                                 int kc = cprinfo.Stock - cpronum;
@@ -445,7 +457,6 @@ public partial class WebShop_UserOrderlist : System.Web.UI.Page
                         ACl.DeleteByID(Carts);
 
                         //保存自定义表单的值
-                        DataTable dt_fields = borderBaseField.Select_Type(0);
                         DataTable sqldt = new DataTable();
                         sqldt.Columns.Add(new DataColumn("FieldName", typeof(string)));
                         sqldt.Columns.Add(new DataColumn("FieldType", typeof(string)));
@@ -454,15 +465,6 @@ public partial class WebShop_UserOrderlist : System.Web.UI.Page
                         {
                             foreach (DataRow dr in dt_fields.Rows)
                             {
-                                if (DataConverter.CBool(dr["IsNotNull"].ToString()))
-                                {
-                                    if (string.IsNullOrEmpty(this.Page.Request.Form["txt_" + dr["FieldName"].ToString()]) || this.Page.Request.Form["txt_" + dr["FieldName"].ToString()] == "")
-                                    {
-                                        function.WriteErrMsg(dr["FieldAlias"].ToString() + "不能为空!");
-                                        Response.End();
-                                    }
-                                }
-
                                 if (dr["FieldType"].ToString() == "FileType")
                                 {
                                     string[] ff = dr["Content"].ToString().Split(',');
