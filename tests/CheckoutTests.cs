@@ -150,7 +150,9 @@ namespace EvreTix.Tests
         [InlineData(PC, "乙", 4L)]
         public void SubmittingWritesTheOrderDropsTheStockAndTiesTheCartToIt(string page, string tag, long orderType)
         {
-            long cup = Product("下单杯" + tag, 100, 0, 10), gift = Product("赠品" + tag, 50, 0, 10);
+            long gift = Product("赠品" + tag, 50, 0, 10);
+            Site.Query("INSERT INTO ZL_Promotions (Presentmoney, PromoProlist) VALUES (1, '" + gift + "')");
+            long cup = Product("下单杯" + tag, 100, 0, 10, 1, Site.Scalar("SELECT MAX(ID) FROM ZL_Promotions").ToString());
             Site.Query("INSERT INTO ZL_InvtoType (InvtoType, Invto) VALUES ('专用发票" + tag + "', 10)");
             object inv = Site.Scalar("SELECT MAX(ID) FROM ZL_InvtoType");
             object ems = Site.Scalar("SELECT id FROM ZL_Delivier WHERE deliname='EMS'"), bank = Site.Scalar("SELECT PayPlatID FROM ZL_PayPlat WHERE PayPlatName='网银在线'");
@@ -205,6 +207,39 @@ namespace EvreTix.Tests
             Add(guest, PC, Product("游客积分袋", 0, 30, 10, 3), 1);
             Assert.Contains("alert('对不起,您积分不够,赶快去充值吧！')", Submit(guest));
             Assert.Equal(0L, Lines(guest, PC).Rows[0]["Orderlistid"]);
+        }
+
+        [Fact]
+        public void PointCartinfoShowsTheMessageAsText()
+        {
+            Assert.Contains(">合计 &lt; 100 &amp; 积分<", new Browser().Get(PC + "?message=" + Uri.EscapeDataString("合计 < 100 & 积分")));
+        }
+
+        [Fact]
+        public void PointCartinfoRemovesOnlyALineOfTheVisitorsOwnCart()
+        {
+            long bag = Product("他人袋", 0, 30, 10, 3);
+            Browser owner = new Browser(), other = new Browser();
+            Add(owner, PC, bag, 2);
+            Add(other, PC, bag, 1);
+            other.Get(PC + "?menu=del&cid=" + Lines(owner, PC).Rows[0]["ID"]);
+            Assert.Equal(new object[] { 1, 2L, 60.0 }, new[] { Lines(owner, PC).Rows.Count, Cart(owner, PC)["Pronum"], Cart(owner, PC)["AllMoney"] });
+        }
+
+        /// <summary>An empty required field writes nothing; then the order takes the gift at its offer's price and the points the page computed.</summary>
+        [Fact]
+        public void PointCartinfoChecksTheRequiredFieldFirstAndOrdersAtTheServersValues()
+        {
+            long gift = Product("换购礼", 50, 0, 10);
+            Site.Query("INSERT INTO ZL_Promotions (Pricetop, Priceend, Presentmoney, IntegralTure, Integral, PromoProlist, Promostart, Promoend) VALUES (50, 1000, 2, 1, 7, '" + gift + "', '2020-01-01', '2099-01-01')");
+            long cup = Product("换购杯", 60, 0, 2, 1, Site.Scalar("SELECT MAX(ID) FROM ZL_Promotions").ToString());
+            Browser b = Buyer("换购", 1000);
+            Add(b, PC, cup, 1);
+            Assert.Contains("联系人不能为空!", Submit(b, "txt_Linkman", "", "prodectid", gift.ToString()));
+            Assert.Equal(new object[] { 1, 0L, 2L }, new[] { Lines(b, PC).Rows.Count, Lines(b, PC).Rows[0]["Orderlistid"], Stock(cup) });
+            b.Get(PC);
+            Submit(b, "prodectid", gift.ToString());
+            Assert.Equal(new object[] { 7L, 1L, 2.0 }, new[] { Site.Scalar("SELECT Integral FROM ZL_OrderInfo WHERE AddUser='换购'"), Stock(cup), Site.Scalar("SELECT Shijia FROM ZL_CartPro WHERE ProID=" + gift) });
         }
 
         [Fact]

@@ -88,7 +88,7 @@ public partial class PointCartinfo : System.Web.UI.Page
         //取系统信息
         if (!string.IsNullOrEmpty(message))
         {
-            Label1.Text = message;
+            Label1.Text = Server.HtmlEncode(message);
         }
 
         EvreTix.BLL.B_Delivier bdelivier = new EvreTix.BLL.B_Delivier();
@@ -855,6 +855,10 @@ public partial class PointCartinfo : System.Web.UI.Page
                 int Pnum = modelcpro.Pronum;
                 int TempPro = modelcpro.ProID;
                 M_Cart modelcart = ACl.GetCartByid(Pid);
+                if (Request.Cookies["PointShopby"] == null || modelcart.Cartid != Request.Cookies["PointShopby"]["PointOrderNo"])
+                {
+                    break;//只删除本访客购物车(PointShopby)中的商品
+                }
                 int copnum = modelcart.Pronum;
                 int currentpronum = copnum - Pnum;
                 if (currentpronum < 0)
@@ -1204,8 +1208,31 @@ public partial class PointCartinfo : System.Web.UI.Page
 
         string username = buser.GetLogin().UserName;
 
+        DataTable ztable = borderBaseField.Select_Type(0);
+        foreach (DataRow dr in ztable.Rows)//必填的附加字段在写入任何数据之前检查
+        {
+            if (EvreTix.Common.DataConverter.CBool(dr["IsNotNull"].ToString()))
+            {
+                if (String.IsNullOrEmpty(this.Page.Request.Form["txt_" + dr["FieldName"].ToString() + ""]) || this.Page.Request.Form["txt_" + dr["FieldName"].ToString() + ""] == "")
+                {
+
+                    EvreTix.Common.function.WriteErrMsg(dr["FieldAlias"].ToString() + "不能为空!");
+                    Response.End();
+                }
+            }
+        }
+
         int prodectid = DataConverter.CLng(Request.Form["prodectid"]);
-        if (prodectid > 0)
+        double projectjiage = -1;//换购价取自购物车的促销方案(Page_Load所设project)为该礼品列出的价格
+        foreach (string promoid in project.Value.Split(','))
+        {
+            M_Promotions mpromo = new B_Promotions().GetPromotionsByid(DataConverter.CLng(promoid));
+            if (("," + mpromo.PromoProlist + ",").IndexOf("," + prodectid + ",") > -1 && (projectjiage < 0 || mpromo.Presentmoney == DataConverter.CDouble(Request.Form["projectjiage"])))
+            {
+                projectjiage = mpromo.Presentmoney;
+            }
+        }
+        if (prodectid > 0 && projectjiage >= 0)
         {
             string str11 = System.Web.HttpContext.Current.Request.Cookies["PointShopby"]["PointOrderNo"].ToString();
             M_Product ooo = bll.GetproductByid(prodectid);
@@ -1214,11 +1241,11 @@ public partial class PointCartinfo : System.Web.UI.Page
             ifcartpro.CartID = DataConverter.CLng(ACl.FondCartno(str11).Rows[0]["ID"]);
             ifcartpro.ProID = prodectid;
             ifcartpro.Pronum = 1;
-            ifcartpro.Shijia = DataConverter.CDouble(Request.Form["projectjiage"]);
+            ifcartpro.Shijia = projectjiage;
             ifcartpro.Danwei = ooo.ProUnit;
 
             ifcartpro.Proname = ooo.Proname;
-            ifcartpro.AllMoney = DataConverter.CDouble(Request.Form["projectjiage"]);
+            ifcartpro.AllMoney = projectjiage;
             ifcartpro.Username = username;
             ifcartpro.Bindpro = "";
             Cll.Add(ifcartpro);
@@ -1330,7 +1357,7 @@ public partial class PointCartinfo : System.Web.UI.Page
                 morder.AddTime = System.DateTime.Now;
                 morder.AddUser = username;
                 morder.Userid = DataConverter.CLng(userid);
-                morder.Integral = DataConverter.CLng(Request.QueryString["jifen"]);
+                morder.Integral = DataConverter.CLng(jifen.Value);//Page_Load按购物车计算的积分
                 morder.Freight_remark = " ";
                 morder.Balance_remark = "";
 
@@ -1360,7 +1387,6 @@ public partial class PointCartinfo : System.Web.UI.Page
                         ACl.DeleteByID(cid1);
 
 
-                        DataTable ztable = borderBaseField.Select_Type(0);
                         DataTable dt1 = new DataTable();
                         dt1.Columns.Add(new DataColumn("FieldName", typeof(string)));
                         dt1.Columns.Add(new DataColumn("FieldType", typeof(string)));
@@ -1369,16 +1395,6 @@ public partial class PointCartinfo : System.Web.UI.Page
                         {
                             foreach (DataRow dr in ztable.Rows)
                             {
-
-                                if (EvreTix.Common.DataConverter.CBool(dr["IsNotNull"].ToString()))
-                                {
-                                    if (String.IsNullOrEmpty(this.Page.Request.Form["txt_" + dr["FieldName"].ToString() + ""]) || this.Page.Request.Form["txt_" + dr["FieldName"].ToString() + ""] == "")
-                                    {
-
-                                        EvreTix.Common.function.WriteErrMsg(dr["FieldAlias"].ToString() + "不能为空!");
-                                        Response.End();
-                                    }
-                                }
 
                                 if (dr["FieldType"].ToString() == "FileType")
                                 {
