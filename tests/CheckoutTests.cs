@@ -181,7 +181,7 @@ namespace EvreTix.Tests
         {
             long pro = Product("紧俏品" + tag, 20, 20, 2);
             Browser b = Buyer("缺货" + tag, 1000);
-            Add(b, page, pro, 2);
+            Add(b, page, pro, 3);
             string html = Submit(b);
             Assert.Contains("对不起，以下商品库存不足：紧俏品" + tag + "、请修改购买数量后再提交！", html);
             Assert.Matches("name=\"Button1\"[^>]* disabled=\"disabled\"", html);
@@ -226,20 +226,35 @@ namespace EvreTix.Tests
             Assert.Equal(new object[] { 1, 2L, 60.0 }, new[] { Lines(owner, PC).Rows.Count, Cart(owner, PC)["Pronum"], Cart(owner, PC)["AllMoney"] });
         }
 
-        /// <summary>An empty required field writes nothing; then the order takes the gift at its offer's price and the points the page computed.</summary>
+        /// <summary>A line priced by the second of two wholesale tiers; the payable column takes a rate off as the line did, and a scheme of 85 as 85%.</summary>
+        [Fact]
+        public void PointCartinfoShowsWholesaleRateAndSchemePrices()
+        {
+            long tiers = Product("批发杯", 100, 0, 10), taxed = Product("减税杯", 100, 0, 10), agio = Product("八五折杯", 100, 0, 10);
+            Site.Query("UPDATE ZL_Commodities SET Wholesales=1, Wholesalesinfo='2|80,5|70' WHERE ID=" + tiers + "; UPDATE ZL_Commodities SET Rateset=1, Rate=10 WHERE ID=" + taxed);
+            Site.Query("INSERT INTO ZL_Scheme (ObjectID) VALUES (" + agio + "); INSERT INTO ZL_SchemeInfo (SchemeID, SINum, SIAgio) SELECT MAX(ID), 1, 85 FROM ZL_Scheme");
+            Browser b = new Browser();
+            Add(b, PC, tiers, 3);
+            Add(b, PC, taxed, 1);
+            string html = Add(b, PC, agio, 1);
+            foreach (string payable in new[] { "<td>3</td><td>240.00</td><td>240.00</td>", "<td>90.00</td><td>90.00</td>", "<td>100.00</td><td>85.00</td>" })
+                Assert.Contains(payable, html);
+        }
+
+        /// <summary>An empty required field writes nothing; then the order takes the whole stock, the gift at its offer's price and the points the page computed.</summary>
         [Fact]
         public void PointCartinfoChecksTheRequiredFieldFirstAndOrdersAtTheServersValues()
         {
             long gift = Product("换购礼", 50, 0, 10);
             Site.Query("INSERT INTO ZL_Promotions (Pricetop, Priceend, Presentmoney, IntegralTure, Integral, PromoProlist, Promostart, Promoend) VALUES (50, 1000, 2, 1, 7, '" + gift + "', '2020-01-01', '2099-01-01')");
-            long cup = Product("换购杯", 60, 0, 2, 1, Site.Scalar("SELECT MAX(ID) FROM ZL_Promotions").ToString());
+            long cup = Product("换购杯", 60, 0, 1, 1, Site.Scalar("SELECT MAX(ID) FROM ZL_Promotions").ToString());
             Browser b = Buyer("换购", 1000);
             Add(b, PC, cup, 1);
             Assert.Contains("联系人不能为空!", Submit(b, "txt_Linkman", "", "prodectid", gift.ToString()));
-            Assert.Equal(new object[] { 1, 0L, 2L }, new[] { Lines(b, PC).Rows.Count, Lines(b, PC).Rows[0]["Orderlistid"], Stock(cup) });
+            Assert.Equal(new object[] { 1, 0L, 1L }, new[] { Lines(b, PC).Rows.Count, Lines(b, PC).Rows[0]["Orderlistid"], Stock(cup) });
             b.Get(PC);
             Submit(b, "prodectid", gift.ToString());
-            Assert.Equal(new object[] { 7L, 1L, 2.0 }, new[] { Site.Scalar("SELECT Integral FROM ZL_OrderInfo WHERE AddUser='换购'"), Stock(cup), Site.Scalar("SELECT Shijia FROM ZL_CartPro WHERE ProID=" + gift) });
+            Assert.Equal(new object[] { 7L, 0L, 2.0 }, new[] { Site.Scalar("SELECT Integral FROM ZL_OrderInfo WHERE AddUser='换购'"), Stock(cup), Site.Scalar("SELECT Shijia FROM ZL_CartPro WHERE ProID=" + gift) });
         }
 
         [Fact]

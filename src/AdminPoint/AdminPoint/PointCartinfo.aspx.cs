@@ -367,11 +367,11 @@ public partial class PointCartinfo : System.Web.UI.Page
                 }
                 if (isope == 1)
                 {
-                    if (Pronum1 < Cuprice3)
+                    if (Pronum1 < Cuprice3 || strprice3.Length < 2)//未设的批发档不会达到
                     {
-                        if (Pronum1 < Cuprice2)
+                        if (Pronum1 < Cuprice2 || strprice2.Length < 2)
                         {
-                            if (Pronum1 < Cuprice1)
+                            if (Pronum1 < Cuprice1 || strprice1.Length < 2)
                             {
                                 Shijia = DataConverter.CDouble(Shijia);
 
@@ -1122,7 +1122,7 @@ public partial class PointCartinfo : System.Web.UI.Page
         {
             returnStr = DataConverter.CLng(schemed.Rows[0]["SIAgio"].ToString());
         }
-        return (returnStr / 10).ToString();
+        return (returnStr / 10.0).ToString();
 
     }
 
@@ -1133,6 +1133,7 @@ public partial class PointCartinfo : System.Web.UI.Page
         M_CartPro mcartpro = Cll.GetCartProByid(cids);
         M_Product mpp = bll.GetproductByid(mcartpro.ProID);
         double rate = DataConverter.CDouble(mpp.Rate);//取得该商品的销售税率
+        if (mpp.Rateset == 1) rate = -rate; else if (mpp.Rateset != 3) rate = 0;//同加入购物车:1减去税率,3加上税率,其余不计
 
 
         double shopruku = 0.01;//商城入库折扣 若不需入库折扣 则为1 （利润翻倍）
@@ -1281,7 +1282,7 @@ public partial class PointCartinfo : System.Web.UI.Page
                 if (mm.JisuanFs == 1 && allowed == 0)
                 {
                     int Nprostock = mm.Stock - pronum;
-                    if (Nprostock <= 0)
+                    if (Nprostock < 0)
                     {
                         statu++;
                         proname += dt3.Rows[i]["Proname"] + "、";
