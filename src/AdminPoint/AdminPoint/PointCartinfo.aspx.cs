@@ -88,7 +88,7 @@ public partial class PointCartinfo : System.Web.UI.Page
         //取系统信息
         if (!string.IsNullOrEmpty(message))
         {
-            Label1.Text = message;
+            Label1.Text = Server.HtmlEncode(message);
         }
 
         EvreTix.BLL.B_Delivier bdelivier = new EvreTix.BLL.B_Delivier();
@@ -367,11 +367,11 @@ public partial class PointCartinfo : System.Web.UI.Page
                 }
                 if (isope == 1)
                 {
-                    if (Pronum1 < Cuprice3)
+                    if (Pronum1 < Cuprice3 || strprice3.Length < 2)//未设的批发档不会达到
                     {
-                        if (Pronum1 < Cuprice2)
+                        if (Pronum1 < Cuprice2 || strprice2.Length < 2)
                         {
-                            if (Pronum1 < Cuprice1)
+                            if (Pronum1 < Cuprice1 || strprice1.Length < 2)
                             {
                                 Shijia = DataConverter.CDouble(Shijia);
 
@@ -855,6 +855,10 @@ public partial class PointCartinfo : System.Web.UI.Page
                 int Pnum = modelcpro.Pronum;
                 int TempPro = modelcpro.ProID;
                 M_Cart modelcart = ACl.GetCartByid(Pid);
+                if (Request.Cookies["PointShopby"] == null || modelcart.Cartid != Request.Cookies["PointShopby"]["PointOrderNo"])
+                {
+                    break;//只删除本访客购物车(PointShopby)中的商品
+                }
                 int copnum = modelcart.Pronum;
                 int currentpronum = copnum - Pnum;
                 if (currentpronum < 0)
@@ -1118,7 +1122,7 @@ public partial class PointCartinfo : System.Web.UI.Page
         {
             returnStr = DataConverter.CLng(schemed.Rows[0]["SIAgio"].ToString());
         }
-        return (returnStr / 10).ToString();
+        return (returnStr / 10.0).ToString();
 
     }
 
@@ -1129,6 +1133,7 @@ public partial class PointCartinfo : System.Web.UI.Page
         M_CartPro mcartpro = Cll.GetCartProByid(cids);
         M_Product mpp = bll.GetproductByid(mcartpro.ProID);
         double rate = DataConverter.CDouble(mpp.Rate);//取得该商品的销售税率
+        if (mpp.Rateset == 1) rate = -rate; else if (mpp.Rateset != 3) rate = 0;//同加入购物车:1减去税率,3加上税率,其余不计
 
 
         double shopruku = 0.01;//商城入库折扣 若不需入库折扣 则为1 （利润翻倍）
@@ -1204,8 +1209,31 @@ public partial class PointCartinfo : System.Web.UI.Page
 
         string username = buser.GetLogin().UserName;
 
+        DataTable ztable = borderBaseField.Select_Type(0);
+        foreach (DataRow dr in ztable.Rows)//必填的附加字段在写入任何数据之前检查
+        {
+            if (EvreTix.Common.DataConverter.CBool(dr["IsNotNull"].ToString()))
+            {
+                if (String.IsNullOrEmpty(this.Page.Request.Form["txt_" + dr["FieldName"].ToString() + ""]) || this.Page.Request.Form["txt_" + dr["FieldName"].ToString() + ""] == "")
+                {
+
+                    EvreTix.Common.function.WriteErrMsg(dr["FieldAlias"].ToString() + "不能为空!");
+                    Response.End();
+                }
+            }
+        }
+
         int prodectid = DataConverter.CLng(Request.Form["prodectid"]);
-        if (prodectid > 0)
+        double projectjiage = -1;//换购价取自购物车的促销方案(Page_Load所设project)为该礼品列出的价格
+        foreach (string promoid in project.Value.Split(','))
+        {
+            M_Promotions mpromo = new B_Promotions().GetPromotionsByid(DataConverter.CLng(promoid));
+            if (("," + mpromo.PromoProlist + ",").IndexOf("," + prodectid + ",") > -1 && (projectjiage < 0 || mpromo.Presentmoney == DataConverter.CDouble(Request.Form["projectjiage"])))
+            {
+                projectjiage = mpromo.Presentmoney;
+            }
+        }
+        if (prodectid > 0 && projectjiage >= 0)
         {
             string str11 = System.Web.HttpContext.Current.Request.Cookies["PointShopby"]["PointOrderNo"].ToString();
             M_Product ooo = bll.GetproductByid(prodectid);
@@ -1214,11 +1242,11 @@ public partial class PointCartinfo : System.Web.UI.Page
             ifcartpro.CartID = DataConverter.CLng(ACl.FondCartno(str11).Rows[0]["ID"]);
             ifcartpro.ProID = prodectid;
             ifcartpro.Pronum = 1;
-            ifcartpro.Shijia = DataConverter.CDouble(Request.Form["projectjiage"]);
+            ifcartpro.Shijia = projectjiage;
             ifcartpro.Danwei = ooo.ProUnit;
 
             ifcartpro.Proname = ooo.Proname;
-            ifcartpro.AllMoney = DataConverter.CDouble(Request.Form["projectjiage"]);
+            ifcartpro.AllMoney = projectjiage;
             ifcartpro.Username = username;
             ifcartpro.Bindpro = "";
             Cll.Add(ifcartpro);
@@ -1254,7 +1282,7 @@ public partial class PointCartinfo : System.Web.UI.Page
                 if (mm.JisuanFs == 1 && allowed == 0)
                 {
                     int Nprostock = mm.Stock - pronum;
-                    if (Nprostock <= 0)
+                    if (Nprostock < 0)
                     {
                         statu++;
                         proname += dt3.Rows[i]["Proname"] + "、";
@@ -1330,7 +1358,7 @@ public partial class PointCartinfo : System.Web.UI.Page
                 morder.AddTime = System.DateTime.Now;
                 morder.AddUser = username;
                 morder.Userid = DataConverter.CLng(userid);
-                morder.Integral = DataConverter.CLng(Request.QueryString["jifen"]);
+                morder.Integral = DataConverter.CLng(jifen.Value);//Page_Load按购物车计算的积分
                 morder.Freight_remark = " ";
                 morder.Balance_remark = "";
 
@@ -1360,7 +1388,6 @@ public partial class PointCartinfo : System.Web.UI.Page
                         ACl.DeleteByID(cid1);
 
 
-                        DataTable ztable = borderBaseField.Select_Type(0);
                         DataTable dt1 = new DataTable();
                         dt1.Columns.Add(new DataColumn("FieldName", typeof(string)));
                         dt1.Columns.Add(new DataColumn("FieldType", typeof(string)));
@@ -1369,16 +1396,6 @@ public partial class PointCartinfo : System.Web.UI.Page
                         {
                             foreach (DataRow dr in ztable.Rows)
                             {
-
-                                if (EvreTix.Common.DataConverter.CBool(dr["IsNotNull"].ToString()))
-                                {
-                                    if (String.IsNullOrEmpty(this.Page.Request.Form["txt_" + dr["FieldName"].ToString() + ""]) || this.Page.Request.Form["txt_" + dr["FieldName"].ToString() + ""] == "")
-                                    {
-
-                                        EvreTix.Common.function.WriteErrMsg(dr["FieldAlias"].ToString() + "不能为空!");
-                                        Response.End();
-                                    }
-                                }
 
                                 if (dr["FieldType"].ToString() == "FileType")
                                 {
