@@ -160,7 +160,7 @@ namespace EvreTix.Tests
             Add(b, page, cup, 2);
             string cartNo = CartNo(b, page);
             string html = Submit(b, "DeliverID", ems.ToString(), "PayPlatID", bank.ToString(), "qh", "1", "cbInv", "on", "InvType", inv.ToString(), "txtInvinfo", "某公司",
-                "prodectid", gift.ToString(), "projectjiage", "50", "txt_Linkman", "骗子王", "txt_Remark", "周末送");
+                "prodectid", gift.ToString(), "projectjiage", "1", "txt_Linkman", "骗子王", "txt_Remark", "周末送");
 
             DataRow order = Site.Query("SELECT * FROM ZL_OrderInfo WHERE id=(SELECT Orderlistid FROM ZL_CartPro WHERE ProID=" + cup + ")").Rows[0];
             Assert.Contains("location.href='OrderOver.aspx?OrderCode=" + order["OrderNo"] + "&", html);
@@ -168,7 +168,7 @@ namespace EvreTix.Tests
             Assert.Equal(220.0, (double)order["Ordersamount"], 4);
             Assert.Equal(new object[] { 8L, 9L }, new[] { Stock(cup), Stock(gift) });
             DataRow giftLine = Site.Query("SELECT * FROM ZL_CartPro WHERE ProID=" + gift).Rows[0];
-            Assert.Equal(new object[] { order["id"], 50.0 }, new[] { giftLine["Orderlistid"], giftLine["Shijia"] });
+            Assert.Equal(new object[] { order["id"], 1.0 }, new[] { giftLine["Orderlistid"], giftLine["Shijia"] });
             Assert.Equal(0L, Site.Scalar("SELECT COUNT(*) FROM ZL_Cart WHERE Cartid='" + cartNo + "'"));
             DataTable fields = Site.Query("SELECT FieldName, FieldValue FROM ZL_OrderFieldValue WHERE OrderID=" + order["id"] + " ORDER BY FieldName");
             Assert.Equal(new object[] { "Linkman", "**王", "Remark", "周末送" }, new[] { fields.Rows[0][0], fields.Rows[0][1], fields.Rows[1][0], fields.Rows[1][1] });
@@ -243,7 +243,7 @@ namespace EvreTix.Tests
 
         /// <summary>An empty required field writes nothing; then the order takes the whole stock, the gift at its offer's price and the points the page computed.</summary>
         [Fact]
-        public void PointCartinfoChecksTheRequiredFieldFirstAndOrdersAtTheServersValues()
+        public void PointCartinfoChecksTheRequiredFieldFirstLeavesOutAGiftAtAnUnlistedPriceAndTakesTheServersPoints()
         {
             long gift = Product("换购礼", 50, 0, 10);
             Site.Query("INSERT INTO ZL_Promotions (Pricetop, Priceend, Presentmoney, IntegralTure, Integral, PromoProlist, Promostart, Promoend) VALUES (50, 1000, 2, 1, 7, '" + gift + "', '2020-01-01', '2099-01-01')");
@@ -253,8 +253,8 @@ namespace EvreTix.Tests
             Assert.Contains("联系人不能为空!", Submit(b, "txt_Linkman", "", "prodectid", gift.ToString()));
             Assert.Equal(new object[] { 1, 0L, 1L }, new[] { Lines(b, PC).Rows.Count, Lines(b, PC).Rows[0]["Orderlistid"], Stock(cup) });
             b.Get(PC);
-            Submit(b, "prodectid", gift.ToString());
-            Assert.Equal(new object[] { 7L, 0L, 2.0 }, new[] { Site.Scalar("SELECT Integral FROM ZL_OrderInfo WHERE AddUser='换购'"), Stock(cup), Site.Scalar("SELECT Shijia FROM ZL_CartPro WHERE ProID=" + gift) });
+            Submit(b, "prodectid", gift.ToString(), "projectjiage", "0.01");
+            Assert.Equal(new object[] { 7L, 0L, null }, new[] { Site.Scalar("SELECT Integral FROM ZL_OrderInfo WHERE AddUser='换购'"), Stock(cup), Site.Scalar("SELECT Shijia FROM ZL_CartPro WHERE ProID=" + gift) });
         }
 
         [Fact]
@@ -303,7 +303,7 @@ namespace EvreTix.Tests
         }
 
         [Fact]
-        public void UserCartOnesOrderTakesTheServersGiftPriceAndPointsAndTheWholeStock()
+        public void UserCartOnesOrderLeavesOutAGiftAtAnUnlistedPriceTakesTheServersPointsAndTheWholeStock()
         {
             long gift = Product("换购品", 50, 0, 10);
             Site.Query("INSERT INTO ZL_Promotions (Promoname, Pricetop, Priceend, GetPresent, Presentmoney, IntegralTure, Integral, PromoProlist, Promostart, Promoend) VALUES ('满十换购', 10, 100000, 1, 2, 1, 7, '" + gift + "', '2020-01-01', '2099-01-01')");
@@ -311,7 +311,7 @@ namespace EvreTix.Tests
             Browser b = Buyer("换购客");
             Add(b, UC, pro, 2);
             Submit(b, "prodectid", gift.ToString(), "projectjiage", "0.01");
-            Assert.Equal(new object[] { 7L, 0L, 50.0 }, new[] { Site.Scalar("SELECT Integral FROM ZL_OrderInfo WHERE AddUser='换购客'"), Stock(pro), Site.Scalar("SELECT Shijia FROM ZL_CartPro WHERE ProID=" + gift) });
+            Assert.Equal(new object[] { 7L, 0L, null }, new[] { Site.Scalar("SELECT Integral FROM ZL_OrderInfo WHERE AddUser='换购客'"), Stock(pro), Site.Scalar("SELECT Shijia FROM ZL_CartPro WHERE ProID=" + gift) });
         }
 
         [Fact]

@@ -154,7 +154,8 @@ namespace EvreTix.Tests
             Site.Query("UPDATE ZL_Commodities SET Integral=7 WHERE Proname='下单品'");
             Site.Query("INSERT INTO ZL_Commodities (Proname, ProUnit, ProClass, Stock) VALUES ('赠品', '个', 1, 5)");
             long gift = (long)Site.Scalar("SELECT MAX(ID) FROM ZL_Commodities");
-            b.Post(Page, new Dictionary<string, string> { { "projuct", gift.ToString() }, { "projiectjiage" + gift, "5" } });
+            Site.Query("INSERT INTO ZL_Promotions (GetPresent, Presentmoney, PromoProlist, Promostart, Promoend) VALUES (1, 5, '" + gift + "', '2020-01-01', '2099-01-01')");
+            b.Post(Page, new Dictionary<string, string> { { "projuct", gift.ToString() }, { "projiectjiage" + gift, "0.01" } });
             Postback(b, "", "Button1", "提交订单", "DropDownList1", "110000", "DropDownList2", "110000:110100", "DropDownList3", "110105", "Receiver", "李四", "Jiedao", "体育西路9号", "Email", "li@example.com",
                 "Phone", "020-8888", "Mobile", "13600000000", "ZipCode", "510620", "Delivery", "2", "Deliverytime", "3", "Invoiceneeds", "on", "Invoice", "某公司",
                 "cbAdd", "on", "txt_Linkman", "李四", "txt_Remark", "别是垃圾");
@@ -169,7 +170,7 @@ namespace EvreTix.Tests
             Assert.Equal(new object[] { 90.0, 1L, 1L, "member", 0L, 7L }, new[] { order["Ordersamount"], order["IsCount"], order["Userid"], order["AddUser"], order["Mobile"], order["Integral"] });
 
             Assert.Equal(8L, Site.Scalar("SELECT Stock FROM ZL_Commodities WHERE Proname='下单品'"));
-            Assert.Equal("下单品 2,赠品 1", Site.Scalar("SELECT group_concat(Proname || ' ' || Pronum) FROM ZL_CartPro WHERE Orderlistid=" + order["id"]));
+            Assert.Equal("下单品 2 50.0,赠品 1 5.0", Site.Scalar("SELECT group_concat(Proname || ' ' || Pronum || ' ' || Shijia) FROM ZL_CartPro WHERE Orderlistid=" + order["id"]));
             Assert.Equal(0L, Site.Scalar("SELECT COUNT(*) FROM ZL_Cart WHERE Cartid='" + no + "'"));
             Assert.Equal("别是**", Site.Scalar("SELECT FieldValue FROM ZL_OrderFieldValue WHERE FieldName='Remark' AND OrderID=" + order["id"]));
             DataRow saved = Site.Query("SELECT * FROM ZL_UserRecei WHERE UserID=1 ORDER BY ID DESC").Rows[0];

@@ -1335,7 +1335,8 @@ public class WebShop_UserCartOne : System.Web.UI.Page
         }
         //提交表单添加物品信息到产品清单
         int id = DataConverter.CLng(Request.Form["prodectid"]);
-        if (id > 0)
+        double giftjia = DataConverter.CDouble(Request.Form["projectjiage"]);
+        if (id > 0 && Getprojectjia(id.ToString()).IndexOf("<option value=" + giftjia + ">") > -1)   //换购价须为页面为该礼品所列的价格
         {
             string Cartno = System.Web.HttpContext.Current.Request.Cookies["Shopby"]["OrderNo"].ToString();
             M_Product Pro = bll.GetproductByid(id);
@@ -1344,11 +1345,6 @@ public class WebShop_UserCartOne : System.Web.UI.Page
             cpromode.CartID = DataConverter.CLng(ACl.FondCartno(Cartno).Rows[0]["ID"]);
             cpromode.ProID = id;
             cpromode.Pronum = 1;
-            double giftjia = DataConverter.CDouble(Request.Form["projectjiage"]);
-            if (Getprojectjia(id.ToString()).IndexOf("<option value=" + giftjia + ">") == -1)   //须为页面所列的换购价,否则按商品价
-            {
-                giftjia = GetShiPrice(id.ToString());
-            }
             cpromode.Shijia = giftjia;
             cpromode.Danwei = Pro.ProUnit;
             cpromode.Proname = Pro.Proname;

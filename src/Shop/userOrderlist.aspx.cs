@@ -272,7 +272,8 @@ public partial class WebShop_UserOrderlist : System.Web.UI.Page
             }
         }
         int ProID = DataConverter.CLng(Request.Form["prodectid"]);
-        if (ProID > 0)
+        double giftjia = new B_Promotions().GetPresentmoney(ProID);
+        if (ProID > 0 && giftjia >= 0)//换购价取自活动期内的换购方案,没有方案列出该礼品时不加入
         {
             string OrderCode = "";
             if (DataConverter.CLng(hfproclass.Value) == 3 && HttpContext.Current.Request.Cookies["PointShopby"] != null)
@@ -289,7 +290,7 @@ public partial class WebShop_UserOrderlist : System.Web.UI.Page
             cpinfo.CartID = DataConverter.CLng(ACl.FondCartno(OrderCode).Rows[0]["ID"]);
             cpinfo.ProID = ProID;
             cpinfo.Pronum = 1;
-            cpinfo.Shijia = new B_Promotions().GetPresentmoney(ProID, prodata.LinPrice);
+            cpinfo.Shijia = giftjia;
             cpinfo.Danwei = prodata.ProUnit;
             cpinfo.Proname = prodata.Proname;
             cpinfo.AllMoney = cpinfo.Shijia;

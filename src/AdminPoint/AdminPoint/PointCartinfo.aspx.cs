@@ -1224,16 +1224,8 @@ public partial class PointCartinfo : System.Web.UI.Page
         }
 
         int prodectid = DataConverter.CLng(Request.Form["prodectid"]);
-        double projectjiage = -1;//换购价取自购物车的促销方案(Page_Load所设project)为该礼品列出的价格
-        foreach (string promoid in project.Value.Split(','))
-        {
-            M_Promotions mpromo = new B_Promotions().GetPromotionsByid(DataConverter.CLng(promoid));
-            if (("," + mpromo.PromoProlist + ",").IndexOf("," + prodectid + ",") > -1 && (projectjiage < 0 || mpromo.Presentmoney == DataConverter.CDouble(Request.Form["projectjiage"])))
-            {
-                projectjiage = mpromo.Presentmoney;
-            }
-        }
-        if (prodectid > 0 && projectjiage >= 0)
+        double projectjiage = DataConverter.CDouble(Request.Form["projectjiage"]);
+        if (prodectid > 0 && Getprojectjia(prodectid.ToString()).IndexOf("<option value=" + projectjiage + ">") > -1)//换购价须为页面为该礼品所列的价格
         {
             string str11 = System.Web.HttpContext.Current.Request.Cookies["PointShopby"]["PointOrderNo"].ToString();
             M_Product ooo = bll.GetproductByid(prodectid);
