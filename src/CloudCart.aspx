@@ -14,7 +14,7 @@
 <td><%# getProUnit(Eval("ProID").ToString()) %></td><td><%# getjiage(Eval("ProClass").ToString(), "1", Eval("ProID").ToString(), Eval("Pronum").ToString()) %></td>
 <td><%# getjiage(Eval("ProClass").ToString(), "2", Eval("ProID").ToString(), Eval("Pronum").ToString()) %></td><td><%# shijia(Eval("Shijia").ToString()) %></td><td><%# Eval("Pronum") %></td>
 <td><%# shijia(Eval("AllMoney").ToString()) %></td><td><%# getproscheme(Eval("ID").ToString()) %></td><td><%# getprojia(Eval("ID").ToString(), Eval("Pronum").ToString()) %></td>
-<td><a href="CloudCart.aspx?menu=del&amp;cid=<%# Eval("ID") %>&amp;Proclass=<%# hfproclass.Value %>">删除</a></td></tr>
+<td><a href="CloudCart.aspx?menu=del&amp;cid=<%# Eval("ID") %>&amp;Proclass=<%# HttpUtility.UrlEncode(hfproclass.Value) %>">删除</a></td></tr>
 </ItemTemplate></asp:Repeater>
 </table>
 <p>共 <asp:Label ID="Allnum" runat="server" /> 个商品批次　

@@ -210,12 +210,6 @@ namespace EvreTix.Tests
         }
 
         [Fact]
-        public void PointCartinfoShowsTheMessageAsText()
-        {
-            Assert.Contains(">合计 &lt; 100 &amp; 积分<", new Browser().Get(PC + "?message=" + Uri.EscapeDataString("合计 < 100 & 积分")));
-        }
-
-        [Fact]
         public void PointCartinfoRemovesOnlyALineOfTheVisitorsOwnCart()
         {
             long bag = Product("他人袋", 0, 30, 10, 3);
@@ -282,12 +276,14 @@ namespace EvreTix.Tests
             Assert.Contains("alert('优惠券编号或密码错误！')", Submit(b, "yhqtext", "T-NONE", "yhqpwd", "pw"));
         }
 
-        [Fact]
-        public void UserCartOneShowsQueryValuesAsText()
+        [Theory]
+        [InlineData(UC, "甲")]
+        [InlineData(PC, "乙")]
+        public void TheMessageAndProductClassOfTheQueryAreShownAsText(string page, string tag)
         {
             Browser b = new Browser();
-            Add(b, UC, Product("提示杯", 10, 0, 10), 1);
-            string html = b.Get(UC + "?message=1%3C2&Proclass=a%22b");
+            Add(b, page, Product("提示杯" + tag, 10, 0, 10), 1);
+            string html = b.Get(page + "?message=1%3C2&Proclass=a%22b");
             Assert.Contains(">1&lt;2</span>", html);
             Assert.Contains("&amp;Proclass=a%22b\">", html);
         }

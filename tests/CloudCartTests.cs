@@ -186,7 +186,9 @@ namespace EvreTix.Tests
             html = b.Get(Page + "?CurrentPage=2");
             Assert.Equal(1, Regex.Matches(html, "云测：分页\\d+").Count);
             Assert.Contains("<span id=\"Nowpage\">2</span>", html);
-            Assert.Contains(">&lt;满减&gt;活动</span>", b.Get(Page + "?message=" + HttpUtility.UrlEncode("<满减>活动")));
+            html = b.Get(Page + "?message=" + HttpUtility.UrlEncode("<满减>活动") + "&Proclass=a%22b");
+            Assert.Contains(">&lt;满减&gt;活动</span>", html);
+            Assert.Contains("&amp;Proclass=a%22b\">", html);
         }
 
         [Fact]

@@ -17,7 +17,7 @@ function gift(f) { var r = f.querySelector('input[name=prodectid]:checked'); if 
 <asp:Repeater ID="Repeater2" runat="server"><HeaderTemplate><br />捆绑：</HeaderTemplate><ItemTemplate><%# Eval("Proname") %> </ItemTemplate></asp:Repeater></td>
 <td><%# Eval("Danwei") %></td><td><%# getjiage(Eval("ProClass").ToString(), "1", Eval("ProID").ToString()) %></td><td><%# shijia(Eval("Shijia").ToString()) %></td>
 <td><%# Eval("Pronum") %></td><td><%# shijia(Eval("AllMoney").ToString()) %></td><td><%# getprojia(Eval("ID").ToString()) %></td>
-<td><a href="PointCartinfo.aspx?menu=del&amp;cid=<%# Eval("ID") %>&amp;Proclass=<%# hfproclass.Value %>">删除</a></td></tr>
+<td><a href="PointCartinfo.aspx?menu=del&amp;cid=<%# Eval("ID") %>&amp;Proclass=<%# HttpUtility.UrlEncode(hfproclass.Value) %>">删除</a></td></tr>
 </ItemTemplate></asp:Repeater>
 </table>
 <p>共 <asp:Label ID="Allnum" runat="server" /> 个商品批次　
