@@ -446,7 +446,7 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
                 if (proModel.JisuanFs == 1 && allowed == 0)
                 {
                     int ABC = proModel.Stock - Pronum;
-                    if (ABC <= 0)
+                    if (ABC < 0)
                     {
                         countnum++;
                         productnumber += tempDT.Rows[i]["Proname"] + "、";

@@ -126,11 +126,12 @@ namespace EvreTix.Tests
         {
             Browser b = Member();
             long id = Product(Closed, 0, "0:300"), gid = SignUp(id, 1, 100);
+            Site.Query("UPDATE ZL_Commodities SET Stock=1 WHERE ID=" + id);
             Dictionary<string, string> form = new Dictionary<string, string> { { "Receiver", "李四" }, { "DropDownList1", "北京" }, { "Jiedao", "北京市长安街1号" },
                 { "Mobile", "13900000000" }, { "Delivery", "1" }, { "Deliverytime", "1" }, { "txt_Linkman", "" }, { "projectjiage", "1" }, { "Button1", "提交订单" } };
             b.Get(Order + gid + "&jifen=999");
             Assert.Contains("联系人不能为空!", b.Postback(form));
-            Assert.Equal(10L, Site.Scalar("SELECT Stock FROM ZL_Commodities WHERE ID=" + id));
+            Assert.Equal(1L, Site.Scalar("SELECT Stock FROM ZL_Commodities WHERE ID=" + id));
             b.Get(Order + gid + "&jifen=999");
             form["txt_Linkman"] = "李四";
             string html = b.Postback(form);
@@ -140,7 +141,7 @@ namespace EvreTix.Tests
             Assert.Equal("李四", Site.Scalar("SELECT FieldValue FROM ZL_OrderFieldValue WHERE FieldName='Linkman' AND OrderID=" + order["id"]));
             DataRow line = Site.Query("SELECT * FROM ZL_CartPro WHERE Orderlistid=" + order["id"] + " AND ProID=" + id).Rows[0];
             Assert.Equal(new object[] { 200.0, 200.0 }, new[] { line["Shijia"], line["AllMoney"] });
-            Assert.Equal(9L, Site.Scalar("SELECT Stock FROM ZL_Commodities WHERE ID=" + id));
+            Assert.Equal(0L, Site.Scalar("SELECT Stock FROM ZL_Commodities WHERE ID=" + id));
             Assert.Contains("location.href='UserGroupBuy.aspx?id=" + gid + "'", html);
         }
     }

@@ -150,7 +150,7 @@ namespace EvreTix.Tests
         public void PlacingTheOrderWritesItWithTheVipDiscountAndTiesTheCartToIt()
         {
             Browser b = Login("member");
-            string no = Cart(b, ("下单品", 1, 50, 2, 10));
+            string no = Cart(b, ("下单品", 1, 50, 2, 2));
             Site.Query("UPDATE ZL_Commodities SET Integral=7 WHERE Proname='下单品'");
             Site.Query("INSERT INTO ZL_Commodities (Proname, ProUnit, ProClass, Stock) VALUES ('赠品', '个', 1, 5)");
             long gift = (long)Site.Scalar("SELECT MAX(ID) FROM ZL_Commodities");
@@ -169,7 +169,7 @@ namespace EvreTix.Tests
             Assert.Equal(new object[] { "110000", "110000:110100", "北京", "北京", "朝阳区" }, new[] { order["province"], order["city"], order["Shengfen"], order["Chengshi"], order["Diqu"] });
             Assert.Equal(new object[] { 90.0, 1L, 1L, "member", 0L, 7L }, new[] { order["Ordersamount"], order["IsCount"], order["Userid"], order["AddUser"], order["Mobile"], order["Integral"] });
 
-            Assert.Equal(8L, Site.Scalar("SELECT Stock FROM ZL_Commodities WHERE Proname='下单品'"));
+            Assert.Equal(0L, Site.Scalar("SELECT Stock FROM ZL_Commodities WHERE Proname='下单品'"));
             Assert.Equal("下单品 2 50.0,赠品 1 5.0", Site.Scalar("SELECT group_concat(Proname || ' ' || Pronum || ' ' || Shijia) FROM ZL_CartPro WHERE Orderlistid=" + order["id"]));
             Assert.Equal(0L, Site.Scalar("SELECT COUNT(*) FROM ZL_Cart WHERE Cartid='" + no + "'"));
             Assert.Equal("别是**", Site.Scalar("SELECT FieldValue FROM ZL_OrderFieldValue WHERE FieldName='Remark' AND OrderID=" + order["id"]));
@@ -181,7 +181,7 @@ namespace EvreTix.Tests
         public void AnOrderIsRefusedForALineShortOfStockAnEmptyRequiredFieldOrNoCart()
         {
             Browser b = Login("refused");
-            string no = Cart(b, ("紧缺品", 1, 30, 2, 2));
+            string no = Cart(b, ("紧缺品", 1, 30, 3, 2));
             Postback(b, "", "Button1", "提交订单", "txt_Linkman", "王");
             Assert.Contains("对不起，以下商品库存不足：紧缺品、请修改购买数量后再提交！", b.Html);
             Assert.Contains("disabled=\"disabled\"", b.Html);

@@ -336,7 +336,7 @@ public partial class WebShop_UserOrderlist : System.Web.UI.Page
                 if (prinfo.JisuanFs == 1 && secv == 0)//判断商品是否减库存 1，减 0 不减
                 {
                     int kcsl = prinfo.Stock - pronum;
-                    if (kcsl <= 0)
+                    if (kcsl < 0)
                     {
                         btsno++;
                         bpronames = bpronames + cartdt.Rows[i]["Proname"] + "、";
