@@ -1242,6 +1242,7 @@ ClearCache();
         EvreTix.Model.M_CartPro cartProInfo = b_CartPro.GetCartProByid(id);
         EvreTix.Model.M_Product proInfo = bll.GetproductByid(cartProInfo.ProID);
         double rate = DataConverter.CDouble(proInfo.Rate);
+        if (proInfo.Rateset != 3) rate = proInfo.Rateset == 1 ? -rate : 0;//同加入购物车:1减去税率,3加上税率,其余不计
         double sysrate = 0.01;
         //检查商品批发属性是否存在
         if (proInfo.Wholesales == 1)

@@ -94,6 +94,8 @@ namespace EvreTix.Tests
 
             Add(b, id, 1);
             Assert.Equal(new object[] { 1, 3L, 283.5 }, new[] { Lines(b).Rows.Count, Lines(b).Rows[0]["Pronum"], Lines(b).Rows[0]["AllMoney"] });
+            Assert.Contains("<td>190.00</td><td>0</td><td>190.00</td>", Add(new Browser(), Product("云测：减税率茶具", 100, "Rateset=1, Rate=5"), 2)); // the line shows the amount it stores
+
         }
 
         [Fact]
