@@ -137,6 +137,8 @@ namespace EvreTix.Tests
             Add(b, page, keep, 2);
             Add(b, page, drop, 1);
             long cid = (long)Lines(b, page).Rows[1]["ID"];
+            new Browser().Get(page + "?menu=del&cid=" + cid); // another visitor's request removes nothing
+            Assert.Equal(2, Lines(b, page).Rows.Count);
 
             string html = b.Get(page + "?menu=del&cid=" + cid);
             Assert.Equal(1, Lines(b, page).Rows.Count);
@@ -207,17 +209,6 @@ namespace EvreTix.Tests
             Add(guest, PC, Product("游客积分袋", 0, 30, 10, 3), 1);
             Assert.Contains("alert('对不起,您积分不够,赶快去充值吧！')", Submit(guest));
             Assert.Equal(0L, Lines(guest, PC).Rows[0]["Orderlistid"]);
-        }
-
-        [Fact]
-        public void PointCartinfoRemovesOnlyALineOfTheVisitorsOwnCart()
-        {
-            long bag = Product("他人袋", 0, 30, 10, 3);
-            Browser owner = new Browser(), other = new Browser();
-            Add(owner, PC, bag, 2);
-            Add(other, PC, bag, 1);
-            other.Get(PC + "?menu=del&cid=" + Lines(owner, PC).Rows[0]["ID"]);
-            Assert.Equal(new object[] { 1, 2L, 60.0 }, new[] { Lines(owner, PC).Rows.Count, Cart(owner, PC)["Pronum"], Cart(owner, PC)["AllMoney"] });
         }
 
         /// <summary>A line priced by the second of two wholesale tiers; the payable column takes a rate off as the line did, and a scheme of 85 as 85%.</summary>

@@ -892,6 +892,7 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                 int mprodelpronum = mprodel.Pronum;
                 int proidproid = mprodel.ProID;
                 M_Cart mcartnumdel = ACl.GetCartByid(mprodelCartid);
+                if (Request.Cookies["Shopby"] == null || mcartnumdel.Cartid != Request.Cookies["Shopby"]["OrderNo"]) { break; }//只删除本购物车的商品
                 int mcartpronum = mcartnumdel.Pronum;
                 int cartnumpro = mcartpronum - mprodelpronum;
                 if (cartnumpro < 0)
