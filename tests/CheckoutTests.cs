@@ -280,13 +280,16 @@ namespace EvreTix.Tests
         }
 
         [Fact]
-        public void UserCartOnesLineToPayTakesTheRateAsSetAndTheFullPackageDiscount()
+        public void UserCartOnesLineToPayTakesTheRateAsSetTheFullPackageDiscountAndTwoWholesaleTiers()
         {
             long pro = Product("八五折杯", 20, 0, 10);
             Site.Query("UPDATE ZL_Commodities SET Rateset=1, Rate=10 WHERE ID=" + pro);
             Site.Query("INSERT INTO ZL_Scheme (SName, ObjectID) VALUES ('八五折', " + pro + ")");
             Site.Query("INSERT INTO ZL_SchemeInfo (SchemeID, SINum, SIAgio) SELECT MAX(ID), 1, 85 FROM ZL_Scheme");
             Assert.Contains("<td>2</td><td>36.00</td><td>30.6</td>", Add(new Browser(), UC, pro, 2));
+            long tiers = Product("批发杯甲", 100, 0, 10);
+            Site.Query("UPDATE ZL_Commodities SET Wholesales=1, Wholesalesinfo='2|80,5|70' WHERE ID=" + tiers);
+            Assert.Contains("<td>3</td><td>240.00</td><td>240.00</td>", Add(new Browser(), UC, tiers, 3)); // the second of two wholesale tiers
         }
 
         [Fact]

@@ -431,11 +431,11 @@ public class WebShop_UserCartOne : System.Web.UI.Page
             //判断做批发促销规则
             if (Wholesales == 1)
             {
-                if (ProIDnum < Wholesalesinfo3)
+                if (ProIDnum < Wholesalesinfo3 || info3.Length < 2)//未设的批发档不会达到
                 {
-                    if (ProIDnum < Wholesalesinfo2)
+                    if (ProIDnum < Wholesalesinfo2 || info2.Length < 2)
                     {
-                        if (ProIDnum < Wholesalesinfo1)
+                        if (ProIDnum < Wholesalesinfo1 || info1.Length < 2)
                         {
                             shopp = DataConverter.CDouble(shopp);
                         }
