@@ -1275,63 +1275,17 @@ public class WebShop_UserCartOne : System.Web.UI.Page
 
         #region 生成订单
         string UserName = buser.GetLogin().UserName;
-        //读取订单扩展字段，判断是否为必填项（在写入任何数据之前），下单后写入
+        //必填的订单扩展字段在写入任何数据之前检查
         DataTable dt22 = borderBaseField.Select_Type(0);
-        DataTable dtfile = new DataTable();
-        dtfile.Columns.Add(new DataColumn("FieldName", typeof(string)));
-        dtfile.Columns.Add(new DataColumn("FieldType", typeof(string)));
-        dtfile.Columns.Add(new DataColumn("FieldValue", typeof(string)));
-        if (dt22 != null && dt22.Rows.Count > 0)
+        foreach (DataRow dr in dt22.Rows)
         {
-            foreach (DataRow dr in dt22.Rows)
+            if (DataConverter.CBool(dr["IsNotNull"].ToString()))
             {
-                if (DataConverter.CBool(dr["IsNotNull"].ToString()))
+                if (string.IsNullOrEmpty(this.Page.Request.Form["txt_" + dr["FieldName"].ToString()]) || this.Page.Request.Form["txt_" + dr["FieldName"].ToString()] == "")
                 {
-                    if (string.IsNullOrEmpty(this.Page.Request.Form["txt_" + dr["FieldName"].ToString()]) || this.Page.Request.Form["txt_" + dr["FieldName"].ToString()] == "")
-                    {
-                        function.WriteErrMsg(dr["FieldAlias"].ToString() + "不能为空!");
-                        Response.End();
-                    }
+                    function.WriteErrMsg(dr["FieldAlias"].ToString() + "不能为空!");
+                    Response.End();
                 }
-                if (dr["FieldType"].ToString() == "FileType")
-                {
-                    string[] attr = dr["Content"].ToString().Split(',');
-                    bool isbig = DataConverter.CBool(attr[0].Split('=')[1]);//是否生成大小图
-                    string filename = attr[1].Split('=')[1];
-                    if (isbig && filename != "")
-                    {
-                        DataRow dr2 = dtfile.NewRow();
-                        dr2[0] = filename;
-                        dr2[1] = "FileSize";
-                        dr2[2] = this.Page.Request.Form["txt_" + filename];
-                        dtfile.Rows.Add(dr2);
-                    }
-                }
-                if (dr["FieldType"].ToString() == "MultiPicType")
-                {
-                    string[] attr = dr["Content"].ToString().Split(',');
-                    bool istb = DataConverter.CBool(attr[0].Split('=')[1]);//是否生成缩略图
-                    string filename = attr[1].Split('=')[1];
-                    if (istb && filename != "")
-                    {
-                        DataRow dr2 = dtfile.NewRow();
-                        dr2[0] = filename;
-                        dr2[1] = "ThumbField";
-                        dr2[2] = this.Page.Request.Form["txt_" + filename];
-                        dtfile.Rows.Add(dr2);
-                    }
-                }
-                DataRow dr1 = dtfile.NewRow();
-                dr1[0] = dr["FieldName"].ToString();
-                string type = dr["FieldType"].ToString();
-                dr1[1] = type;
-                string val = this.Page.Request.Form["txt_" + dr["FieldName"].ToString()];
-                if (type == "TextType" || type == "MultipleTextType" || type == "MultipleHtmlType")
-                {
-                    val = sll.ProcessSen(val);
-                }
-                dr1[2] = val;
-                dtfile.Rows.Add(dr1);
             }
         }
         //提交表单添加物品信息到产品清单
@@ -1523,6 +1477,57 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                         OrderID = DataConverter.CLng(dtOrder.Rows[0]["id"]);
                         Cll.UpCartProorcode(OrderID, CartUserID);
                         ACl.DeleteByID(CartUserID);
+
+                        //读取订单扩展字段并写入(必填项已在生成订单前检查)
+                        DataTable dtfile = new DataTable();
+                        dtfile.Columns.Add(new DataColumn("FieldName", typeof(string)));
+                        dtfile.Columns.Add(new DataColumn("FieldType", typeof(string)));
+                        dtfile.Columns.Add(new DataColumn("FieldValue", typeof(string)));
+                        if (dt22 != null && dt22.Rows.Count > 0)
+                        {
+                            foreach (DataRow dr in dt22.Rows)
+                            {
+                                if (dr["FieldType"].ToString() == "FileType")
+                                {
+                                    string[] attr = dr["Content"].ToString().Split(',');
+                                    bool isbig = DataConverter.CBool(attr[0].Split('=')[1]);//是否生成大小图
+                                    string filename = attr[1].Split('=')[1];
+                                    if (isbig && filename != "")
+                                    {
+                                        DataRow dr2 = dtfile.NewRow();
+                                        dr2[0] = filename;
+                                        dr2[1] = "FileSize";
+                                        dr2[2] = this.Page.Request.Form["txt_" + filename];
+                                        dtfile.Rows.Add(dr2);
+                                    }
+                                }
+                                if (dr["FieldType"].ToString() == "MultiPicType")
+                                {
+                                    string[] attr = dr["Content"].ToString().Split(',');
+                                    bool istb = DataConverter.CBool(attr[0].Split('=')[1]);//是否生成缩略图
+                                    string filename = attr[1].Split('=')[1];
+                                    if (istb && filename != "")
+                                    {
+                                        DataRow dr2 = dtfile.NewRow();
+                                        dr2[0] = filename;
+                                        dr2[1] = "ThumbField";
+                                        dr2[2] = this.Page.Request.Form["txt_" + filename];
+                                        dtfile.Rows.Add(dr2);
+                                    }
+                                }
+                                DataRow dr1 = dtfile.NewRow();
+                                dr1[0] = dr["FieldName"].ToString();
+                                string type = dr["FieldType"].ToString();
+                                dr1[1] = type;
+                                string val = this.Page.Request.Form["txt_" + dr["FieldName"].ToString()];
+                                if (type == "TextType" || type == "MultipleTextType" || type == "MultipleHtmlType")
+                                {
+                                    val = sll.ProcessSen(val);
+                                }
+                                dr1[2] = val;
+                                dtfile.Rows.Add(dr1);
+                            }
+                        }
                         if (dtfile != null && dtfile.Rows.Count > 0)
                         {
                             borderBaseField.UpdateOrderFile(OrderID, 0, dtfile);
