@@ -1144,10 +1144,7 @@ public class WebShop_UserCartOne : System.Web.UI.Page
         M_CartPro mprojiage = Cll.GetCartProByid(a_cid);
         M_Product mprojiage2 = bll.GetproductByid(mprojiage.ProID);
         double xj = DataConverter.CDouble(mprojiage2.Rate);
-        if (mprojiage2.Rateset != 3)        //按比例加;按比例减时为负,其余不计
-        {
-            xj = mprojiage2.Rateset == 1 ? -xj : 0;
-        }
+        if (mprojiage2.Rateset != 3) xj = mprojiage2.Rateset == 1 ? -xj : 0;//同加入购物车:1减去税率,3加上税率,其余不计
         double cessa = 0.01;
         double jage = Math.Round(mprojiage.Shijia * mprojiage.Pronum + (((mprojiage.Shijia * mprojiage.Pronum) * xj) * cessa), 2);
         if (mprojiage2.ProClass == 3)        //说明为积分模式

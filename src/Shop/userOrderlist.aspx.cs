@@ -293,7 +293,7 @@ public partial class WebShop_UserOrderlist : System.Web.UI.Page
             cpinfo.Shijia = giftjia;
             cpinfo.Danwei = prodata.ProUnit;
             cpinfo.Proname = prodata.Proname;
-            cpinfo.AllMoney = cpinfo.Shijia;
+            cpinfo.AllMoney = giftjia;
             cpinfo.Username = userName;
             cpinfo.Bindpro = "";
             cpinfo.Attribute = Request.Form["Attribute"];

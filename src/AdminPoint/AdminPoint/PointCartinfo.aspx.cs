@@ -1133,7 +1133,7 @@ public partial class PointCartinfo : System.Web.UI.Page
         M_CartPro mcartpro = Cll.GetCartProByid(cids);
         M_Product mpp = bll.GetproductByid(mcartpro.ProID);
         double rate = DataConverter.CDouble(mpp.Rate);//取得该商品的销售税率
-        if (mpp.Rateset == 1) rate = -rate; else if (mpp.Rateset != 3) rate = 0;//同加入购物车:1减去税率,3加上税率,其余不计
+        if (mpp.Rateset != 3) rate = mpp.Rateset == 1 ? -rate : 0;//同加入购物车:1减去税率,3加上税率,其余不计
 
 
         double shopruku = 0.01;//商城入库折扣 若不需入库折扣 则为1 （利润翻倍）
