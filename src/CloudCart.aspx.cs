@@ -569,7 +569,7 @@ ClearCache();
             if (CartID > 0)
             {
                 bpro.ClearCart(CartID, EvreTix.Model.M_Product.ClassType.Cart);
-                DataTable mydt = bpro.GetCartProCartID(CartID, 5);
+                DataTable mydt = bpro.GetCartProCartID(CartID, (int)EvreTix.Model.M_Product.ClassType.Cart);
                 double zprice = 0;//总价格
                 foreach (DataRow dr in mydt.Rows)
                 {
@@ -1429,7 +1429,7 @@ ClearCache();
 
             if (Wltxg == 0)
             {    
-                DataTable mydt = bpro.GetCartProCartID(CartID, 5);
+                DataTable mydt = bpro.GetCartProCartID(CartID, (int)EvreTix.Model.M_Product.ClassType.Cart);
                 double zprice = 0;//总价格
                 foreach (DataRow dr in mydt.Rows)
                 {

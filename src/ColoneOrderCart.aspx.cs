@@ -501,7 +501,7 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
                 //计算折扣
                 M_UserInfo tempUser = buser.GetLogin();
                 M_Card userCard = bc.SelectUser(tempUser.UserID);
-                if ((userCard.Card_ID > 0) && (userCard.CardState == 2) && (userCard.CircumscribeTime >= DateTime.Now) && (tempUser.UserID > 0))
+                if ((userCard.Card_ID > 0) && (userCard.CardState == (int)EnumStatus.CardStatus.Success) && (userCard.CircumscribeTime >= DateTime.Now) && (tempUser.UserID > 0))
                 {
                     M_CardType index = bcType.SelectType(userCard.VIPType);
                     Response.Write("<script language=javascript>alert('你已激活VIP卡，享受优惠:" + index.typename + "" + tempUser.UserID + "'); </script>");
