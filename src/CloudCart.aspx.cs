@@ -405,7 +405,7 @@ ClearCache();
                     string[] proc = prolist.Split(new string[] { "," }, StringSplitOptions.None);
                     for (int i = 0; i < proc.Length; i++)
                     {
-                        ShiPrice += GetShiPrice(proc[i].ToString());
+                        ShiPrice += GetShiPrice(proc[i]);
                     }
                 }
                 else
@@ -416,7 +416,7 @@ ClearCache();
             //商品**折**
 
             ShiPrice -= ShiPrice * (shopproinfo.Recommend / 100d);
-            prices = (Double)ShiPrice * usegpronum;
+            prices = ShiPrice * usegpronum;
             //兼容商品后台设計的,,记录协议价格
 
             switch (shopproinfo.Rateset)
@@ -439,7 +439,7 @@ ClearCache();
             m_CartPro.Addtime = System.DateTime.Now;
             m_CartPro.CartID = cartid;
             m_CartPro.ProID = shopproinfo.ID;
-            m_CartPro.Shijia = (double)ShiPrice;
+            m_CartPro.Shijia = ShiPrice;
             m_CartPro.Danwei = shopproinfo.ProUnit;
             m_CartPro.Proname = shopproinfo.Proname;
             m_CartPro.Username = username;
@@ -483,11 +483,11 @@ ClearCache();
                             //促销活动关联
                             addPromotionShop(newCartProId);
                         }
-                        bll.ProUpStock((int)(shopproinfo.ID), sumpronum);
+                        bll.ProUpStock(shopproinfo.ID, sumpronum);
                         m_Cart.ID = cartid;
-                        m_Cart.Username = cartusername.ToString();
-                        m_Cart.Cartid = cartcartid.ToString();
-                        m_Cart.userid = DataConverter.CLng(userid);
+                        m_Cart.Username = cartusername;
+                        m_Cart.Cartid = cartcartid;
+                        m_Cart.userid = userid;
                         m_Cart.Addtime = addtime;
                         m_Cart.Getip = GetIP();
                         m_Cart.AllMoney = AllMoney + AllPrice;
@@ -511,11 +511,11 @@ ClearCache();
                                 //促销活动关联
                                 addPromotionShop(newCartProId);
                             }
-                            bll.ProUpStock((int)(shopproinfo.ID), sumpronum);
+                            bll.ProUpStock(shopproinfo.ID, sumpronum);
                             m_Cart.ID = cartid;
-                            m_Cart.Username = cartusername.ToString();
-                            m_Cart.Cartid = cartcartid.ToString();
-                            m_Cart.userid = DataConverter.CLng(userid);
+                            m_Cart.Username = cartusername;
+                            m_Cart.Cartid = cartcartid;
+                            m_Cart.userid = userid;
                             m_Cart.Addtime = addtime;
                             m_Cart.Getip = GetIP();
                             m_Cart.AllMoney = AllMoney + AllPrice;
@@ -661,7 +661,7 @@ ClearCache();
                 {
                     jiage += ".00";
                 }
-                alljiage.Text = jiage.ToString();
+                alljiage.Text = jiage;
 
                 for (int pj = 0; pj < mydt.Rows.Count; pj++)
                 {
@@ -705,12 +705,12 @@ ClearCache();
                     {
                         /*-----判断是否循环促销过-----*////
                         string zpro = "," + zPro + ",";
-                        if (zpro.IndexOf("," + array[k].ToString() + ",") == -1)
+                        if (zpro.IndexOf("," + array[k] + ",") == -1)
                         {
-                            zPro += array[k].ToString() + ",";
+                            zPro += array[k] + ",";
 
                             /*----获取促销实体-----*/
-                            M_Promotions modelpro = bpromotion.GetPromotionsByid(DataConverter.CLng(array[k].ToString()));
+                            M_Promotions modelpro = bpromotion.GetPromotionsByid(DataConverter.CLng(array[k]));
                             double maxprice = modelpro.Pricetop;//获取订单最小价格
                             double minprice = modelpro.Priceend;//订单最高价格
                             int getPresent = modelpro.GetPresent;//是否赠送礼品
@@ -960,7 +960,7 @@ ClearCache();
         {
             return "<font color=green>[绑]</font>";
         }
-        return ""; ;
+        return "";
     }
 
     /// <summary>
@@ -984,7 +984,7 @@ ClearCache();
                 var parray = prjectstr.Split(',');
                 for (int k = 0; k < parray.Length; k++)
                 {
-                    M_Promotions modelpro = bpromotion.GetPromotionsByid(DataConverter.CLng(parray[k].ToString()));
+                    M_Promotions modelpro = bpromotion.GetPromotionsByid(DataConverter.CLng(parray[k]));
                     var array123 = "," + modelpro.PromoProlist + ",";
                     if (array123.IndexOf("," + proid + ",") > -1)
                     {
@@ -1270,11 +1270,11 @@ ClearCache();
             }
         }
 
-        double midjiage = Math.Round((double)((double)cartProInfo.Shijia * (double)cartProInfo.Pronum + (double)cartProInfo.Shijia * (double)cartProInfo.Pronum * rate * sysrate), 2);
+        double midjiage = Math.Round(cartProInfo.Shijia * cartProInfo.Pronum + cartProInfo.Shijia * cartProInfo.Pronum * rate * sysrate, 2);
         if (proInfo.ProClass == 3)
         {
             //当前商品为积分商品
-            midjiage = (double)cartProInfo.Shijia * (double)cartProInfo.Pronum;
+            midjiage = cartProInfo.Shijia * cartProInfo.Pronum;
         }
         double aa = double.Parse(getproscheme(cid));
         if (aa > 0)
@@ -1474,7 +1474,7 @@ ClearCache();
                 model.Ordertype = 8;
                 model.AddTime = System.DateTime.Now;
                 model.AddUser = username;
-                model.Userid = DataConverter.CLng(p_userid);
+                model.Userid = p_userid;
                 model.Integral = DataConverter.CLng(jifen.Value);
                 model.Freight_remark = "";
                 model.Balance_price = 0;

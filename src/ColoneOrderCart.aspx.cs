@@ -160,7 +160,7 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
                                 string[] cities = city.Split(new char[] { '、' }, StringSplitOptions.RemoveEmptyEntries);
                                 for (int i = 0; i < cities.Length; i++)
                                 {
-                                    DropDownList1.Items.Add(cities[i].Trim().ToString());
+                                    DropDownList1.Items.Add(cities[i].Trim());
                                 }
                                 DropDownList1.SelectedValue = SiteConfig.DeliverConfig.City;
                             }
@@ -472,7 +472,7 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
                 aOrderList.Email = DataSecurity.FilterBadChar(Email.Text);
                 aOrderList.Payment = DataConverter.CLng(Payment.Text);
                 aOrderList.Invoice = DataSecurity.FilterBadChar(Invoice.Text);
-                aOrderList.city = DataSecurity.FilterBadChar(DropDownList1.SelectedValue.ToString());
+                aOrderList.city = DataSecurity.FilterBadChar(DropDownList1.SelectedValue);
                 if (Invoiceneeds.Checked)
                 {
                     aOrderList.Invoiceneeds = 1;
@@ -504,7 +504,7 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
                 if ((userCard.Card_ID > 0) && (userCard.CardState == (int)EnumStatus.CardStatus.Success) && (userCard.CircumscribeTime >= DateTime.Now) && (tempUser.UserID > 0))
                 {
                     M_CardType index = bcType.SelectType(userCard.VIPType);
-                    Response.Write("<script language=javascript>alert('你已激活VIP卡，享受优惠:" + index.typename + "" + tempUser.UserID + "'); </script>");
+                    Response.Write("<script language=javascript>alert('你已激活VIP卡，享受优惠:" + index.typename + tempUser.UserID + "'); </script>");
                     AllMoney = AllMoney * (1 - DataConverter.CDouble(index.iscount));
                     aOrderList.IsCount = true;
                 }
@@ -533,7 +533,7 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
                 }
                 aOrderList.AddTime = DateTime.Now;
                 aOrderList.AddUser = userName;
-                aOrderList.Userid = DataConverter.CLng(tempusernum);
+                aOrderList.Userid = tempusernum;
                 aOrderList.Integral = jifen;
                 aOrderList.Freight_remark = " ";
                 aOrderList.Balance_remark = "";

@@ -90,8 +90,8 @@ public partial class downfile : System.Web.UI.Page
             if (url.IndexOf("|") > -1)
             {
                 thiscode = url.Split(new char[] { '|' });
-                decode = thiscode[0].ToString();
-                thistime = DataConverter.CDate(thiscode[1].ToString());
+                decode = thiscode[0];
+                thistime = DataConverter.CDate(thiscode[1]);
                 if (thistime.AddMinutes(TimeCode) < System.DateTime.Now)
                 {
                     function.WriteErrMsg("文件读取错误！");

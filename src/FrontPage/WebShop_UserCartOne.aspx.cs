@@ -332,8 +332,8 @@ public class WebShop_UserCartOne : System.Web.UI.Page
             if (Cartnodt.Rows.Count < 1)
             {
                 macrt2.ID = 0;
-                macrt2.Username = UserName.ToString();
-                macrt2.Cartid = Cartno.ToString();
+                macrt2.Username = UserName;
+                macrt2.Cartid = Cartno;
                 macrt2.userid =uid;
                 macrt2.Addtime = System.DateTime.Now;
                 macrt2.Getip = getIP();
@@ -464,7 +464,7 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                 string[] bindarr = bindList.Split(new string[] { "," }, StringSplitOptions.None);
                 for (int j = 0; j < bindarr.Length; j++)
                 {
-                    shopp = shopp + GetShiPrice(bindarr[j].ToString());
+                    shopp = shopp + GetShiPrice(bindarr[j]);
                 }
             }
             else
@@ -544,9 +544,9 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                       
                         bll.ProUpStock(proid1.ID, currStock);
                         macrt2.ID = CartUserID;
-                        macrt2.Username = CartUser.ToString();
-                        macrt2.Cartid = CartCno.ToString();
-                        macrt2.userid =DataConverter.CLng(CartUserIDm);
+                        macrt2.Username = CartUser;
+                        macrt2.Cartid = CartCno;
+                        macrt2.userid =CartUserIDm;
                         macrt2.Addtime = CartDate;
                         macrt2.Getip = getIP();
                         macrt2.AllMoney = CartAll + allmoney;
@@ -568,9 +568,9 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                         }
                         bll.ProUpStock(proid1.ID, currStock);
                         macrt2.ID = CartUserID;
-                        macrt2.Username = CartUser.ToString();
-                        macrt2.Cartid = CartCno.ToString();
-                        macrt2.userid =DataConverter.CLng(CartUserIDm);
+                        macrt2.Username = CartUser;
+                        macrt2.Cartid = CartCno;
+                        macrt2.userid =CartUserIDm;
                         macrt2.Addtime = CartDate;
                         macrt2.Getip = getIP();
                         macrt2.AllMoney = CartAll + allmoney;
@@ -599,9 +599,9 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                         
                         bll.ProUpStock(proid1.ID, currStock);
                         macrt2.ID = CartUserID;
-                        macrt2.Username = CartUser.ToString();
-                        macrt2.Cartid = CartCno.ToString();
-                        macrt2.userid =DataConverter.CLng(CartUserIDm);
+                        macrt2.Username = CartUser;
+                        macrt2.Cartid = CartCno;
+                        macrt2.userid =CartUserIDm;
                         macrt2.Addtime = CartDate;
                         macrt2.Getip = getIP();
                         macrt2.AllMoney = CartAll + allmoney;
@@ -622,9 +622,9 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                         }
                         bll.ProUpStock(proid1.ID, currStock);
                         macrt2.ID = CartUserID;
-                        macrt2.Username = CartUser.ToString();
-                        macrt2.Cartid = CartCno.ToString();
-                        macrt2.userid =DataConverter.CLng(CartUserIDm);
+                        macrt2.Username = CartUser;
+                        macrt2.Cartid = CartCno;
+                        macrt2.userid =CartUserIDm;
                         macrt2.Addtime = CartDate;
                         macrt2.Getip = getIP();
                         macrt2.AllMoney = CartAll + allmoney;
@@ -734,7 +734,7 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                 {
                     pjiage += ".00";
                 }
-                alljiage.Text = pjiage.ToString();
+                alljiage.Text = pjiage;
 
 
                 #region 活动优惠
@@ -784,15 +784,15 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                     {
 
                         string ini = "," + proids + ",";
-                        if (ini.IndexOf("," + pdrcdrandom2[k].ToString() + ",") == -1)
+                        if (ini.IndexOf("," + pdrcdrandom2[k] + ",") == -1)
                         {
-                            proids = proids + pdrcdrandom2[k].ToString() + ",";
+                            proids = proids + pdrcdrandom2[k] + ",";
                         }
                         else
                         {
                             continue;
                         }
-                        M_Promotions MPromotions2 = bll4.GetPromotionsByid(DataConverter.CLng(pdrcdrandom2[k].ToString()));
+                        M_Promotions MPromotions2 = bll4.GetPromotionsByid(DataConverter.CLng(pdrcdrandom2[k]));
                         double Promopricetop = MPromotions2.Pricetop;  //读取区间下限
                         double Promoprlow = MPromotions2.Priceend;  //读取区间上限
                         int GetPresent = MPromotions2.GetPresent;  //读取是否换购
@@ -817,9 +817,9 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                                             for (int p = 0; p < clope1.Length; p++)
                                             {
                                                 string ipro1 = "," + prolist + ",";
-                                                if (ipro1.IndexOf("," + clope1[p].ToString() + ",") == -1)
+                                                if (ipro1.IndexOf("," + clope1[p] + ",") == -1)
                                                 {
-                                                    prolist = prolist + clope1[p].ToString() + ",";
+                                                    prolist = prolist + clope1[p] + ",";
                                                 }
                                                 else
                                                 {
@@ -1026,7 +1026,7 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                 string[] cl1 = cl.Split(new string[] { "," }, StringSplitOptions.None);
                 for (int i = 0; i < cl1.Length; i++)
                 {
-                    M_Promotions mprom = smp.GetPromotionsByid(DataConverter.CLng(cl1[i].ToString()));
+                    M_Promotions mprom = smp.GetPromotionsByid(DataConverter.CLng(cl1[i]));
                     string ip = "," + mprom.PromoProlist + ",";
                     if (ip.IndexOf("," + proid + ",") > -1)
                     {
@@ -1377,7 +1377,7 @@ public class WebShop_UserCartOne : System.Web.UI.Page
 
                 mOrderList.Payment = DataConverter.CLng(PayPlatID);
                 mOrderList.Invoice = DataSecurity.FilterBadChar(txtInvinfo.Text + ddInv.Text);
-                mOrderList.city = DataSecurity.FilterBadChar(DropDownList1.SelectedValue.ToString());
+                mOrderList.city = DataSecurity.FilterBadChar(DropDownList1.SelectedValue);
                 if (cbInv.Checked)
                 {
                     mOrderList.Invoiceneeds = 1;
@@ -1438,7 +1438,7 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                 }
                 mOrderList.AddTime = System.DateTime.Now;
                 mOrderList.AddUser = UserName;
-                mOrderList.Userid = DataConverter.CLng(userid);
+                mOrderList.Userid = userid;
                 mOrderList.Integral = DataConverter.CLng(jifen.Value);
                 mOrderList.Freight_remark = " ";
                 mOrderList.Balance_remark = "";  //结算人

@@ -391,7 +391,7 @@ public partial class WebShop_UserOrderlist : System.Web.UI.Page
                 orderlistInfo.Merchandiser = "";
                 orderlistInfo.Internalrecords = "";
                 M_UserInfo uinfo = this.buser.GetLogin();
-                M_Card mcard = bc.SelectUser((int)uinfo.UserID);
+                M_Card mcard = bc.SelectUser(uinfo.UserID);
                 if (mcard.Card_ID > 0 && mcard.CardState == (int)EnumStatus.CardStatus.Success && mcard.CircumscribeTime >= DateTime.Now && uinfo.UserID > 0)
                 {
                     M_CardType mct = bcType.SelectType(mcard.VIPType);
@@ -418,7 +418,7 @@ public partial class WebShop_UserOrderlist : System.Web.UI.Page
                 if (DataConverter.CLng(hfproclass.Value) == 3) { orderlistInfo.Ordertype = 4; }
                 orderlistInfo.AddTime = DateTime.Now;
                 orderlistInfo.AddUser = userName;
-                orderlistInfo.Userid = DataConverter.CLng(UserID);
+                orderlistInfo.Userid = UserID;
                 orderlistInfo.Integral = pintegral;
                 orderlistInfo.Freight_remark = " ";
                 orderlistInfo.Balance_remark = "";

@@ -258,9 +258,9 @@ public partial class PointCartinfo : System.Web.UI.Page
                 //若购物车中无此编号则添加
 
                 pcart.ID = 0;
-                pcart.Username = username.ToString();
-                pcart.Cartid = CookieStr.ToString();
-                pcart.userid = DataConverter.CLng(Puserid);
+                pcart.Username = username;
+                pcart.Cartid = CookieStr;
+                pcart.userid = Puserid;
                 pcart.Addtime = DateTime.Now;
                 pcart.Getip = getIP();
                 pcart.AllMoney = 0;
@@ -402,7 +402,7 @@ public partial class PointCartinfo : System.Web.UI.Page
                     string[] aa = prolist.Split(new string[] { "," }, StringSplitOptions.None);
                     for (int i = 0; i < aa.Length; i++)
                     {
-                        Shijia += bll.GetproductByid(DataConverter.CLng(aa[i].ToString())).LinPrice;
+                        Shijia += bll.GetproductByid(DataConverter.CLng(aa[i])).LinPrice;
                     }
                 }
                 else
@@ -419,13 +419,13 @@ public partial class PointCartinfo : System.Web.UI.Page
             switch (Proisave)
             {
                 case 1:
-                    ProMoney = cuAllmoney - cuAllmoney * ((double)Prosave / 100);
+                    ProMoney = cuAllmoney - cuAllmoney * (Prosave / 100);
                     break;
                 case 2:
                     ProMoney = cuAllmoney;
                     break;
                 case 3:
-                    ProMoney = cuAllmoney + cuAllmoney * ((double)Prosave / 100);
+                    ProMoney = cuAllmoney + cuAllmoney * (Prosave / 100);
                     break;
                 case 4:
                     ProMoney = cuAllmoney;
@@ -478,9 +478,9 @@ public partial class PointCartinfo : System.Web.UI.Page
                         }
                         bll.ProUpStock(mpro.ID, prostock);
                         pcart.ID = CID;
-                        pcart.Username = Username.ToString();
-                        pcart.Cartid = Cartid.ToString();
-                        pcart.userid = DataConverter.CLng(Userid);
+                        pcart.Username = Username;
+                        pcart.Cartid = Cartid;
+                        pcart.userid = Userid;
                         pcart.Addtime = Add_time;
                         pcart.Getip = getIP();
                         pcart.AllMoney = AllMoney + ProMoney;
@@ -501,9 +501,9 @@ public partial class PointCartinfo : System.Web.UI.Page
                         }
                         bll.ProUpStock(mpro.ID, prostock);
                         pcart.ID = CID;
-                        pcart.Username = Username.ToString();
-                        pcart.Cartid = Cartid.ToString();
-                        pcart.userid = DataConverter.CLng(Userid);
+                        pcart.Username = Username;
+                        pcart.Cartid = Cartid;
+                        pcart.userid = Userid;
                         pcart.Addtime = Add_time;
                         pcart.Getip = getIP();
                         pcart.AllMoney = AllMoney + ProMoney;
@@ -532,9 +532,9 @@ public partial class PointCartinfo : System.Web.UI.Page
                     bll.ProUpStock(mpro.ID, prostock);
 
                     pcart.ID = CID;
-                    pcart.Username = Username.ToString();
-                    pcart.Cartid = Cartid.ToString();
-                    pcart.userid = DataConverter.CLng(Userid);
+                    pcart.Username = Username;
+                    pcart.Cartid = Cartid;
+                    pcart.userid = Userid;
                     pcart.Addtime = Add_time;
                     pcart.Getip = getIP();
                     pcart.AllMoney = AllMoney + ProMoney;
@@ -555,9 +555,9 @@ public partial class PointCartinfo : System.Web.UI.Page
                     }
                     bll.ProUpStock(mpro.ID, prostock);
                     pcart.ID = CID;
-                    pcart.Username = Username.ToString();
-                    pcart.Cartid = Cartid.ToString();
-                    pcart.userid = DataConverter.CLng(Userid);
+                    pcart.Username = Username;
+                    pcart.Cartid = Cartid;
+                    pcart.userid = Userid;
                     pcart.Addtime = Add_time;
                     pcart.Getip = getIP();
                     pcart.AllMoney = AllMoney + ProMoney;
@@ -651,9 +651,9 @@ public partial class PointCartinfo : System.Web.UI.Page
                     Nextpage.Enabled = true;
                 }
                 Toppage.Text = "<a href=?Currentpage=0>" + msg13 + "</a>";
-                Nextpage.Text = "<a href=?Currentpage=" + (UpPage).ToString() + ">" + msg14 + "</a>";
-                Downpage.Text = "<a href=?Currentpage=" + (NextPage).ToString() + ">" + msg15 + "</a>";
-                Endpage.Text = "<a href=?Currentpage=" + (OverPage).ToString() + ">" + msg16 + "</a>";
+                Nextpage.Text = "<a href=?Currentpage=" + UpPage.ToString() + ">" + msg14 + "</a>";
+                Downpage.Text = "<a href=?Currentpage=" + NextPage.ToString() + ">" + msg15 + "</a>";
+                Endpage.Text = "<a href=?Currentpage=" + OverPage.ToString() + ">" + msg16 + "</a>";
                 Nowpage.Text = CurrentPage.ToString();
                 PageSize.Text = num.ToString();
                 pagess.Text = PageDataSource.PageSize + "";
@@ -681,8 +681,8 @@ public partial class PointCartinfo : System.Web.UI.Page
                 {
                     Str1 += ".00";
                 }
-                alljiage.Text = Str1.ToString();
-                alljiage2.Text = Str1.ToString();
+                alljiage.Text = Str1;
+                alljiage2.Text = Str1;
 
 
                 string projectname = "";
@@ -739,10 +739,10 @@ public partial class PointCartinfo : System.Web.UI.Page
                     for (int j = 0; j < StrArr.Length; j++)
                     {
                         string bb = "," + str2 + ",";
-                        if (bb.IndexOf("," + StrArr[j].ToString() + ",") == -1)
+                        if (bb.IndexOf("," + StrArr[j] + ",") == -1)
                         {
-                            str2 = str2 + StrArr[j].ToString() + ",";
-                            M_Promotions m = bpromot.GetPromotionsByid(DataConverter.CLng(StrArr[j].ToString()));
+                            str2 = str2 + StrArr[j] + ",";
+                            M_Promotions m = bpromot.GetPromotionsByid(DataConverter.CLng(StrArr[j]));
                             double Pricetop = m.Pricetop;
                             double Priceend = m.Priceend;
                             int getpres = m.GetPresent;
@@ -770,9 +770,9 @@ public partial class PointCartinfo : System.Web.UI.Page
                                                 {
 
                                                     string str4 = "," + str1 + ",";
-                                                    if (str4.IndexOf("," + str3[c].ToString() + ",") == -1)
+                                                    if (str4.IndexOf("," + str3[c] + ",") == -1)
                                                     {
-                                                        str1 = str1 + str3[c].ToString() + ",";
+                                                        str1 = str1 + str3[c] + ",";
                                                     }
 
 
@@ -1004,7 +1004,7 @@ public partial class PointCartinfo : System.Web.UI.Page
                 string[] aa = project.Split(new string[] { "," }, StringSplitOptions.None);
                 for (int i = 0; i < aa.Length; i++)
                 {
-                    EvreTix.Model.M_Promotions mpro = bpromot.GetPromotionsByid(DataConverter.CLng(aa[i].ToString()));
+                    EvreTix.Model.M_Promotions mpro = bpromot.GetPromotionsByid(DataConverter.CLng(aa[i]));
 
                     string str = "," + mpro.PromoProlist + ",";
                     if (str.IndexOf("," + proid + ",") > -1)
@@ -1214,7 +1214,7 @@ public partial class PointCartinfo : System.Web.UI.Page
         {
             if (EvreTix.Common.DataConverter.CBool(dr["IsNotNull"].ToString()))
             {
-                if (String.IsNullOrEmpty(this.Page.Request.Form["txt_" + dr["FieldName"].ToString() + ""]) || this.Page.Request.Form["txt_" + dr["FieldName"].ToString() + ""] == "")
+                if (String.IsNullOrEmpty(this.Page.Request.Form["txt_" + dr["FieldName"].ToString()]) || this.Page.Request.Form["txt_" + dr["FieldName"].ToString()] == "")
                 {
 
                     EvreTix.Common.function.WriteErrMsg(dr["FieldAlias"].ToString() + "不能为空!");
@@ -1302,7 +1302,7 @@ public partial class PointCartinfo : System.Web.UI.Page
                 string PayPlatid = Request.Form["PayPlatID"];
                 morder.Payment = DataConverter.CLng(PayPlatid);
                 morder.Invoice = EvreTix.Common.DataSecurity.FilterBadChar(txtInvinfo.Text + ddInv.Text);
-                morder.city = EvreTix.Common.DataSecurity.FilterBadChar(DropDownList1.SelectedValue.ToString());
+                morder.city = EvreTix.Common.DataSecurity.FilterBadChar(DropDownList1.SelectedValue);
                 if (cbInv.Checked) morder.Invoiceneeds = 1; else morder.Invoiceneeds = 0;
                 morder.Deliverytime = 0;
                 morder.Phone = EvreTix.Common.DataSecurity.FilterBadChar(Phone.Value);
@@ -1349,7 +1349,7 @@ public partial class PointCartinfo : System.Web.UI.Page
                 morder.Ordertype = 4;
                 morder.AddTime = System.DateTime.Now;
                 morder.AddUser = username;
-                morder.Userid = DataConverter.CLng(userid);
+                morder.Userid = userid;
                 morder.Integral = DataConverter.CLng(jifen.Value);//Page_Load按购物车计算的积分
                 morder.Freight_remark = " ";
                 morder.Balance_remark = "";
@@ -1400,7 +1400,7 @@ public partial class PointCartinfo : System.Web.UI.Page
                                         DataRow dr2 = dt1.NewRow();
                                         dr2[0] = bigfieldName;
                                         dr2[1] = "FileSize";
-                                        dr2[2] = this.Page.Request.Form["txt_" + bigfieldName + ""]; ;
+                                        dr2[2] = this.Page.Request.Form["txt_" + bigfieldName];
                                         dt1.Rows.Add(dr2);
                                     }
                                 }
@@ -1414,7 +1414,7 @@ public partial class PointCartinfo : System.Web.UI.Page
                                         DataRow dr1 = dt1.NewRow();
                                         dr1[0] = thumbfieldname;
                                         dr1[1] = "ThumbField";
-                                        dr1[2] = this.Page.Request.Form["txt_" + thumbfieldname + ""]; ;
+                                        dr1[2] = this.Page.Request.Form["txt_" + thumbfieldname];
                                         dt1.Rows.Add(dr1);
                                     }
                                 }
@@ -1422,7 +1422,7 @@ public partial class PointCartinfo : System.Web.UI.Page
                                 dr4[0] = dr["FieldName"].ToString();
                                 string fdtype = dr["FieldType"].ToString();
                                 dr4[1] = fdtype;
-                                string texts = this.Page.Request.Form["txt_" + dr["FieldName"].ToString() + ""];
+                                string texts = this.Page.Request.Form["txt_" + dr["FieldName"].ToString()];
                                 if (fdtype == "TextType" || fdtype == "MultipleTextType" || fdtype == "MultipleHtmlType")
                                 {
                                     texts = sll.ProcessSen(texts);

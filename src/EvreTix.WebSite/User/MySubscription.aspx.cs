@@ -25,7 +25,7 @@ public partial class MySubscription : System.Web.UI.Page
             LblSiteName.Text = SiteConfig.SiteInfo.SiteName;
             if (!string.IsNullOrEmpty(Request.QueryString["ids"]))
             {
-                string ids = Request.QueryString["ids"].ToString();
+                string ids = Request.QueryString["ids"];
                 DataTable dt;
                 foreach (string retVal in ids.Split(new char[] { ',' }))
                 {

@@ -35,7 +35,7 @@ public partial class ColonePay : System.Web.UI.Page
                         string[] times = proinfo.ColonelTime.Split(new char[] { '|' });
                         if (times != null && times.Length > 1)
                         {
-                            if (DataConverter.CDate(times[0]) <= Convert.ToDateTime(System.DateTime.Now) && DataConverter.CDate(times[1]) > Convert.ToDateTime(System.DateTime.Now))
+                            if (DataConverter.CDate(times[0]) <= System.DateTime.Now && DataConverter.CDate(times[1]) > System.DateTime.Now)
                             {
                                 //更新已购买数
                                 bool flag = num > 0 && bproduct.GetUpdateSold(proinfo.ID, num);
@@ -44,10 +44,10 @@ public partial class ColonePay : System.Web.UI.Page
                                     Diverror.Visible = false;
                                     Divpay.Visible = true;
                                     M_GroupBuyList zm = new M_GroupBuyList();
-                                    zm.Btime = Convert.ToDateTime(System.DateTime.Now);
+                                    zm.Btime = System.DateTime.Now;
                                     zm.Deposit = proinfo.ColoneDeposit * num;
-                                    zm.DepositTime = Convert.ToDateTime(System.DateTime.Now);
-                                    zm.buytime = Convert.ToDateTime(System.DateTime.Now);
+                                    zm.DepositTime = System.DateTime.Now;
+                                    zm.buytime = System.DateTime.Now;
                                     zm.ProID = proinfo.ID;
                                     zm.UserID = buser.GetLogin().UserID;
                                     zm.Snum = num;
@@ -148,7 +148,7 @@ public partial class ColonePay : System.Web.UI.Page
         decimal vMoney2 = Math.Round(Money + ((Money * DataConverter.CDecimal(models.Rate)) / 100), 2);
         vMoney = vMoney2.ToString();
         Money = Math.Round(Money, 2);
-        if (Money < DataConverter.CDecimal("0.01"))
+        if (Money < 0.01m)
         {
             function.WriteErrMsg("<li>每次划款金额不能低于0.01元</li>");
         }

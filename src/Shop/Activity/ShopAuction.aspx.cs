@@ -245,7 +245,7 @@ public partial class ShopAuction : System.Web.UI.Page
                     if (userinfo.UserPoint >= 2)
                     {
                         point = 2;
-                        ms.PMoney = (Math.Round(double.Parse(txtMoney.Text.ToString()), 2));
+                        ms.PMoney = (Math.Round(double.Parse(txtMoney.Text), 2));
                         pointflag = true;
                     }
                     break;

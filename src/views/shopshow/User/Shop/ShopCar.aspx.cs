@@ -191,8 +191,8 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                 if ((shoptable.Rows.Count < 1))
                 {
                     Cartinfo.ID = 0;
-                    Cartinfo.Username = username.ToString();
-                    Cartinfo.Cartid = NoCart.ToString();
+                    Cartinfo.Username = username;
+                    Cartinfo.Cartid = NoCart;
                     Cartinfo.userid = userid ;
                     Cartinfo.Addtime = System.DateTime.Now;
                     Cartinfo.Getip = getIP();
@@ -274,9 +274,9 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
 
                 //购物车编号列表
                 Cartinfo.ID = id;
-                Cartinfo.Username = un.ToString();
-                Cartinfo.Cartid = cn.ToString();
-                Cartinfo.userid = DataConverter.CLng(userd);
+                Cartinfo.Username = un;
+                Cartinfo.Cartid = cn;
+                Cartinfo.userid = userd;
                 Cartinfo.Addtime = ad;
                 Cartinfo.Getip = getIP();
                 Cartinfo.AllMoney = am + Prozongjia;
@@ -434,7 +434,7 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                     string addresults = addresult.ToString();
                     if (addresults.IndexOf(".") == -1)
                     { addresults = addresults + ".00"; }
-                    alljiage.Text = addresults.ToString();
+                    alljiage.Text = addresults;
 
                     int jifentable = jifenpitable.Rows.Count;
                     double jifenzongjia = 0;
@@ -449,7 +449,7 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                     string jifensss = jifenzongjia.ToString();
                     if (jifensss.IndexOf(".") == -1)
                     { jifensss = jifensss + ".00"; }
-                    alljifen.Text = jifensss.ToString();
+                    alljifen.Text = jifensss;
 
                     /***************************************************根据促销方案推出调的商品***********************************************/
                     string XuanjiaoPre = string.Empty;//商品促销信息
@@ -500,11 +500,11 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                         {
                             //获取出来的商品进行从促销商品那边的判断
                             string bijiao = "," + Promostart + ",";
-                            if (bijiao.IndexOf("," + strArr[p].ToString() + ",") == -1)
+                            if (bijiao.IndexOf("," + strArr[p] + ",") == -1)
                             {
-                                Promostart = Promostart + strArr[p].ToString() + ",";
+                                Promostart = Promostart + strArr[p] + ",";
                                 //根据促销商品编号调出促销信息
-                                M_Promotions promoinfo = bpp.GetPromotionsByid(DataConverter.CLng(strArr[p].ToString()));
+                                M_Promotions promoinfo = bpp.GetPromotionsByid(DataConverter.CLng(strArr[p]));
                                 double Pricetop = promoinfo.Pricetop;
                                 double Priceend = promoinfo.Priceend;
                                 int GetPresent = promoinfo.GetPresent;
@@ -527,9 +527,9 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                                                 for (int a = 0; a < number.Length; a++)
                                                 {
                                                     string elseday = "," + Shengpro + ",";
-                                                    if (elseday.IndexOf("," + number[a].ToString() + ",") == -1)
+                                                    if (elseday.IndexOf("," + number[a] + ",") == -1)
                                                     {
-                                                        Shengpro = Shengpro + number[a].ToString() + ",";
+                                                        Shengpro = Shengpro + number[a] + ",";
                                                     }
                                                 }
                                             }
@@ -681,7 +681,7 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
     {
         B_Promotions bpp = new B_Promotions();
         //获取当前商品选使用的促销方案
-        string msg = project.Value; ;
+        string msg = project.Value;
         msg = msg.TrimEnd(',');
         msg = msg.TrimStart(',');
         string resultbook = "";
@@ -693,11 +693,11 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                 string[] number = msg.Split(',');
                 for (int x = 0; x < number.Length; x++)
                 {
-                    M_Promotions promoinfo = bpp.GetPromotionsByid(DataConverter.CLng(number[x].ToString()));
+                    M_Promotions promoinfo = bpp.GetPromotionsByid(DataConverter.CLng(number[x]));
                     string elseday = "," + promoinfo.PromoProlist + ",";
                     if (elseday.IndexOf("," + proid + ",") > -1)
                     {
-                        resultbook = resultbook + "<option value=" + promoinfo.Presentmoney.ToString() + ">" + string.Format("{0:C}", promoinfo.Presentmoney) + "</option>";
+                        resultbook = resultbook + "<option value=" + promoinfo.Presentmoney + ">" + string.Format("{0:C}", promoinfo.Presentmoney) + "</option>";
                     }
                 }
             }
@@ -707,7 +707,7 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                 string elseday = "," + promoinfo.PromoProlist + ",";
                 if (elseday.IndexOf("," + proid + ",") > -1)
                 {
-                    resultbook = resultbook + "<option value=" + promoinfo.Presentmoney.ToString() + ">" + string.Format("{0:C}", promoinfo.Presentmoney) + "</option>";
+                    resultbook = resultbook + "<option value=" + promoinfo.Presentmoney + ">" + string.Format("{0:C}", promoinfo.Presentmoney) + "</option>";
                 }
             }
             resultbook = resultbook + "</select>";
