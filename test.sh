@@ -5,4 +5,4 @@ cd "$(dirname "$0")"
 dotnet build src/EvreTix.csproj -nologo -v q
 dotnet build tests/EvreTix.Tests.csproj -nologo -v q
 PACKAGES=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: //')
-mono "$PACKAGES/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/bin/EvreTix.Tests.dll -noshadow -parallel none "$@"
+mono "$PACKAGES/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/bin/EvreTix.Tests.dll -noshadow -noappdomain -parallel none "$@"

@@ -23,7 +23,7 @@ namespace EvreTix.Tests
 
         static string FindRoot()
         {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            string dir = Path.GetDirectoryName(typeof(Site).Assembly.Location);
             while (!File.Exists(Path.Combine(dir, "start.sh")))
                 dir = Path.GetDirectoryName(dir.TrimEnd('/'));
             return dir;
