@@ -1031,7 +1031,6 @@ ClearCache();
     {
         //接收数据
         int ids = DataConverter.CLng(proid);
-        int types = DataConverter.CLng(type);
         EvreTix.Model.M_Product dr = bll.GetproductByid(ids);
         string pricestr = "";
         //此末位数为商品市价,该参数从数据库里获取
@@ -1174,18 +1173,16 @@ ClearCache();
         //type的意思是，１为普通商品，２为秒杀商品　３为积分商城
         int type = dr.ProClass;
         //申明
-        int t;
         string str = "";
-        t = DataConverter.CLng(type.ToString());
-        if (t == 2)
+        if (type == 2)
         {
             str = "<font color=red>" + infotable.Rows[0]["message20"].ToString() + "</font>";
         }
-        else if (t == 1)
+        else if (type == 1)
         {
             str = "<font color=blue>" + infotable.Rows[0]["message21"].ToString() + "</font>";
         }
-        else if (t == 3)
+        else if (type == 3)
         {
             str = "<font color=blue>" + infotable.Rows[0]["message33"].ToString() + "</font>";
         }
@@ -1357,9 +1354,8 @@ ClearCache();
             Response.Write("<script>alert('购物车没有需要支付的商品！');location.href=window.location.href;</script>");
             return;
         }
-        string mindingdan = EvreTix.Components.SiteConfig.ShopConfig.OrderNum.ToString();//最低订单金额
         decimal ordercount = System.Convert.ToDecimal(alljiage.Text);
-        decimal ordercounted = System.Convert.ToDecimal(mindingdan);
+        decimal ordercounted = EvreTix.Components.SiteConfig.ShopConfig.OrderNum;//最低订单金额
         if (ordercount < ordercounted || ordercount < 0)//如果订单总金额小于系统设置，则提示
         {
             Response.Write("<script>alert('抱歉，您的订单没有达到系统最小订单金额[" + ordercounted + "]元，点此返回首页继续购物。');location.href=window.location.href;</script>");

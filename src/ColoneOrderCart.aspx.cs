@@ -75,8 +75,7 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
         string sysNumber = "CT" + Convert.ToString(DateTime.Now.Year) + Convert.ToString(DateTime.Now.Month) + Convert.ToString(DateTime.Now.Day) +
                         Convert.ToString(DateTime.Now.Hour) + Convert.ToString(DateTime.Now.Minute) + Convert.ToString(DateTime.Now.Second) +
                         Convert.ToString(DateTime.Now.Millisecond);
-        string strSysNumber = sysNumber.ToString();
-        string str1 = StringHelper.MD5A(strSysNumber, 10, 6);
+        string str1 = StringHelper.MD5A(sysNumber, 10, 6);
         string str2 = StringHelper.MD5A(DateTime.Now.ToString(), 5, 10);
         string str3 = StringHelper.MD5A(buser.GetLogin().UserName, 5, 10);
         string str4 = str1 + "-" + str2 + "-" + str3;

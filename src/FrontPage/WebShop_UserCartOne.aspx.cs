@@ -318,8 +318,7 @@ public class WebShop_UserCartOne : System.Web.UI.Page
 
                 string code = "";
                 code = "CT" + System.Convert.ToString(System.DateTime.Now.Year) + System.Convert.ToString(System.DateTime.Now.Month) + System.Convert.ToString(System.DateTime.Now.Day) + System.Convert.ToString(System.DateTime.Now.Hour) + System.Convert.ToString(System.DateTime.Now.Minute) + System.Convert.ToString(System.DateTime.Now.Second) + System.Convert.ToString(System.DateTime.Now.Millisecond);
-                string code2 = code.ToString();
-                string Eshopby = StringHelper.MD5A(code2, 10, 6);
+                string Eshopby = StringHelper.MD5A(code, 10, 6);
                 string numRandom = System.DateTime.Now.ToString();
                 string strTemp2 = StringHelper.MD5A(numRandom, 5, 10);
                 string dl = StringHelper.MD5A(UserName, 5, 10);
@@ -1059,7 +1058,6 @@ public class WebShop_UserCartOne : System.Web.UI.Page
     public string getjiage(string proclass, string type, string proid)
     {
         int a_proid = DataConverter.CLng(proid);
-        int a_type = DataConverter.CLng(type);
         M_Product deproid = bll.GetproductByid(a_proid);
         string jiage = "";
 
@@ -1089,18 +1087,16 @@ public class WebShop_UserCartOne : System.Web.UI.Page
         M_Product deproid = bll.GetproductByid(a_proid);
         int newstype = deproid.ProClass;
         //判断商品类型,即普通还是推荐商品
-        int pytype;
         string strclass = "";
-        pytype = DataConverter.CLng(newstype.ToString());
-        if (pytype == 2)
+        if (newstype == 2)
         {
             strclass = "<font color=red>" + infotable.Rows[0]["message20"].ToString() + "</font>";
         }
-        else if (pytype == 1)
+        else if (newstype == 1)
         {
             strclass = "<font color=blue>" + infotable.Rows[0]["message21"].ToString() + "</font>";
         }
-        else if (pytype == 3)
+        else if (newstype == 3)
         {
             strclass = "<font color=blue>" + infotable.Rows[0]["message33"].ToString() + "</font>";
         }
@@ -1243,8 +1239,7 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                                     if (Convert.ToDecimal(alljiage.Text) >= AT)
                                     {
                                         decimal ted = Convert.ToDecimal(alljiage.Text) - AT;
-                                        string jk = ted.ToString();
-                                        string sdfds = "优惠券使用成功！您的优惠券面值为：" + AT + "。商品原价为：" + alljiage.Text + "。现价为：" + jk + "";
+                                        string sdfds = "优惠券使用成功！您的优惠券面值为：" + AT + "。商品原价为：" + alljiage.Text + "。现价为：" + ted;
                                         Response.Write("<script>alert('" + sdfds + "'); location=' /User/Shopfee/UserOrderinfo.aspx?ProClass=';</script>");
                                         Bll.UpdateState(sta);
                                         Bll.UpdateUseTime(sta);

@@ -239,8 +239,7 @@ public partial class PointCartinfo : System.Web.UI.Page
             {
                 string cartids = "";
                 cartids = "CT" + System.Convert.ToString(System.DateTime.Now.Year) + System.Convert.ToString(System.DateTime.Now.Month) + System.Convert.ToString(System.DateTime.Now.Day) + System.Convert.ToString(System.DateTime.Now.Hour) + System.Convert.ToString(System.DateTime.Now.Minute) + System.Convert.ToString(System.DateTime.Now.Second) + System.Convert.ToString(System.DateTime.Now.Millisecond);
-                string str1 = cartids.ToString();
-                string str2 = StringHelper.MD5A(str1, 10, 6);
+                string str2 = StringHelper.MD5A(cartids, 10, 6);
                 DateTime dt = DateTime.Now;
                 string str3 = dt.ToString();
                 string str4 = StringHelper.MD5A(str3, 5, 10);
@@ -1037,7 +1036,6 @@ public partial class PointCartinfo : System.Web.UI.Page
     public string getjiage(string proclass, string type, string proid)
     {
         int aa = DataConverter.CLng(proid);
-        int tt = DataConverter.CLng(type);
         M_Product mp = bll.GetproductByid(aa);
         string jiage = "";
         if (type == "1")
@@ -1073,20 +1071,18 @@ public partial class PointCartinfo : System.Web.UI.Page
         int aa = DataConverter.CLng(proid);
         M_Product mp = bll.GetproductByid(aa);
         int i = mp.ProClass;
-        int bb;
         string Strphtml = "";
-        bb = DataConverter.CLng(i.ToString());
 
-        if (bb == 2)
+        if (i == 2)
         {
             Strphtml = "<font color=red>" + infotable.Rows[0]["message20"].ToString() + "</font>";
 
         }
-        else if (bb == 1)
+        else if (i == 1)
         {
             Strphtml = "<font color=blue>" + infotable.Rows[0]["message21"].ToString() + "</font>";
         }
-        else if (bb == 3)
+        else if (i == 3)
         {
             Strphtml = "<font color=blue>" + infotable.Rows[0]["message33"].ToString() + "</font>";
         }

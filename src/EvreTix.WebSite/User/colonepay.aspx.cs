@@ -129,7 +129,6 @@ public partial class ColonePay : System.Web.UI.Page
         DDLPayPlat.DataTextField = "PayPlatName";
         DDLPayPlat.DataValueField = "PayPlatID";
         DDLPayPlat.DataBind();
-        string tis = string.IsNullOrEmpty(Request.Form["tis"]) ? Request.QueryString["tis"] : Request.Form["tis"];
     }
 
 
@@ -143,10 +142,8 @@ public partial class ColonePay : System.Web.UI.Page
         M_GroupBuyList gbm = bgl.GetSelect(DataConverter.CLng(hfGID.Value));
         decimal Money = gbm.UserID == UserID ? DataConverter.CDecimal(gbm.Deposit) : 0;
         M_PayPlat models = bll.GetPayPlatByid(PayWayID);
-        string vMoney = "";
         //计算收取的实际金额
-        decimal vMoney2 = Math.Round(Money + ((Money * DataConverter.CDecimal(models.Rate)) / 100), 2);
-        vMoney = vMoney2.ToString();
+        decimal vMoney = Math.Round(Money + ((Money * DataConverter.CDecimal(models.Rate)) / 100), 2);
         Money = Math.Round(Money, 2);
         if (Money < 0.01m)
         {
@@ -159,7 +156,7 @@ public partial class ColonePay : System.Web.UI.Page
         model.PayPlatID = PayWayID;
         model.PaymentNum = PayNum;
         model.MoneyPay = Money;
-        model.MoneyTrue = DataConverter.CDecimal(vMoney);
+        model.MoneyTrue = vMoney;
         model.PayTime = DateTime.Now;
         model.SuccessTime = DateTime.Now;
         model.Status = 1;

@@ -169,8 +169,7 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                             Convert.ToString(System.DateTime.Now.Minute) +
                             Convert.ToString(System.DateTime.Now.Second) +
                             Convert.ToString(DateTime.Now.Millisecond);
-                    string str = Nnoid.ToString();
-                    string MD5AStr = StringHelper.MD5A(str, 10, 6);
+                    string MD5AStr = StringHelper.MD5A(Nnoid, 10, 6);
                     string zsr = System.DateTime.Now.ToString();
                     string MDATimeStr = StringHelper.MD5A(zsr, 5, 10);
                     string MD5ANameStr = StringHelper.MD5A(username, 5, 10);
@@ -732,7 +731,6 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
     public string getjiage(string type, string proid)
     {
         int proidd = DataConverter.CLng(proid);
-        int typeis = DataConverter.CLng(type);
         M_Products probyid = bll.GetproductByid(proidd);
         string result = "";
         if (type == "1")
@@ -774,19 +772,17 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
         M_Products  probyid = bll.GetproductByid(proidd);
         //商品质量 0是合格产品 1是非合格产品 2是0元礼物
         int newstype = probyid.ProClass;
-        int newsint;
         string newstypename = "";//定义为空
-        newsint = DataConverter.CLng(newstype);
-        if (newsint == 2)
+        if (newstype == 2)
         {
             newstypename = "<font color=red>" + infotable.Rows[0]["message20"].ToString() + "</font>";
         }
         else
-            if (newsint == 1)
+            if (newstype == 1)
             {
                 newstypename = "<font color=blue>" + infotable.Rows[0]["message21"].ToString() + "</font>";
             }
-            else if (newsint == 3)
+            else if (newstype == 3)
             {
                 newstypename = "<font color=blue>" + infotable.Rows[0]["message33"].ToString() + "</font>";
             }
@@ -946,15 +942,12 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                     yhqpwd.Text = null;
                     return;
                 }
-                //用一个字符串两数转换
                 decimal xiaofeian = EvreTix.Components.SiteConfig.ShopConfig.OrderNum;
-                string shaofei = xiaofeian.ToString();
                 //确认费用
                 decimal alljieage = System.Convert.ToDecimal(alljiage.Text);
-                decimal usetxt = System.Convert.ToDecimal(shaofei);
-                if (alljieage < usetxt || alljieage < 0)//不够消费条件
+                if (alljieage < xiaofeian || alljieage < 0)//不够消费条件
                 {
-                    Response.Write("<script>alert('抱歉，您的订单没有达到系统最小订单金额[" + usetxt + "]元，点此返回首页继续购物。');location.href=window.location.href;</script>");
+                    Response.Write("<script>alert('抱歉，您的订单没有达到系统最小订单金额[" + xiaofeian + "]元，点此返回首页继续购物。');location.href=window.location.href;</script>");
                     return;
                 }
                 //进行消费扣取
@@ -989,8 +982,7 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                             if (System.Convert.ToDecimal(alljiage.Text) >= medea)
                             {
                                 decimal ceping = System.Convert.ToDecimal(alljiage.Text) - medea;
-                                string ckckc = ceping.ToString();
-                                string asd = "优惠券使用成功！您的优惠券面值为：" + medea + "。商品原价为：" + alljiage.Text + "。现价为：" + ckckc;
+                                string asd = "优惠券使用成功！您的优惠券面值为：" + medea + "。商品原价为：" + alljiage.Text + "。现价为：" + ceping;
                                 Response.Write("<script>alert('" + asd + "'); location='/User/Shopfee/Moneytop.aspx?ProClass=" + HttpUtility.JavaScriptStringEncode(ProClass.Value)+ "';</script>");
                                 bed.UpdateState(arrivemoneyid);
                                 bed.UpdateUseTime(arrivemoneyid);
@@ -1025,15 +1017,12 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                 yhqpwd.Text = null;
                 return;
             }
-            //用一个字符串两数转换
             decimal xiaofeian = EvreTix.Components.SiteConfig.ShopConfig.OrderNum;
-            string shaofei = xiaofeian.ToString();
             //确认费用
             decimal alljieage = System.Convert.ToDecimal(alljiage.Text);
-            decimal usetxt = System.Convert.ToDecimal(shaofei);
-            if (alljieage < usetxt || alljieage < 0)//不够消费条件
+            if (alljieage < xiaofeian || alljieage < 0)//不够消费条件
             {
-                Response.Write("<script>alert('抱歉，您的订单没有达到系统最小订单金额[" + usetxt + "]元，点此返回首页继续购物。');location.href=window.location.href;</script>");
+                Response.Write("<script>alert('抱歉，您的订单没有达到系统最小订单金额[" + xiaofeian + "]元，点此返回首页继续购物。');location.href=window.location.href;</script>");
                 return;
             }
             //进行消费扣取
@@ -1068,8 +1057,7 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                         if (System.Convert.ToDecimal(alljiage.Text) >= medea)
                         {
                             decimal ceping = System.Convert.ToDecimal(alljiage.Text) - medea;
-                            string ckckc = ceping.ToString();
-                            string asd = "优惠券使用成功！您的优惠券面值为：" + medea + "。商品原价为：" + alljiage.Text + "。现价为：" + ckckc;
+                            string asd = "优惠券使用成功！您的优惠券面值为：" + medea + "。商品原价为：" + alljiage.Text + "。现价为：" + ceping;
                             Response.Write("<script>alert('" + asd + "'); location='/User/Shopfee/Moneytop.aspx?ProClass=" + HttpUtility.JavaScriptStringEncode(ProClass.Value) + "';</script>");
                             bed.UpdateState(arrivemoneyid);
                             bed.UpdateUseTime(arrivemoneyid);
@@ -1146,8 +1134,7 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                             if (System.Convert.ToDecimal(alljiage.Text) >= medea)
                             {
                                 decimal ceping = System.Convert.ToDecimal(alljiage.Text) - medea;
-                                string ckckc = ceping.ToString();
-                                string asd = "优惠券使用成功！您的优惠券面值为：" + medea + "。商品原价为：" + alljiage.Text + "。现价为：" + ckckc;
+                                string asd = "优惠券使用成功！您的优惠券面值为：" + medea + "。商品原价为：" + alljiage.Text + "。现价为：" + ceping;
                                 Response.Write("<script>alert('" + asd + "'); location='/User/Shopfee/Moneytop.aspx?ProClass=" + HttpUtility.JavaScriptStringEncode(ProClass.Value) + "';</script>");
                                 bed.UpdateState(arrivemoneyid);
                                 bed.UpdateUseTime(arrivemoneyid);
@@ -1214,8 +1201,7 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                         if (System.Convert.ToDecimal(alljiage.Text) >= medea)
                         {
                             decimal ceping = System.Convert.ToDecimal(alljiage.Text) - medea;
-                            string ckckc = ceping.ToString();
-                            string asd = "优惠券使用成功！您的优惠券面值为：" + medea + "。商品原价为：" + alljiage.Text + "。现价为：" + ckckc;
+                            string asd = "优惠券使用成功！您的优惠券面值为：" + medea + "。商品原价为：" + alljiage.Text + "。现价为：" + ceping;
                             Response.Write("<script>alert('" + asd + "'); location='/User/Shopfee/Moneytop.aspx?ProClass=" + HttpUtility.JavaScriptStringEncode(ProClass.Value) + "';</script>");
                             bed.UpdateState(arrivemoneyid);
                             bed.UpdateUseTime(arrivemoneyid);
