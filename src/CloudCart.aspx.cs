@@ -283,7 +283,6 @@ ClearCache();
                     cartcartid = CartDT.Rows[0]["Cartid"].ToString();
                     userid = DataConverter.CLng(CartDT.Rows[0]["Userid"].ToString());
                     addtime = DataConverter.CDate(CartDT.Rows[0]["Addtime"].ToString());
-                    string cartip = CartDT.Rows[0]["Getip"].ToString();
                     AllMoney = DataConverter.CDouble(CartDT.Rows[0]["AllMoney"].ToString());
                     AllInteger = DataConverter.CDouble(CartDT.Rows[0]["AllIntegral"].ToString());
                     pronums = DataConverter.CLng(CartDT.Rows[0]["Pronum"].ToString());
@@ -300,7 +299,6 @@ ClearCache();
                     cartcartid = CartDT.Rows[0]["Cartid"].ToString();
                     userid = DataConverter.CLng(CartDT.Rows[0]["Userid"].ToString());
                     addtime = DataConverter.CDate(CartDT.Rows[0]["Addtime"].ToString());
-                    string cartip = CartDT.Rows[0]["Getip"].ToString();
                     AllMoney = DataConverter.CDouble(CartDT.Rows[0]["AllMoney"].ToString());
                     AllInteger = DataConverter.CDouble(CartDT.Rows[0]["AllIntegral"].ToString());
                     pronums = DataConverter.CLng(CartDT.Rows[0]["Pronum"].ToString());
@@ -592,8 +590,6 @@ ClearCache();
                 Allnum.Text = RecordCount.ToString();
                 //总页数
                 int PageCountall = objPage.PageCount;
-                //当前页数
-                int nPageIndex = objPage.CurrentPageIndex;
                 //上一页
                 int Rise = CurrentPage - 1;
                 //下一页
@@ -650,7 +646,6 @@ ClearCache();
                 int jifentotal = 0;
                 for (int cj = 0; cj < ii; cj++)
                 {
-                    int cPronum = DataConverter.CLng(mydt.Rows[cj]["Pronum"].ToString());//数量
                     Cprice1 += Convert.ToDouble(mydt.Rows[cj]["AllMoney"]);
                 }
                 Cpriceall = (Cprice1 + Cprice2 + Cprice3);
@@ -806,7 +801,6 @@ ClearCache();
                 int fcid = m_CartPro.CartID;
                 if (Request.Cookies["Shopby"] == null || fcid != CartID) { break; }//只删除本购物车的商品
                 int fpronum = m_CartPro.Pronum;
-                int fproid = m_CartPro.ProID;
                 EvreTix.Model.M_Cart fcartinfo = b_Cart.GetCartByid(fcid);
                 int fallpronum = fcartinfo.Pronum;
                 int fpronums = fallpronum - fpronum;
@@ -1432,12 +1426,6 @@ ClearCache();
                     zprice += Convert.ToDouble(dr["AllMoney"]);
                 }
                 int usercartid = DataConverter.CLng(CartDT.Rows[0]["id"].ToString());
-                string username2 = CartDT.Rows[0]["Username"].ToString();
-                string cartid = CartDT.Rows[0]["Cartid"].ToString();
-                int userid2 = DataConverter.CLng(CartDT.Rows[0]["Userid"].ToString());
-                DateTime addtime = DataConverter.CDate(CartDT.Rows[0]["Addtime"].ToString());
-                string GetIP = CartDT.Rows[0]["Getip"].ToString();
-                int pronum = DataConverter.CLng(CartDT.Rows[0]["Pronum"].ToString());
                 //-------
                 EvreTix.Model.M_OrderList model = new M_OrderList();
 
@@ -1453,7 +1441,6 @@ ClearCache();
                 model.Ordermessage = "";
                 model.Merchandiser = "";
                 model.Internalrecords = "";
-                EvreTix.Model.M_UserInfo userinfo2 = buser.GetLogin();
                 model.IsCount = false;
                 model.Ordersamount = zprice;
                 model.Receivablesamount = 0;

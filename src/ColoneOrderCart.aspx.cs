@@ -457,10 +457,7 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
             if (countnum == 0)
             {
                 int cartID = DataConverter.CLng(tempDT1.Rows[0]["id"].ToString());
-                string Username = tempDT1.Rows[0]["Username"].ToString();
-                DateTime Addtime = DataConverter.CDate(tempDT1.Rows[0]["Addtime"].ToString());
                 double AllMoney = DataConverter.CDouble(tempDT1.Rows[0]["AllMoney"].ToString());
-                int Pronum = DataConverter.CLng(tempDT1.Rows[0]["Pronum"].ToString());
                 string sysNumber = "DD" + Convert.ToString(System.DateTime.Now.Year) + Convert.ToString(System.DateTime.Now.Month) + Convert.ToString(System.DateTime.Now.Day) +
                                 Convert.ToString(System.DateTime.Now.Hour) + Convert.ToString(System.DateTime.Now.Minute) + Convert.ToString(System.DateTime.Now.Second) +
                                 Convert.ToString(System.DateTime.Now.Millisecond);

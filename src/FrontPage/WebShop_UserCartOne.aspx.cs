@@ -233,7 +233,6 @@ public class WebShop_UserCartOne : System.Web.UI.Page
             M_Product proid1 = bll.GetproductByid(ProId);
             M_Cart macrt2 = new M_Cart();
             M_CartPro mpro = new M_CartPro();
-            M_Product pmodel = new M_Product();
             if (!IsPostBack)
             {
                 hfproclass.Value = proid1.ProClass.ToString();
@@ -348,7 +347,6 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                     CartCno = miy.Rows[0]["Cartid"].ToString();
                     CartUserIDm = DataConverter.CLng(miy.Rows[0]["Userid"].ToString());
                     CartDate = DataConverter.CDate(miy.Rows[0]["Addtime"].ToString());
-                    string GetIP = miy.Rows[0]["Getip"].ToString();
                     CartAll = DataConverter.CDouble(miy.Rows[0]["AllMoney"].ToString());
                     CartPronum = DataConverter.CLng(miy.Rows[0]["Pronum"].ToString());
                 }
@@ -362,7 +360,6 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                     CartCno = Cartnodt.Rows[0]["Cartid"].ToString();
                     CartUserIDm = DataConverter.CLng(Cartnodt.Rows[0]["Userid"].ToString());
                     CartDate = DataConverter.CDate(Cartnodt.Rows[0]["Addtime"].ToString());
-                    string GetIP = Cartnodt.Rows[0]["Getip"].ToString();
                     CartAll = DataConverter.CDouble(Cartnodt.Rows[0]["AllMoney"].ToString());
                     CartPronum = DataConverter.CLng(Cartnodt.Rows[0]["Pronum"].ToString());
                 }
@@ -684,7 +681,6 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                 this.cartinfo.DataBind();
                 this.Allnum.Text = cartdt.DefaultView.Count.ToString();
                 int PageCount = objPage1.PageCount;
-                int CurrentPage2 = objPage1.CurrentPageIndex;
                 int ForwardPage = CurrentPage - 1;
                 int NextPage = CurrentPage + 1;
                 int LastPage = PageCount;
@@ -724,7 +720,6 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                 double pjia = 0;
                 for (int i = 0; i < pl; i++)
                 {
-                    int Pronum = DataConverter.CLng(cartdt.Rows[i]["Pronum"].ToString());
                     pjia += Convert.ToDouble(cartdt.Rows[i]["AllMoney"]);
                 }
                 pjia = Math.Round(pjia, 2);
@@ -889,7 +884,6 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                 M_CartPro mprodel = Cll.GetCartProByid(cid);
                 int mprodelCartid = mprodel.CartID;
                 int mprodelpronum = mprodel.Pronum;
-                int proidproid = mprodel.ProID;
                 M_Cart mcartnumdel = ACl.GetCartByid(mprodelCartid);
                 if (Request.Cookies["Shopby"] == null || mcartnumdel.Cartid != Request.Cookies["Shopby"]["OrderNo"]) { break; }//只删除本购物车的商品
                 int mcartpronum = mcartnumdel.Pronum;
@@ -1349,13 +1343,7 @@ public class WebShop_UserCartOne : System.Web.UI.Page
             {
                 //写入订单
                 int CartUserID = DataConverter.CLng(ssscart.Rows[0]["id"].ToString());
-                string CartUser = ssscart.Rows[0]["Username"].ToString();
-                string CartCno = ssscart.Rows[0]["Cartid"].ToString();
-                int CartUserIDm = DataConverter.CLng(ssscart.Rows[0]["Userid"].ToString());
-                DateTime CartDate = DataConverter.CDate(ssscart.Rows[0]["Addtime"].ToString());
-                string GetIP = ssscart.Rows[0]["Getip"].ToString();
                 double CartAll = DataConverter.CDouble(ssscart.Rows[0]["AllMoney"].ToString());
-                int CartPronum = DataConverter.CLng(ssscart.Rows[0]["Pronum"].ToString());
                 string OrderCode = B_OrderList.CreateOrderNo(M_OrderList.OrderEnum.OrderList);     //创建唯一订单号
 
 
@@ -1401,7 +1389,6 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                 mOrderList.Ordermessage = txtremark.Text;
                 mOrderList.Merchandiser = "";
                 mOrderList.Internalrecords = "";
-                M_UserInfo muser = buser.GetLogin();
                 mOrderList.IsCount = false;
 
                 mOrderList.Ordersamount = CartAll; //这个是订单总金额

@@ -347,13 +347,7 @@ public partial class WebShop_UserOrderlist : System.Web.UI.Page
             {
                 //得到购物车订单信息
                 int Carts = DataConverter.CLng(dt.Rows[0]["id"].ToString());
-                string username = dt.Rows[0]["Username"].ToString();
-                string Cartid = dt.Rows[0]["Cartid"].ToString();
-                int Userid = DataConverter.CLng(dt.Rows[0]["Userid"].ToString());
-                DateTime Addtime = DataConverter.CDate(dt.Rows[0]["Addtime"].ToString());
-                string Getip = dt.Rows[0]["Getip"].ToString();
                 double AllMoney = DataConverter.CDouble(dt.Rows[0]["AllMoney"].ToString());
-                int Pronum = DataConverter.CLng(dt.Rows[0]["Pronum"].ToString());
                 string userlistNum = "DD" + Convert.ToString(DateTime.Now.Year) + Convert.ToString(DateTime.Now.Month)
                     + Convert.ToString(DateTime.Now.Day) + Convert.ToString(DateTime.Now.Hour)
                     + Convert.ToString(DateTime.Now.Minute) + Convert.ToString(DateTime.Now.Second) + Convert.ToString(DateTime.Now.Millisecond);

@@ -146,7 +146,6 @@ public partial class PointCartinfo : System.Web.UI.Page
             M_Product mpro = bll.GetproductByid(pid);
             M_Cart pcart = new M_Cart();
             M_CartPro mcart = new M_CartPro();
-            M_Product ml = new M_Product();
             if (!IsPostBack)
             {
 
@@ -274,7 +273,6 @@ public partial class PointCartinfo : System.Web.UI.Page
                     Cartid = cartbll.Rows[0]["Cartid"].ToString();
                     Userid = DataConverter.CLng(cartbll.Rows[0]["Userid"].ToString());
                     Add_time = DataConverter.CDate(cartbll.Rows[0]["Addtime"].ToString());
-                    string dt7 = cartbll.Rows[0]["Getip"].ToString();
                     AllMoney = DataConverter.CDouble(cartbll.Rows[0]["AllMoney"].ToString());
                     Pronums = DataConverter.CLng(cartbll.Rows[0]["Pronum"].ToString());
                 }
@@ -291,7 +289,6 @@ public partial class PointCartinfo : System.Web.UI.Page
                     Cartid = ptable.Rows[0]["Cartid"].ToString();
                     Userid = DataConverter.CLng(ptable.Rows[0]["Userid"].ToString());
                     Add_time = DataConverter.CDate(ptable.Rows[0]["Addtime"].ToString());
-                    string dt7 = ptable.Rows[0]["Getip"].ToString();
                     AllMoney = DataConverter.CDouble(ptable.Rows[0]["AllMoney"].ToString());
                     Pronums = DataConverter.CLng(ptable.Rows[0]["Pronum"].ToString());
                 }
@@ -627,7 +624,6 @@ public partial class PointCartinfo : System.Web.UI.Page
                 cartinfo.DataBind();
                 Allnum.Text = cartprobll.DefaultView.Count.ToString();
                 int num = PageDataSource.PageCount;
-                int CurrentPage3 = PageDataSource.CurrentPageIndex;
                 int UpPage = CurrentPage - 1;
                 int NextPage = CurrentPage + 1;
                 int OverPage = num;
@@ -671,7 +667,6 @@ public partial class PointCartinfo : System.Web.UI.Page
                 for (int i = 0; i < n1; i++)
                 {
                     //计算商品
-                    int Pronum3 = DataConverter.CLng(cartprobll.Rows[i]["Pronum"].ToString());
                     AllMoneys += Convert.ToDouble(cartprobll.Rows[i]["AllMoney"]);
                 }
                 AllMoneys = Math.Round(AllMoneys, 2);
@@ -852,7 +847,6 @@ public partial class PointCartinfo : System.Web.UI.Page
                 M_CartPro modelcpro = Cll.GetCartProByid(cids);
                 int Pid = modelcpro.CartID;
                 int Pnum = modelcpro.Pronum;
-                int TempPro = modelcpro.ProID;
                 M_Cart modelcart = ACl.GetCartByid(Pid);
                 if (Request.Cookies["PointShopby"] == null || modelcart.Cartid != Request.Cookies["PointShopby"]["PointOrderNo"])
                 {
@@ -1280,13 +1274,7 @@ public partial class PointCartinfo : System.Web.UI.Page
             if (statu == 0)
             {
                 int cid1 = DataConverter.CLng(dt2.Rows[0]["id"].ToString());
-                string username1 = dt2.Rows[0]["Username"].ToString();
-                string Cartid = dt2.Rows[0]["Cartid"].ToString();
-                int Userid = DataConverter.CLng(dt2.Rows[0]["Userid"].ToString());
-                DateTime Add_time = DataConverter.CDate(dt2.Rows[0]["Addtime"].ToString());
-                string dt7 = dt2.Rows[0]["Getip"].ToString();
                 double AllMoney = DataConverter.CDouble(dt2.Rows[0]["AllMoney"].ToString());
-                int Pronum = DataConverter.CLng(dt2.Rows[0]["Pronum"].ToString());
 
                 string strtime;
                 strtime = "DD" + System.Convert.ToString(System.DateTime.Now.Year) + System.Convert.ToString(System.DateTime.Now.Month) + System.Convert.ToString(System.DateTime.Now.Day) + System.Convert.ToString(System.DateTime.Now.Hour) + System.Convert.ToString(System.DateTime.Now.Minute) + System.Convert.ToString(System.DateTime.Now.Second) + System.Convert.ToString(System.DateTime.Now.Millisecond);
@@ -1318,7 +1306,6 @@ public partial class PointCartinfo : System.Web.UI.Page
                 morder.Ordermessage = txtremark.Text;
                 morder.Merchandiser = "";
                 morder.Internalrecords = "";
-                M_UserInfo muinfb = buser.GetLogin();
                 morder.IsCount = false;
                 morder.Ordersamount = AllMoney;
                 morder.Receivablesamount = 0;

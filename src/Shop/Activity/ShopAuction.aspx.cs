@@ -50,7 +50,6 @@ public partial class ShopAuction : System.Web.UI.Page
 
     protected void Page_Load(object sender, EventArgs e)
     {
-        string username = buser.GetLogin().UserName;
         if (Request.QueryString["ID"] != null)
         {
             pid = DataConverter.CLng(Request.QueryString["ID"]);

@@ -133,8 +133,6 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                 M_Products probyid = bll.GetproductByid(proid);
                 M_Cart Cartinfo = new M_Cart();
                 M_CartPros CPinfo = new M_CartPros();
-                M_Products ProductInfo = new M_Products();
-                int PropId = probyid.Propeid;
                 //匿名为0
                 int userid = 0;
                 //会员才可以操作
@@ -206,7 +204,6 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                     cn = newshoptable.Rows[0]["Cartid"].ToString();
                     userd = DataConverter.CLng(newshoptable.Rows[0]["Userid"].ToString());
                     ad = DataConverter.CDate(newshoptable.Rows[0]["Addtime"].ToString());
-                    string gi = newshoptable.Rows[0]["Getip"].ToString();
                     am = DataConverter.CDouble(newshoptable.Rows[0]["AllMoney"].ToString());
                     pn = DataConverter.CLng(newshoptable.Rows[0]["Pronum"].ToString());
                 }
@@ -218,7 +215,6 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                     cn = shoptable.Rows[0]["Cartid"].ToString();
                     userd = DataConverter.CLng(shoptable.Rows[0]["Userid"].ToString());
                     ad = DataConverter.CDate(shoptable.Rows[0]["Addtime"].ToString());
-                    string gi = shoptable.Rows[0]["Getip"].ToString();
                     am = DataConverter.CDouble(shoptable.Rows[0]["AllMoney"].ToString());
                     pn = DataConverter.CLng(shoptable.Rows[0]["Pronum"].ToString());
                 }
@@ -370,7 +366,6 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
 
                     //封装分页信息
                     int totalPageCount = pps_shop.PageCount;//总页数
-                    int CurrentPages = pps_shop.CurrentPageIndex;
                     int newGetpage = CurrentPage - 1;
                     int Downnum = CurrentPage + 1;
                     int Uppagenum = totalPageCount;
@@ -419,12 +414,10 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                     double tuijianzongjia = 0;
                     for (int j = 0; j < dtCount; j++)
                     {
-                        int num = DataConverter.CLng(newPagestable.Rows[j]["Pronum"].ToString());
                         zongjia = zongjia + System.Convert.ToDouble(newPagestable.Rows[j]["AllMoney"]);
                     }
                     for (int j = 0; j < tuijianCount; j++)
                     {
-                        int num = DataConverter.CLng(tejiatable.Rows[j]["Pronum"].ToString());
                         tuijianzongjia = tuijianzongjia + System.Convert.ToDouble(tejiatable.Rows[j]["AllMoney"]);
                     }
 
@@ -439,7 +432,6 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                     double jifenzongjia = 0;
                     for (int j = 0; j < jifentable; j++)
                     {
-                        int num = DataConverter.CLng(jifenpitable.Rows[j]["Pronum"].ToString());
                         jifenzongjia = jifenzongjia + System.Convert.ToDouble(jifenpitable.Rows[j]["AllMoney"]);
                     }
                     //根据取出商品价格
@@ -576,7 +568,6 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                     M_CartPros CPinfon = Cll.GetCartProByid(problem);
                     int CPinfocatid = CPinfon.CartID;
                     int CPinfoprona = CPinfon.Pronum;
-                    int dproid = CPinfon.ProID;
                     M_Cart Cartinfon = ACl.GetCartByid(CPinfocatid);
                     if (Cartinfon.Cartid != Request.Cookies["Shopby"]["OrderNo"])//只能删除自己购物车的批次
                         break;
