@@ -168,23 +168,23 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                             Convert.ToString(System.DateTime.Now.Second) +
                             Convert.ToString(DateTime.Now.Millisecond);
                     string MD5AStr = StringHelper.MD5A(Nnoid, 10, 6);
-                    string zsr = System.DateTime.Now.ToString();
-                    string MDATimeStr = StringHelper.MD5A(zsr, 5, 10);
+                    string timeStr = System.DateTime.Now.ToString();
+                    string MDATimeStr = StringHelper.MD5A(timeStr, 5, 10);
                     string MD5ANameStr = StringHelper.MD5A(username, 5, 10);
-                    string NewGuid = MD5AStr + "-" + MDATimeStr + "-" + MD5ANameStr;
+                    string cartNo = MD5AStr + "-" + MDATimeStr + "-" + MD5ANameStr;
                     //设置购物车Cookies编号
-                    System.Web.HttpContext.Current.Response.Cookies["Shopby"]["OrderNo"] = NewGuid;
+                    System.Web.HttpContext.Current.Response.Cookies["Shopby"]["OrderNo"] = cartNo;
                     Request.Cookies.Set(Response.Cookies["Shopby"]);
                 }
                 string NoCart = System.Web.HttpContext.Current.Request.Cookies["Shopby"]["OrderNo"];
                 DataTable shoptable = ACl.FondCartno(NoCart);
                 int id;
-                string un;
-                string cn;
-                int userd;
-                DateTime ad;
-                double am;
-                int pn;
+                string cartUser;
+                string cartCno;
+                int cartUserid;
+                DateTime cartAddtime;
+                double cartMoney;
+                int cartPronum;
                 if ((shoptable.Rows.Count < 1))
                 {
                     Cartinfo.ID = 0;
@@ -200,23 +200,23 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                     // 默认购物车表
 
                     id = DataConverter.CLng(newshoptable.Rows[0]["id"].ToString());
-                    un = newshoptable.Rows[0]["Username"].ToString();
-                    cn = newshoptable.Rows[0]["Cartid"].ToString();
-                    userd = DataConverter.CLng(newshoptable.Rows[0]["Userid"].ToString());
-                    ad = DataConverter.CDate(newshoptable.Rows[0]["Addtime"].ToString());
-                    am = DataConverter.CDouble(newshoptable.Rows[0]["AllMoney"].ToString());
-                    pn = DataConverter.CLng(newshoptable.Rows[0]["Pronum"].ToString());
+                    cartUser = newshoptable.Rows[0]["Username"].ToString();
+                    cartCno = newshoptable.Rows[0]["Cartid"].ToString();
+                    cartUserid = DataConverter.CLng(newshoptable.Rows[0]["Userid"].ToString());
+                    cartAddtime = DataConverter.CDate(newshoptable.Rows[0]["Addtime"].ToString());
+                    cartMoney = DataConverter.CDouble(newshoptable.Rows[0]["AllMoney"].ToString());
+                    cartPronum = DataConverter.CLng(newshoptable.Rows[0]["Pronum"].ToString());
                 }
                 else
                 {
                     // 默认购物车表
                     id = DataConverter.CLng(shoptable.Rows[0]["id"].ToString());
-                    un = shoptable.Rows[0]["Username"].ToString();
-                    cn = shoptable.Rows[0]["Cartid"].ToString();
-                    userd = DataConverter.CLng(shoptable.Rows[0]["Userid"].ToString());
-                    ad = DataConverter.CDate(shoptable.Rows[0]["Addtime"].ToString());
-                    am = DataConverter.CDouble(shoptable.Rows[0]["AllMoney"].ToString());
-                    pn = DataConverter.CLng(shoptable.Rows[0]["Pronum"].ToString());
+                    cartUser = shoptable.Rows[0]["Username"].ToString();
+                    cartCno = shoptable.Rows[0]["Cartid"].ToString();
+                    cartUserid = DataConverter.CLng(shoptable.Rows[0]["Userid"].ToString());
+                    cartAddtime = DataConverter.CDate(shoptable.Rows[0]["Addtime"].ToString());
+                    cartMoney = DataConverter.CDouble(shoptable.Rows[0]["AllMoney"].ToString());
+                    cartPronum = DataConverter.CLng(shoptable.Rows[0]["Pronum"].ToString());
                 }
                 //计算单价+数量=总价格
                 double danjia = 0;
@@ -269,13 +269,13 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
 
                 //购物车编号列表
                 Cartinfo.ID = id;
-                Cartinfo.Username = un;
-                Cartinfo.Cartid = cn;
-                Cartinfo.userid = userd;
-                Cartinfo.Addtime = ad;
+                Cartinfo.Username = cartUser;
+                Cartinfo.Cartid = cartCno;
+                Cartinfo.userid = cartUserid;
+                Cartinfo.Addtime = cartAddtime;
                 Cartinfo.Getip = getIP();
-                Cartinfo.AllMoney = am + Prozongjia;
-                Cartinfo.Pronum = pn + Buyzong;
+                Cartinfo.AllMoney = cartMoney + Prozongjia;
+                Cartinfo.Pronum = cartPronum + Buyzong;
                 ACl.Update(Cartinfo);
 
                 message = message3 + Jifens + message5;
@@ -322,9 +322,9 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                 // 是否超过0
                 if (shoptableno.Rows.Count > 0)
                 {
-                    int NoCartCD = DataConverter.CLng(shoptableno.Rows[0]["id"]);
+                    int cartId = DataConverter.CLng(shoptableno.Rows[0]["id"]);
                     // 购物车加载信息表
-                    DataTable newPagestable = Cll.GetCartProCartID(NoCartCD, 1);
+                    DataTable newPagestable = Cll.GetCartProCartID(cartId, 1);
 
                     //返回购物车的普通批次
                     PagedDataSource pps_shop = new PagedDataSource();
@@ -339,7 +339,7 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                     cartinfo.DataBind();
 
                     //返回购物车的特价批次
-                    DataTable tejiatable = Cll.GetCartProCartID(NoCartCD, 2);
+                    DataTable tejiatable = Cll.GetCartProCartID(cartId, 2);
                     if (tejiatable == null || tejiatable.Rows.Count == 0)
                     {
                         tejia.Style.Value = "display:none;";
@@ -350,7 +350,7 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                     cartinfo2.DataBind();
 
                     //返回购物车的积分批次
-                    DataTable jifenpitable = Cll.GetCartProCartID(NoCartCD, 3);
+                    DataTable jifenpitable = Cll.GetCartProCartID(cartId, 3);
                     if (jifenpitable == null || jifenpitable.Rows.Count == 0)
                     {
                         jifensp.Style.Value = "display:none;";
@@ -368,7 +368,7 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                     int totalPageCount = pps_shop.PageCount;//总页数
                     int newGetpage = CurrentPage - 1;
                     int Downnum = CurrentPage + 1;
-                    int Uppagenum = totalPageCount;
+                    int Lastpage = totalPageCount;
                     //防止跳转过页码
                     if (totalPageCount <= CurrentPage)
                     {
@@ -392,7 +392,7 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                     Toppage.Text = "<a href=?Currentpage=0>" + message13 + "</a>";
                     Nextpage.Text = "<a href=?Currentpage=" + newGetpage.ToString() + ">" + message14 + "</a>";
                     Downpage.Text = "<a href=?Currentpage=" + Downnum.ToString() + ">" + message15 + "</a>";
-                    Endpage.Text = "<a href=?Currentpage=" + Uppagenum.ToString() + ">" + message16 + "</a>";
+                    Endpage.Text = "<a href=?Currentpage=" + Lastpage.ToString() + ">" + message16 + "</a>";
 
                     Nowpage.Text = CurrentPage.ToString();
                     PageSize.Text = totalPageCount.ToString();
@@ -437,16 +437,16 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                     //根据取出商品价格
 
                     jifenzongjia = System.Math.Round(jifenzongjia, 2);
-                    string jifensss = jifenzongjia.ToString();
-                    if (jifensss.IndexOf(".") == -1)
-                    { jifensss = jifensss + ".00"; }
-                    alljifen.Text = jifensss;
+                    string jifenzongjias = jifenzongjia.ToString();
+                    if (jifenzongjias.IndexOf(".") == -1)
+                    { jifenzongjias = jifenzongjias + ".00"; }
+                    alljifen.Text = jifenzongjias;
 
                     /***************************************************根据促销方案推出调的商品***********************************************/
-                    string XuanjiaoPre = string.Empty;//商品促销信息
-                    string Promostart = string.Empty;//促销金额专用
-                    string Promotionid = string.Empty;//促销方案编号
-                    string Shengpro = string.Empty;//商品该批次的购物车订单编号
+                    string zPreferential = string.Empty;//商品促销信息
+                    string promoids = string.Empty;//已判断的促销方案编号
+                    string zPreferential2 = string.Empty;//订单促销信息
+                    string Giftpro = string.Empty;//可换购的礼品编号
                     //普通批次
                     for (int j = 0; j < newPagestable.Rows.Count; j++)
                     {
@@ -456,44 +456,44 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                         switch (ProjectType)
                         {
                             case 2://买NUM送一件同样商品
-                                XuanjiaoPre += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　买 " + NewProduct.ProjectPronum + " 件" + NewProduct.Proname + " 可以送一件" + NewProduct.Proname + "</font></ul>";
+                                zPreferential += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　买 " + NewProduct.ProjectPronum + " 件" + NewProduct.Proname + " 可以送一件" + NewProduct.Proname + "</font></ul>";
                                 break;
                             case 3://买数量送商品
-                                XuanjiaoPre += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　买 " + NewProduct.ProjectPronum + " 件" + NewProduct.Proname + " 可以送一件" + NewProduct.PesentNames + "</font></ul>";
+                                zPreferential += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　买 " + NewProduct.ProjectPronum + " 件" + NewProduct.Proname + " 可以送一件" + NewProduct.PesentNames + "</font></ul>";
                                 break;
                             case 4://买NUM送
-                                XuanjiaoPre += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　送 " + NewProduct.ProjectPronum + " 件同样商品:" + NewProduct.Proname + "</font></ul>";
+                                zPreferential += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　送 " + NewProduct.ProjectPronum + " 件同样商品:" + NewProduct.Proname + "</font></ul>";
                                 break;
                             case 5://买NUM送
-                                XuanjiaoPre += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　送 " + NewProduct.ProjectPronum + " 件" + NewProduct.PesentNames + "</font></ul>";
+                                zPreferential += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　送 " + NewProduct.ProjectPronum + " 件" + NewProduct.PesentNames + "</font></ul>";
                                 break;
                             case 6://加钱送
-                                XuanjiaoPre += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　加 " + NewProduct.ProjectMoney + " 元钱 送一件" + NewProduct.PesentNames + "</font></ul>";
+                                zPreferential += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　加 " + NewProduct.ProjectMoney + " 元钱 送一件" + NewProduct.PesentNames + "</font></ul>";
                                 break;
                             case 7://满钱送
-                                XuanjiaoPre += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　满 " + NewProduct.ProjectMoney + " 元钱 送一件" + NewProduct.PesentNames + "</font></ul>";
+                                zPreferential += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　满 " + NewProduct.ProjectMoney + " 元钱 送一件" + NewProduct.PesentNames + "</font></ul>";
                                 break;
                         }
 
                         //获取商品积分促销信息
                         if (NewProduct.IntegralNum > 0 && (NewProduct.IntegralNum <= DataConverter.CLng(newPagestable.Rows[j]["Pronum"].ToString())))
                         {
-                            XuanjiaoPre += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　购买" + NewProduct.IntegralNum + "件 " + NewProduct.Proname + " 可以得到 " + NewProduct.Integral + " 积分</font></ul>";
+                            zPreferential += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　购买" + NewProduct.IntegralNum + "件 " + NewProduct.Proname + " 可以得到 " + NewProduct.Integral + " 积分</font></ul>";
                             Jifenz = Jifenz + ((DataConverter.CLng(newPagestable.Rows[j]["Pronum"]) / NewProduct.IntegralNum) * NewProduct.Integral);
                         }
                         B_Promotions bpp = new B_Promotions();
                         //获取商品的促销方案
-                        string proidstr = NewProduct.Preset;
-                        string[] strArr = proidstr.Split(',');
+                        string presets = NewProduct.Preset;
+                        string[] strArr = presets.Split(',');
                         //获取商品的促销商品
-                        string xuanzepro = "";
+                        string promotionword = "";
                         for (int p = 0; p < strArr.Length; p++)
                         {
                             //获取出来的商品进行从促销商品那边的判断
-                            string bijiao = "," + Promostart + ",";
+                            string bijiao = "," + promoids + ",";
                             if (bijiao.IndexOf("," + strArr[p] + ",") == -1)
                             {
-                                Promostart = Promostart + strArr[p] + ",";
+                                promoids = promoids + strArr[p] + ",";
                                 //根据促销商品编号调出促销信息
                                 M_Promotions promoinfo = bpp.GetPromotionsByid(DataConverter.CLng(strArr[p]));
                                 double Pricetop = promoinfo.Pricetop;
@@ -509,63 +509,63 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                                 {
                                     if (!string.IsNullOrEmpty(PromoProlist))
                                     {
-                                        xuanzepro = "可以获得下礼品中任一款";
+                                        promotionword = "可以获得下礼品中任一款";
                                         if (!string.IsNullOrEmpty(PromoProlist))
                                         {
                                             if (PromoProlist.IndexOf(",") > -1)
                                             {
-                                                string[] number = PromoProlist.Split(',');
-                                                for (int a = 0; a < number.Length; a++)
+                                                string[] giftids = PromoProlist.Split(',');
+                                                for (int a = 0; a < giftids.Length; a++)
                                                 {
-                                                    string elseday = "," + Shengpro + ",";
-                                                    if (elseday.IndexOf("," + number[a] + ",") == -1)
+                                                    string giftprostr = "," + Giftpro + ",";
+                                                    if (giftprostr.IndexOf("," + giftids[a] + ",") == -1)
                                                     {
-                                                        Shengpro = Shengpro + number[a] + ",";
+                                                        Giftpro = Giftpro + giftids[a] + ",";
                                                     }
                                                 }
                                             }
                                             else
                                             {
-                                                string elseday = "," + Shengpro + ",";
-                                                if (elseday.IndexOf("," + PromoProlist + ",") == -1)
+                                                string giftprostr = "," + Giftpro + ",";
+                                                if (giftprostr.IndexOf("," + PromoProlist + ",") == -1)
                                                 {
-                                                    Shengpro = Shengpro + PromoProlist + ",";
+                                                    Giftpro = Giftpro + PromoProlist + ",";
                                                 }
                                             }
                                         }
                                     }
                                     if (Presentmoney > 0 && GetPresent == 1)
                                     {
-                                        xuanzepro = "可以" + string.Format("{0:C}", Presentmoney) + "元超值换购以下礼品中任一款";
+                                        promotionword = "可以" + string.Format("{0:C}", Presentmoney) + "元超值换购以下礼品中任一款";
                                     }
                                     if (IntegralTure == 1)
                                     {
-                                        if (!string.IsNullOrEmpty(xuanzepro))
+                                        if (!string.IsNullOrEmpty(promotionword))
                                         {
-                                            xuanzepro += "并";
+                                            promotionword += "并";
                                         }
-                                        xuanzepro += "获得 " + Integral + " 积分";
+                                        promotionword += "获得 " + Integral + " 积分";
                                         Jifenz = Jifenz + Integral;
                                     }
-                                    if (!string.IsNullOrEmpty(xuanzepro))
+                                    if (!string.IsNullOrEmpty(promotionword))
                                     {
-                                        Promotionid = Promotionid + "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　" + Pricetop + "≤订单总价格＜" + Priceend + " 可享受 [" + promoinfo.Promoname + "]: " + xuanzepro + "</font></ul>";
+                                        zPreferential2 = zPreferential2 + "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　" + Pricetop + "≤订单总价格＜" + Priceend + " 可享受 [" + promoinfo.Promoname + "]: " + promotionword + "</font></ul>";
                                     }
                                 }
                             }
                         }
                     }
-                    project.Value = Shengpro;
+                    project.Value = Giftpro;
                     jifen.Value = Jifenz.ToString();
                 }
             }
             /****************************************************购物车底部所用方式*************************************************************/
             string menu = Server.HtmlEncode(Request.QueryString["menu"]);
-            int problem = DataConverter.CLng(Server.HtmlEncode(Request.QueryString["cid"]));
+            int cid = DataConverter.CLng(Server.HtmlEncode(Request.QueryString["cid"]));
             switch (menu)
             {
                 case "del":
-                    M_CartPros CPinfon = Cll.GetCartProByid(problem);
+                    M_CartPros CPinfon = Cll.GetCartProByid(cid);
                     int CPinfocatid = CPinfon.CartID;
                     int CPinfoprona = CPinfon.Pronum;
                     M_Cart Cartinfon = ACl.GetCartByid(CPinfocatid);
@@ -587,14 +587,14 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                     Cartinfo.AllMoney = Cartinfon.AllMoney - CPinfon.AllMoney;
                     Cartinfo.Pronum = PValCount;
                     ACl.Update(Cartinfo);
-                    Cll.DeleteByID(problem);
-                    message = message17 + problem + message19;
+                    Cll.DeleteByID(cid);
+                    message = message17 + cid + message19;
                     Response.Redirect("ShopCar.aspx?message=" + message + "&ProClass=" + ProClass.Value);
                     break;
                 case "edit":
                     break;
                 case "editok":
-                    message = message18 + problem + message19;
+                    message = message18 + cid + message19;
                     Response.Redirect("ShopCar.aspx?message=" + message + "&ProClass=" + ProClass.Value);
                     break;
             }
@@ -629,35 +629,35 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
     {
         int proidd = DataConverter.CLng(proid);
         M_Products probyid = bll.GetproductByid(proidd);
-        string bookhtml = "";
-        string classenglishname = probyid.Thumbnails;//图片的相对路径地址
-        if (!string.IsNullOrEmpty(classenglishname))
+        string imghtml = "";
+        string thumbnails = probyid.Thumbnails;//图片的相对路径地址
+        if (!string.IsNullOrEmpty(thumbnails))
         {
-            classenglishname = classenglishname.ToLower();
+            thumbnails = thumbnails.ToLower();
         }
-        if (!string.IsNullOrEmpty(classenglishname))
+        if (!string.IsNullOrEmpty(thumbnails))
         {
-            if ((classenglishname.IndexOf(".gif") > -1) || (classenglishname.IndexOf(".jpg") > -1) || (classenglishname.IndexOf(".png") > -1))
+            if ((thumbnails.IndexOf(".gif") > -1) || (thumbnails.IndexOf(".jpg") > -1) || (thumbnails.IndexOf(".png") > -1))
             {
-                bookhtml = "<img src=\"../../" + Server.HtmlEncode(classenglishname) + "\" width=60 height=45>";
+                imghtml = "<img src=\"../../" + Server.HtmlEncode(thumbnails) + "\" width=60 height=45>";
             }
             else
             {
-                bookhtml = "<img src=../../UploadFiles/nopic.gif width=60 height=45>";
+                imghtml = "<img src=../../UploadFiles/nopic.gif width=60 height=45>";
             }
         }
         else
         {
-            bookhtml = "<img src=../../UploadFiles/nopic.gif width=60 height=45>";
+            imghtml = "<img src=../../UploadFiles/nopic.gif width=60 height=45>";
         }
-        return bookhtml;
+        return imghtml;
     }
     public string GetProtype(string id)
     {
-        int ip = DataConverter.CLng(id);
-        M_Products pinfo = bll.GetproductByid(ip);
-        int ipd = pinfo.Priority, pidp = pinfo.Propeid;
-        if (ipd == 1 && pidp > 0)
+        int pid = DataConverter.CLng(id);
+        M_Products pinfo = bll.GetproductByid(pid);
+        int priority = pinfo.Priority, propeid = pinfo.Propeid;
+        if (priority == 1 && propeid > 0)
         {
             return "<font color=green>[绑]</font>";
         }
@@ -671,38 +671,38 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
     {
         B_Promotions bpp = new B_Promotions();
         //获取当前商品选使用的促销方案
-        string msg = project.Value;
-        msg = msg.TrimEnd(',');
-        msg = msg.TrimStart(',');
-        string resultbook = "";
-        if (!string.IsNullOrEmpty(msg))
+        string projectstr = project.Value;
+        projectstr = projectstr.TrimEnd(',');
+        projectstr = projectstr.TrimStart(',');
+        string selecthtml = "";
+        if (!string.IsNullOrEmpty(projectstr))
         {
-            resultbook = "<select name=\"projiectjiage" + proid + "\">";
-            if (msg.IndexOf(",") > -1)
+            selecthtml = "<select name=\"projiectjiage" + proid + "\">";
+            if (projectstr.IndexOf(",") > -1)
             {
-                string[] number = msg.Split(',');
-                for (int x = 0; x < number.Length; x++)
+                string[] promoids = projectstr.Split(',');
+                for (int x = 0; x < promoids.Length; x++)
                 {
-                    M_Promotions promoinfo = bpp.GetPromotionsByid(DataConverter.CLng(number[x]));
-                    string elseday = "," + promoinfo.PromoProlist + ",";
-                    if (elseday.IndexOf("," + proid + ",") > -1)
+                    M_Promotions promoinfo = bpp.GetPromotionsByid(DataConverter.CLng(promoids[x]));
+                    string prolist = "," + promoinfo.PromoProlist + ",";
+                    if (prolist.IndexOf("," + proid + ",") > -1)
                     {
-                        resultbook = resultbook + "<option value=" + promoinfo.Presentmoney + ">" + string.Format("{0:C}", promoinfo.Presentmoney) + "</option>";
+                        selecthtml = selecthtml + "<option value=" + promoinfo.Presentmoney + ">" + string.Format("{0:C}", promoinfo.Presentmoney) + "</option>";
                     }
                 }
             }
             else
             {
-                M_Promotions promoinfo = bpp.GetPromotionsByid(DataConverter.CLng(msg));
-                string elseday = "," + promoinfo.PromoProlist + ",";
-                if (elseday.IndexOf("," + proid + ",") > -1)
+                M_Promotions promoinfo = bpp.GetPromotionsByid(DataConverter.CLng(projectstr));
+                string prolist = "," + promoinfo.PromoProlist + ",";
+                if (prolist.IndexOf("," + proid + ",") > -1)
                 {
-                    resultbook = resultbook + "<option value=" + promoinfo.Presentmoney + ">" + string.Format("{0:C}", promoinfo.Presentmoney) + "</option>";
+                    selecthtml = selecthtml + "<option value=" + promoinfo.Presentmoney + ">" + string.Format("{0:C}", promoinfo.Presentmoney) + "</option>";
                 }
             }
-            resultbook = resultbook + "</select>";
+            selecthtml = selecthtml + "</select>";
         }
-        return resultbook;
+        return selecthtml;
     }
 
     public string getProUnit(string proid)
@@ -727,8 +727,8 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
         if (type == "1")
         {
             //市场价
-            double sss = System.Math.Round(probyid.ShiPrice, 2);
-            result = sss.ToString();
+            double marketprice = System.Math.Round(probyid.ShiPrice, 2);
+            result = marketprice.ToString();
         }
         else if (type == "2")
         {
@@ -785,27 +785,27 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
     {
         int cids = DataConverter.CLng(cid);
         M_CartPros CParr = Cll.GetCartProByid(cids);
-        M_Products probb = bll.GetproductByid(CParr.ProID);
-        B_Scheme scbb = new B_Scheme();
+        M_Products proinfo = bll.GetproductByid(CParr.ProID);
+        B_Scheme bscheme = new B_Scheme();
         B_SchemeInfo scinfo = new B_SchemeInfo();
-        DataTable newstyletable = new DataTable();
+        DataTable agiotable = new DataTable();
         int zhekou = 100;
-        DataTable newsidschem = scbb.GetID(probb.ID.ToString());
-        if (newsidschem.Rows.Count > 0)
+        DataTable schemetable = bscheme.GetID(proinfo.ID.ToString());
+        if (schemetable.Rows.Count > 0)
         {
-            newstyletable = scinfo.SelectAgioList(newsidschem.Rows[0]["ID"].ToString(), CParr.Pronum);
+            agiotable = scinfo.SelectAgioList(schemetable.Rows[0]["ID"].ToString(), CParr.Pronum);
         }
         else
         {
-            newsidschem = scbb.GetID(probb.ModelID.ToString());
-            if (newsidschem.Rows.Count > 0)
+            schemetable = bscheme.GetID(proinfo.ModelID.ToString());
+            if (schemetable.Rows.Count > 0)
             {
-                newstyletable = scinfo.SelectAgioList(newsidschem.Rows[0]["ID"].ToString(), CParr.Pronum);
+                agiotable = scinfo.SelectAgioList(schemetable.Rows[0]["ID"].ToString(), CParr.Pronum);
             }
         }
-        if (newstyletable.Rows.Count > 0)
+        if (agiotable.Rows.Count > 0)
         {
-            zhekou = DataConverter.CLng(newstyletable.Rows[0]["SIAgio"].ToString());
+            zhekou = DataConverter.CLng(agiotable.Rows[0]["SIAgio"].ToString());
         }
         return (zhekou / 10.0).ToString();
     }
@@ -816,28 +816,28 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
         string result = "";
         M_CartPros CParr = Cll.GetCartProByid(cids);
         M_Products CPpro = bll.GetproductByid(CParr.ProID);
-        double CAl = System.Math.Round(CParr.AllMoney, 2);//添加总价格
+        double allmoney = System.Math.Round(CParr.AllMoney, 2);//添加总价格
         if (CPpro.ProClass == 3)
         {
-            CAl = CParr.Shijia * CParr.Pronum;
+            allmoney = CParr.Shijia * CParr.Pronum;
         }
         double projectschemes = DataConverter.CDouble(getproscheme(cid));
-        CAl = CAl * projectschemes * 0.1;
-        result = CAl.ToString("F2");
+        allmoney = allmoney * projectschemes * 0.1;
+        result = allmoney.ToString("F2");
         return result;
     }
 
     //根据商品加载的时候查出价格并四精五入的准确性
     public string shijia(string jiage)
     {
-        double js = DataConverter.CDouble(jiage);
-        double dc = System.Math.Round(js, 2);
-        string ccc = dc.ToString();
-        if (ccc.IndexOf(".") == -1)
+        double jia = DataConverter.CDouble(jiage);
+        double jiage2 = System.Math.Round(jia, 2);
+        string result = jiage2.ToString();
+        if (result.IndexOf(".") == -1)
         {
-            ccc = ccc + ".00";
+            result = result + ".00";
         }
-        return ccc;
+        return result;
     }
 
     private int SetProduct()
@@ -908,13 +908,13 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
         if (DataConverter.CLng(ProClass.Value) == 3)
         {
             //积分商品
-            ExpOrderMan doserran = new ExpOrderMan();
-            Dictionary<string, int> usepoint = doserran.GetUserPoint();
-            int gerpoint = 0;
+            ExpOrderMan expOrder = new ExpOrderMan();
+            Dictionary<string, int> usepoint = expOrder.GetUserPoint();
+            int userpoint = 0;
             if (usepoint != null)
             {
-                gerpoint = usepoint["userpoint"];
-                if (DataConverter.CDouble(alljifen.Text) > gerpoint)
+                userpoint = usepoint["userpoint"];
+                if (DataConverter.CDouble(alljifen.Text) > userpoint)
                 {
                     ClientScript.RegisterClientScriptBlock(GetType(), "scri", "<script>alert('对不起,您积分不够,赶快去充值吧！');</script>");
                     return;
@@ -933,12 +933,12 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                     yhqpwd.Text = null;
                     return;
                 }
-                decimal xiaofeian = EvreTix.Components.SiteConfig.ShopConfig.OrderNum;
+                decimal ordercounted = EvreTix.Components.SiteConfig.ShopConfig.OrderNum;
                 //确认费用
-                decimal alljieage = System.Convert.ToDecimal(alljiage.Text);
-                if (alljieage < xiaofeian || alljieage < 0)//不够消费条件
+                decimal ordercount = System.Convert.ToDecimal(alljiage.Text);
+                if (ordercount < ordercounted || ordercount < 0)//不够消费条件
                 {
-                    Response.Write("<script>alert('抱歉，您的订单没有达到系统最小订单金额[" + xiaofeian + "]元，点此返回首页继续购物。');location.href=window.location.href;</script>");
+                    Response.Write("<script>alert('抱歉，您的订单没有达到系统最小订单金额[" + ordercounted + "]元，点此返回首页继续购物。');location.href=window.location.href;</script>");
                     return;
                 }
                 //进行消费扣取
@@ -959,10 +959,10 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                     {
                         string arrivemoneyid = yhqtext.Text.Trim();
                         string arrivemoneypwd = yhqpwd.Text.Trim();
-                        B_Arrive bed = new B_Arrive();
+                        B_Arrive barrive = new B_Arrive();
                         M_UserInfo muser = buser.GetLogin();
-                        decimal medea = bed.GetArriveByuaa(muser.UserID, arrivemoneyid, arrivemoneypwd);
-                        if (medea == 0)
+                        decimal arrivemoney = barrive.GetArriveByuaa(muser.UserID, arrivemoneyid, arrivemoneypwd);
+                        if (arrivemoney == 0)
                         {
                             Response.Write("<script>alert('优惠券编号或密码错误！')</script>");
                             yhqtext.Text = null;
@@ -970,13 +970,13 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                         }
                         else
                         {
-                            if (System.Convert.ToDecimal(alljiage.Text) >= medea)
+                            if (System.Convert.ToDecimal(alljiage.Text) >= arrivemoney)
                             {
-                                decimal ceping = System.Convert.ToDecimal(alljiage.Text) - medea;
-                                string asd = "优惠券使用成功！您的优惠券面值为：" + medea + "。商品原价为：" + alljiage.Text + "。现价为：" + ceping;
-                                Response.Write("<script>alert('" + asd + "'); location='/User/Shopfee/Moneytop.aspx?ProClass=" + HttpUtility.JavaScriptStringEncode(ProClass.Value)+ "';</script>");
-                                bed.UpdateState(arrivemoneyid);
-                                bed.UpdateUseTime(arrivemoneyid);
+                                decimal nowprice = System.Convert.ToDecimal(alljiage.Text) - arrivemoney;
+                                string alertmsg = "优惠券使用成功！您的优惠券面值为：" + arrivemoney + "。商品原价为：" + alljiage.Text + "。现价为：" + nowprice;
+                                Response.Write("<script>alert('" + alertmsg + "'); location='/User/Shopfee/Moneytop.aspx?ProClass=" + HttpUtility.JavaScriptStringEncode(ProClass.Value)+ "';</script>");
+                                barrive.UpdateState(arrivemoneyid);
+                                barrive.UpdateUseTime(arrivemoneyid);
                             }
                             else//余额不足
                             {
@@ -1008,12 +1008,12 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                 yhqpwd.Text = null;
                 return;
             }
-            decimal xiaofeian = EvreTix.Components.SiteConfig.ShopConfig.OrderNum;
+            decimal ordercounted = EvreTix.Components.SiteConfig.ShopConfig.OrderNum;
             //确认费用
-            decimal alljieage = System.Convert.ToDecimal(alljiage.Text);
-            if (alljieage < xiaofeian || alljieage < 0)//不够消费条件
+            decimal ordercount = System.Convert.ToDecimal(alljiage.Text);
+            if (ordercount < ordercounted || ordercount < 0)//不够消费条件
             {
-                Response.Write("<script>alert('抱歉，您的订单没有达到系统最小订单金额[" + xiaofeian + "]元，点此返回首页继续购物。');location.href=window.location.href;</script>");
+                Response.Write("<script>alert('抱歉，您的订单没有达到系统最小订单金额[" + ordercounted + "]元，点此返回首页继续购物。');location.href=window.location.href;</script>");
                 return;
             }
             //进行消费扣取
@@ -1034,10 +1034,10 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                 {
                     string arrivemoneyid = yhqtext.Text.Trim();
                     string arrivemoneypwd = yhqpwd.Text.Trim();
-                    B_Arrive bed = new B_Arrive();
+                    B_Arrive barrive = new B_Arrive();
                     M_UserInfo muser = buser.GetLogin();
-                    decimal medea = bed.GetArriveByuaa(muser.UserID, arrivemoneyid, arrivemoneypwd);
-                    if (medea == 0)
+                    decimal arrivemoney = barrive.GetArriveByuaa(muser.UserID, arrivemoneyid, arrivemoneypwd);
+                    if (arrivemoney == 0)
                     {
                         Response.Write("<script>alert('优惠券编号或密码错误！')</script>");
                         yhqtext.Text = null;
@@ -1045,13 +1045,13 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                     }
                     else
                     {
-                        if (System.Convert.ToDecimal(alljiage.Text) >= medea)
+                        if (System.Convert.ToDecimal(alljiage.Text) >= arrivemoney)
                         {
-                            decimal ceping = System.Convert.ToDecimal(alljiage.Text) - medea;
-                            string asd = "优惠券使用成功！您的优惠券面值为：" + medea + "。商品原价为：" + alljiage.Text + "。现价为：" + ceping;
-                            Response.Write("<script>alert('" + asd + "'); location='/User/Shopfee/Moneytop.aspx?ProClass=" + HttpUtility.JavaScriptStringEncode(ProClass.Value) + "';</script>");
-                            bed.UpdateState(arrivemoneyid);
-                            bed.UpdateUseTime(arrivemoneyid);
+                            decimal nowprice = System.Convert.ToDecimal(alljiage.Text) - arrivemoney;
+                            string alertmsg = "优惠券使用成功！您的优惠券面值为：" + arrivemoney + "。商品原价为：" + alljiage.Text + "。现价为：" + nowprice;
+                            Response.Write("<script>alert('" + alertmsg + "'); location='/User/Shopfee/Moneytop.aspx?ProClass=" + HttpUtility.JavaScriptStringEncode(ProClass.Value) + "';</script>");
+                            barrive.UpdateState(arrivemoneyid);
+                            barrive.UpdateUseTime(arrivemoneyid);
                         }
                         else//余额不足
                         {
@@ -1069,13 +1069,13 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
         if (DataConverter.CLng(ProClass.Value) == 3)
         {
             //积分商品
-            ExpOrderMan doserran = new ExpOrderMan();
-            Dictionary<string, int> usepoint = doserran.GetUserPoint();
-            int gerpoint = 0;
+            ExpOrderMan expOrder = new ExpOrderMan();
+            Dictionary<string, int> usepoint = expOrder.GetUserPoint();
+            int userpoint = 0;
             if (usepoint != null)
             {
-                gerpoint = usepoint["userpoint"];
-                if (DataConverter.CDouble(alljifen.Text) > gerpoint)
+                userpoint = usepoint["userpoint"];
+                if (DataConverter.CDouble(alljifen.Text) > userpoint)
                 {
                     ClientScript.RegisterClientScriptBlock(GetType(), "scri", "<script>alert('对不起,您积分不够,赶快去充值吧！');</script>");
                     return;
@@ -1111,10 +1111,10 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                     {
                         string arrivemoneyid = yhqtext.Text.Trim();
                         string arrivemoneypwd = yhqpwd.Text.Trim();
-                        B_Arrive bed = new B_Arrive();
+                        B_Arrive barrive = new B_Arrive();
                         M_UserInfo muser = buser.GetLogin();
-                        decimal medea = bed.GetArriveByuaa(muser.UserID, arrivemoneyid, arrivemoneypwd);
-                        if (medea == 0)
+                        decimal arrivemoney = barrive.GetArriveByuaa(muser.UserID, arrivemoneyid, arrivemoneypwd);
+                        if (arrivemoney == 0)
                         {
                             Response.Write("<script>alert('优惠券编号或密码错误！')</script>");
                             yhqtext.Text = null;
@@ -1122,13 +1122,13 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                         }
                         else
                         {
-                            if (System.Convert.ToDecimal(alljiage.Text) >= medea)
+                            if (System.Convert.ToDecimal(alljiage.Text) >= arrivemoney)
                             {
-                                decimal ceping = System.Convert.ToDecimal(alljiage.Text) - medea;
-                                string asd = "优惠券使用成功！您的优惠券面值为：" + medea + "。商品原价为：" + alljiage.Text + "。现价为：" + ceping;
-                                Response.Write("<script>alert('" + asd + "'); location='/User/Shopfee/Moneytop.aspx?ProClass=" + HttpUtility.JavaScriptStringEncode(ProClass.Value) + "';</script>");
-                                bed.UpdateState(arrivemoneyid);
-                                bed.UpdateUseTime(arrivemoneyid);
+                                decimal nowprice = System.Convert.ToDecimal(alljiage.Text) - arrivemoney;
+                                string alertmsg = "优惠券使用成功！您的优惠券面值为：" + arrivemoney + "。商品原价为：" + alljiage.Text + "。现价为：" + nowprice;
+                                Response.Write("<script>alert('" + alertmsg + "'); location='/User/Shopfee/Moneytop.aspx?ProClass=" + HttpUtility.JavaScriptStringEncode(ProClass.Value) + "';</script>");
+                                barrive.UpdateState(arrivemoneyid);
+                                barrive.UpdateUseTime(arrivemoneyid);
                             }
                             else//余额不足
                             {
@@ -1178,10 +1178,10 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                 {
                     string arrivemoneyid = yhqtext.Text.Trim();
                     string arrivemoneypwd = yhqpwd.Text.Trim();
-                    B_Arrive bed = new B_Arrive();
+                    B_Arrive barrive = new B_Arrive();
                     M_UserInfo muser = buser.GetLogin();
-                    decimal medea = bed.GetArriveByuaa(muser.UserID, arrivemoneyid, arrivemoneypwd);
-                    if (medea == 0)
+                    decimal arrivemoney = barrive.GetArriveByuaa(muser.UserID, arrivemoneyid, arrivemoneypwd);
+                    if (arrivemoney == 0)
                     {
                         Response.Write("<script>alert('优惠券编号或密码错误！')</script>");
                         yhqtext.Text = null;
@@ -1189,13 +1189,13 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                     }
                     else
                     {
-                        if (System.Convert.ToDecimal(alljiage.Text) >= medea)
+                        if (System.Convert.ToDecimal(alljiage.Text) >= arrivemoney)
                         {
-                            decimal ceping = System.Convert.ToDecimal(alljiage.Text) - medea;
-                            string asd = "优惠券使用成功！您的优惠券面值为：" + medea + "。商品原价为：" + alljiage.Text + "。现价为：" + ceping;
-                            Response.Write("<script>alert('" + asd + "'); location='/User/Shopfee/Moneytop.aspx?ProClass=" + HttpUtility.JavaScriptStringEncode(ProClass.Value) + "';</script>");
-                            bed.UpdateState(arrivemoneyid);
-                            bed.UpdateUseTime(arrivemoneyid);
+                            decimal nowprice = System.Convert.ToDecimal(alljiage.Text) - arrivemoney;
+                            string alertmsg = "优惠券使用成功！您的优惠券面值为：" + arrivemoney + "。商品原价为：" + alljiage.Text + "。现价为：" + nowprice;
+                            Response.Write("<script>alert('" + alertmsg + "'); location='/User/Shopfee/Moneytop.aspx?ProClass=" + HttpUtility.JavaScriptStringEncode(ProClass.Value) + "';</script>");
+                            barrive.UpdateState(arrivemoneyid);
+                            barrive.UpdateUseTime(arrivemoneyid);
                         }
                         else//余额不足
                         {
