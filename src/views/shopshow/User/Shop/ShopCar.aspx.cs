@@ -443,10 +443,10 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                     alljifen.Text = jifenzongjias;
 
                     /***************************************************根据促销方案推出调的商品***********************************************/
-                    string zPreferential = string.Empty;//商品促销信息
+                    string proPreferential = string.Empty;//商品促销信息
                     string promoids = string.Empty;//已判断的促销方案编号
-                    string zPreferential2 = string.Empty;//订单促销信息
-                    string Giftpro = string.Empty;//可换购的礼品编号
+                    string orderPreferential = string.Empty;//订单促销信息
+                    string giftpros = string.Empty;//可换购的礼品编号
                     //普通批次
                     for (int j = 0; j < newPagestable.Rows.Count; j++)
                     {
@@ -456,29 +456,29 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                         switch (ProjectType)
                         {
                             case 2://买NUM送一件同样商品
-                                zPreferential += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　买 " + NewProduct.ProjectPronum + " 件" + NewProduct.Proname + " 可以送一件" + NewProduct.Proname + "</font></ul>";
+                                proPreferential += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　买 " + NewProduct.ProjectPronum + " 件" + NewProduct.Proname + " 可以送一件" + NewProduct.Proname + "</font></ul>";
                                 break;
                             case 3://买数量送商品
-                                zPreferential += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　买 " + NewProduct.ProjectPronum + " 件" + NewProduct.Proname + " 可以送一件" + NewProduct.PesentNames + "</font></ul>";
+                                proPreferential += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　买 " + NewProduct.ProjectPronum + " 件" + NewProduct.Proname + " 可以送一件" + NewProduct.PesentNames + "</font></ul>";
                                 break;
                             case 4://买NUM送
-                                zPreferential += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　送 " + NewProduct.ProjectPronum + " 件同样商品:" + NewProduct.Proname + "</font></ul>";
+                                proPreferential += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　送 " + NewProduct.ProjectPronum + " 件同样商品:" + NewProduct.Proname + "</font></ul>";
                                 break;
                             case 5://买NUM送
-                                zPreferential += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　送 " + NewProduct.ProjectPronum + " 件" + NewProduct.PesentNames + "</font></ul>";
+                                proPreferential += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　送 " + NewProduct.ProjectPronum + " 件" + NewProduct.PesentNames + "</font></ul>";
                                 break;
                             case 6://加钱送
-                                zPreferential += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　加 " + NewProduct.ProjectMoney + " 元钱 送一件" + NewProduct.PesentNames + "</font></ul>";
+                                proPreferential += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　加 " + NewProduct.ProjectMoney + " 元钱 送一件" + NewProduct.PesentNames + "</font></ul>";
                                 break;
                             case 7://满钱送
-                                zPreferential += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　满 " + NewProduct.ProjectMoney + " 元钱 送一件" + NewProduct.PesentNames + "</font></ul>";
+                                proPreferential += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　满 " + NewProduct.ProjectMoney + " 元钱 送一件" + NewProduct.PesentNames + "</font></ul>";
                                 break;
                         }
 
                         //获取商品积分促销信息
                         if (NewProduct.IntegralNum > 0 && (NewProduct.IntegralNum <= DataConverter.CLng(newPagestable.Rows[j]["Pronum"].ToString())))
                         {
-                            zPreferential += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　购买" + NewProduct.IntegralNum + "件 " + NewProduct.Proname + " 可以得到 " + NewProduct.Integral + " 积分</font></ul>";
+                            proPreferential += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　购买" + NewProduct.IntegralNum + "件 " + NewProduct.Proname + " 可以得到 " + NewProduct.Integral + " 积分</font></ul>";
                             Jifenz = Jifenz + ((DataConverter.CLng(newPagestable.Rows[j]["Pronum"]) / NewProduct.IntegralNum) * NewProduct.Integral);
                         }
                         B_Promotions bpp = new B_Promotions();
@@ -486,7 +486,7 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                         string presets = NewProduct.Preset;
                         string[] strArr = presets.Split(',');
                         //获取商品的促销商品
-                        string promotionword = "";
+                        string promoword = "";
                         for (int p = 0; p < strArr.Length; p++)
                         {
                             //获取出来的商品进行从促销商品那边的判断
@@ -509,7 +509,7 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                                 {
                                     if (!string.IsNullOrEmpty(PromoProlist))
                                     {
-                                        promotionword = "可以获得下礼品中任一款";
+                                        promoword = "可以获得下礼品中任一款";
                                         if (!string.IsNullOrEmpty(PromoProlist))
                                         {
                                             if (PromoProlist.IndexOf(",") > -1)
@@ -517,55 +517,55 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                                                 string[] giftids = PromoProlist.Split(',');
                                                 for (int a = 0; a < giftids.Length; a++)
                                                 {
-                                                    string giftprostr = "," + Giftpro + ",";
+                                                    string giftprostr = "," + giftpros + ",";
                                                     if (giftprostr.IndexOf("," + giftids[a] + ",") == -1)
                                                     {
-                                                        Giftpro = Giftpro + giftids[a] + ",";
+                                                        giftpros = giftpros + giftids[a] + ",";
                                                     }
                                                 }
                                             }
                                             else
                                             {
-                                                string giftprostr = "," + Giftpro + ",";
+                                                string giftprostr = "," + giftpros + ",";
                                                 if (giftprostr.IndexOf("," + PromoProlist + ",") == -1)
                                                 {
-                                                    Giftpro = Giftpro + PromoProlist + ",";
+                                                    giftpros = giftpros + PromoProlist + ",";
                                                 }
                                             }
                                         }
                                     }
                                     if (Presentmoney > 0 && GetPresent == 1)
                                     {
-                                        promotionword = "可以" + string.Format("{0:C}", Presentmoney) + "元超值换购以下礼品中任一款";
+                                        promoword = "可以" + string.Format("{0:C}", Presentmoney) + "元超值换购以下礼品中任一款";
                                     }
                                     if (IntegralTure == 1)
                                     {
-                                        if (!string.IsNullOrEmpty(promotionword))
+                                        if (!string.IsNullOrEmpty(promoword))
                                         {
-                                            promotionword += "并";
+                                            promoword += "并";
                                         }
-                                        promotionword += "获得 " + Integral + " 积分";
+                                        promoword += "获得 " + Integral + " 积分";
                                         Jifenz = Jifenz + Integral;
                                     }
-                                    if (!string.IsNullOrEmpty(promotionword))
+                                    if (!string.IsNullOrEmpty(promoword))
                                     {
-                                        zPreferential2 = zPreferential2 + "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　" + Pricetop + "≤订单总价格＜" + Priceend + " 可享受 [" + promoinfo.Promoname + "]: " + promotionword + "</font></ul>";
+                                        orderPreferential = orderPreferential + "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　" + Pricetop + "≤订单总价格＜" + Priceend + " 可享受 [" + promoinfo.Promoname + "]: " + promoword + "</font></ul>";
                                     }
                                 }
                             }
                         }
                     }
-                    project.Value = Giftpro;
+                    project.Value = giftpros;
                     jifen.Value = Jifenz.ToString();
                 }
             }
             /****************************************************购物车底部所用方式*************************************************************/
             string menu = Server.HtmlEncode(Request.QueryString["menu"]);
-            int cid = DataConverter.CLng(Server.HtmlEncode(Request.QueryString["cid"]));
+            int cartlineid = DataConverter.CLng(Server.HtmlEncode(Request.QueryString["cid"]));
             switch (menu)
             {
                 case "del":
-                    M_CartPros CPinfon = Cll.GetCartProByid(cid);
+                    M_CartPros CPinfon = Cll.GetCartProByid(cartlineid);
                     int CPinfocatid = CPinfon.CartID;
                     int CPinfoprona = CPinfon.Pronum;
                     M_Cart Cartinfon = ACl.GetCartByid(CPinfocatid);
@@ -587,14 +587,14 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                     Cartinfo.AllMoney = Cartinfon.AllMoney - CPinfon.AllMoney;
                     Cartinfo.Pronum = PValCount;
                     ACl.Update(Cartinfo);
-                    Cll.DeleteByID(cid);
-                    message = message17 + cid + message19;
+                    Cll.DeleteByID(cartlineid);
+                    message = message17 + cartlineid + message19;
                     Response.Redirect("ShopCar.aspx?message=" + message + "&ProClass=" + ProClass.Value);
                     break;
                 case "edit":
                     break;
                 case "editok":
-                    message = message18 + cid + message19;
+                    message = message18 + cartlineid + message19;
                     Response.Redirect("ShopCar.aspx?message=" + message + "&ProClass=" + ProClass.Value);
                     break;
             }
@@ -630,16 +630,16 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
         int proidd = DataConverter.CLng(proid);
         M_Products probyid = bll.GetproductByid(proidd);
         string imghtml = "";
-        string thumbnails = probyid.Thumbnails;//图片的相对路径地址
-        if (!string.IsNullOrEmpty(thumbnails))
+        string thumbpath = probyid.Thumbnails;//图片的相对路径地址
+        if (!string.IsNullOrEmpty(thumbpath))
         {
-            thumbnails = thumbnails.ToLower();
+            thumbpath = thumbpath.ToLower();
         }
-        if (!string.IsNullOrEmpty(thumbnails))
+        if (!string.IsNullOrEmpty(thumbpath))
         {
-            if ((thumbnails.IndexOf(".gif") > -1) || (thumbnails.IndexOf(".jpg") > -1) || (thumbnails.IndexOf(".png") > -1))
+            if ((thumbpath.IndexOf(".gif") > -1) || (thumbpath.IndexOf(".jpg") > -1) || (thumbpath.IndexOf(".png") > -1))
             {
-                imghtml = "<img src=\"../../" + Server.HtmlEncode(thumbnails) + "\" width=60 height=45>";
+                imghtml = "<img src=\"../../" + Server.HtmlEncode(thumbpath) + "\" width=60 height=45>";
             }
             else
             {
@@ -671,21 +671,21 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
     {
         B_Promotions bpp = new B_Promotions();
         //获取当前商品选使用的促销方案
-        string projectstr = project.Value;
-        projectstr = projectstr.TrimEnd(',');
-        projectstr = projectstr.TrimStart(',');
+        string promolist = project.Value;
+        promolist = promolist.TrimEnd(',');
+        promolist = promolist.TrimStart(',');
         string selecthtml = "";
-        if (!string.IsNullOrEmpty(projectstr))
+        if (!string.IsNullOrEmpty(promolist))
         {
             selecthtml = "<select name=\"projiectjiage" + proid + "\">";
-            if (projectstr.IndexOf(",") > -1)
+            if (promolist.IndexOf(",") > -1)
             {
-                string[] promoids = projectstr.Split(',');
+                string[] promoids = promolist.Split(',');
                 for (int x = 0; x < promoids.Length; x++)
                 {
                     M_Promotions promoinfo = bpp.GetPromotionsByid(DataConverter.CLng(promoids[x]));
-                    string prolist = "," + promoinfo.PromoProlist + ",";
-                    if (prolist.IndexOf("," + proid + ",") > -1)
+                    string giftlist = "," + promoinfo.PromoProlist + ",";
+                    if (giftlist.IndexOf("," + proid + ",") > -1)
                     {
                         selecthtml = selecthtml + "<option value=" + promoinfo.Presentmoney + ">" + string.Format("{0:C}", promoinfo.Presentmoney) + "</option>";
                     }
@@ -693,9 +693,9 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
             }
             else
             {
-                M_Promotions promoinfo = bpp.GetPromotionsByid(DataConverter.CLng(projectstr));
-                string prolist = "," + promoinfo.PromoProlist + ",";
-                if (prolist.IndexOf("," + proid + ",") > -1)
+                M_Promotions promoinfo = bpp.GetPromotionsByid(DataConverter.CLng(promolist));
+                string giftlist = "," + promoinfo.PromoProlist + ",";
+                if (giftlist.IndexOf("," + proid + ",") > -1)
                 {
                     selecthtml = selecthtml + "<option value=" + promoinfo.Presentmoney + ">" + string.Format("{0:C}", promoinfo.Presentmoney) + "</option>";
                 }
@@ -727,8 +727,8 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
         if (type == "1")
         {
             //市场价
-            double marketprice = System.Math.Round(probyid.ShiPrice, 2);
-            result = marketprice.ToString();
+            double roundShiPrice = System.Math.Round(probyid.ShiPrice, 2);
+            result = roundShiPrice.ToString();
         }
         else if (type == "2")
         {
@@ -785,19 +785,19 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
     {
         int cids = DataConverter.CLng(cid);
         M_CartPros CParr = Cll.GetCartProByid(cids);
-        M_Products proinfo = bll.GetproductByid(CParr.ProID);
-        B_Scheme bscheme = new B_Scheme();
+        M_Products lineproduct = bll.GetproductByid(CParr.ProID);
+        B_Scheme schemebll = new B_Scheme();
         B_SchemeInfo scinfo = new B_SchemeInfo();
         DataTable agiotable = new DataTable();
         int zhekou = 100;
-        DataTable schemetable = bscheme.GetID(proinfo.ID.ToString());
+        DataTable schemetable = schemebll.GetID(lineproduct.ID.ToString());
         if (schemetable.Rows.Count > 0)
         {
             agiotable = scinfo.SelectAgioList(schemetable.Rows[0]["ID"].ToString(), CParr.Pronum);
         }
         else
         {
-            schemetable = bscheme.GetID(proinfo.ModelID.ToString());
+            schemetable = schemebll.GetID(lineproduct.ModelID.ToString());
             if (schemetable.Rows.Count > 0)
             {
                 agiotable = scinfo.SelectAgioList(schemetable.Rows[0]["ID"].ToString(), CParr.Pronum);
@@ -816,28 +816,28 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
         string result = "";
         M_CartPros CParr = Cll.GetCartProByid(cids);
         M_Products CPpro = bll.GetproductByid(CParr.ProID);
-        double allmoney = System.Math.Round(CParr.AllMoney, 2);//添加总价格
+        double linemoney = System.Math.Round(CParr.AllMoney, 2);//添加总价格
         if (CPpro.ProClass == 3)
         {
-            allmoney = CParr.Shijia * CParr.Pronum;
+            linemoney = CParr.Shijia * CParr.Pronum;
         }
         double projectschemes = DataConverter.CDouble(getproscheme(cid));
-        allmoney = allmoney * projectschemes * 0.1;
-        result = allmoney.ToString("F2");
+        linemoney = linemoney * projectschemes * 0.1;
+        result = linemoney.ToString("F2");
         return result;
     }
 
     //根据商品加载的时候查出价格并四精五入的准确性
     public string shijia(string jiage)
     {
-        double jia = DataConverter.CDouble(jiage);
-        double jiage2 = System.Math.Round(jia, 2);
-        string result = jiage2.ToString();
-        if (result.IndexOf(".") == -1)
+        double money = DataConverter.CDouble(jiage);
+        double roundmoney = System.Math.Round(money, 2);
+        string moneystr = roundmoney.ToString();
+        if (moneystr.IndexOf(".") == -1)
         {
-            result = result + ".00";
+            moneystr = moneystr + ".00";
         }
-        return result;
+        return moneystr;
     }
 
     private int SetProduct()
@@ -910,11 +910,11 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
             //积分商品
             ExpOrderMan expOrder = new ExpOrderMan();
             Dictionary<string, int> usepoint = expOrder.GetUserPoint();
-            int userpoint = 0;
+            int pointnow = 0;
             if (usepoint != null)
             {
-                userpoint = usepoint["userpoint"];
-                if (DataConverter.CDouble(alljifen.Text) > userpoint)
+                pointnow = usepoint["userpoint"];
+                if (DataConverter.CDouble(alljifen.Text) > pointnow)
                 {
                     ClientScript.RegisterClientScriptBlock(GetType(), "scri", "<script>alert('对不起,您积分不够,赶快去充值吧！');</script>");
                     return;
@@ -933,12 +933,12 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                     yhqpwd.Text = null;
                     return;
                 }
-                decimal ordercounted = EvreTix.Components.SiteConfig.ShopConfig.OrderNum;
+                decimal minordermoney = EvreTix.Components.SiteConfig.ShopConfig.OrderNum;
                 //确认费用
-                decimal ordercount = System.Convert.ToDecimal(alljiage.Text);
-                if (ordercount < ordercounted || ordercount < 0)//不够消费条件
+                decimal ordermoney = System.Convert.ToDecimal(alljiage.Text);
+                if (ordermoney < minordermoney || ordermoney < 0)//不够消费条件
                 {
-                    Response.Write("<script>alert('抱歉，您的订单没有达到系统最小订单金额[" + ordercounted + "]元，点此返回首页继续购物。');location.href=window.location.href;</script>");
+                    Response.Write("<script>alert('抱歉，您的订单没有达到系统最小订单金额[" + minordermoney + "]元，点此返回首页继续购物。');location.href=window.location.href;</script>");
                     return;
                 }
                 //进行消费扣取
@@ -1008,12 +1008,12 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
                 yhqpwd.Text = null;
                 return;
             }
-            decimal ordercounted = EvreTix.Components.SiteConfig.ShopConfig.OrderNum;
+            decimal minordermoney = EvreTix.Components.SiteConfig.ShopConfig.OrderNum;
             //确认费用
-            decimal ordercount = System.Convert.ToDecimal(alljiage.Text);
-            if (ordercount < ordercounted || ordercount < 0)//不够消费条件
+            decimal ordermoney = System.Convert.ToDecimal(alljiage.Text);
+            if (ordermoney < minordermoney || ordermoney < 0)//不够消费条件
             {
-                Response.Write("<script>alert('抱歉，您的订单没有达到系统最小订单金额[" + ordercounted + "]元，点此返回首页继续购物。');location.href=window.location.href;</script>");
+                Response.Write("<script>alert('抱歉，您的订单没有达到系统最小订单金额[" + minordermoney + "]元，点此返回首页继续购物。');location.href=window.location.href;</script>");
                 return;
             }
             //进行消费扣取
@@ -1071,11 +1071,11 @@ public partial class ShopCar : Page, System.Web.SessionState.IRequiresSessionSta
             //积分商品
             ExpOrderMan expOrder = new ExpOrderMan();
             Dictionary<string, int> usepoint = expOrder.GetUserPoint();
-            int userpoint = 0;
+            int pointnow = 0;
             if (usepoint != null)
             {
-                userpoint = usepoint["userpoint"];
-                if (DataConverter.CDouble(alljifen.Text) > userpoint)
+                pointnow = usepoint["userpoint"];
+                if (DataConverter.CDouble(alljifen.Text) > pointnow)
                 {
                     ClientScript.RegisterClientScriptBlock(GetType(), "scri", "<script>alert('对不起,您积分不够,赶快去充值吧！');</script>");
                     return;
