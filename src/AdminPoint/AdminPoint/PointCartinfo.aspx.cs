@@ -77,12 +77,12 @@ public partial class PointCartinfo : System.Web.UI.Page
 
         string msg30 = infotable.Rows[0]["message30"].ToString();
         string msg31 = infotable.Rows[0]["message31"].ToString();
-        string nulls = infotable.Rows[0]["message32"].ToString();
+        string guestName = infotable.Rows[0]["message32"].ToString();
 
         //取用户名的值
         if (username == null)
         {
-            username = nulls;
+            username = guestName;
 
         }
         //取系统信息
@@ -92,13 +92,13 @@ public partial class PointCartinfo : System.Web.UI.Page
         }
 
         EvreTix.BLL.B_Delivier bdelivier = new EvreTix.BLL.B_Delivier();
-        DataTable Delivierbll = bdelivier.GetDelivierAll();
-        Repeater2.DataSource = Delivierbll;
+        DataTable dtDelivier = bdelivier.GetDelivierAll();
+        Repeater2.DataSource = dtDelivier;
         Repeater2.DataBind();
 
         EvreTix.BLL.B_PayPlat bpayplat = new EvreTix.BLL.B_PayPlat();
-        DataTable Payplatbll = bpayplat.GetPayPlatAll();
-        Repeater3.DataSource = Payplatbll;
+        DataTable dtPayplat = bpayplat.GetPayPlatAll();
+        Repeater3.DataSource = dtPayplat;
         Repeater3.DataBind();
 
         M_UserInfo mif = buser.GetLogin();
@@ -111,33 +111,33 @@ public partial class PointCartinfo : System.Web.UI.Page
         {
             uid = DataConverter.CLng(dtUserrece.Rows[0]["id"].ToString());
         }
-        M_UserRecei mlis = userrecebll.GetSelect(uid);
-        if (mlis != null && mlis.ID > 0)
+        M_UserRecei mrecei = userrecebll.GetSelect(uid);
+        if (mrecei != null && mrecei.ID > 0)
         {
-            txtHuoName.Text = mlis.ReceivName;
-            Receiver.Value = mlis.ReceivName;
-            string[] ProvStr = mlis.Provinces.Split(' ');
+            txtHuoName.Text = mrecei.ReceivName;
+            Receiver.Value = mrecei.ReceivName;
+            string[] ProvStr = mrecei.Provinces.Split(' ');
             string CSStr = "";
             if (ProvStr != null && ProvStr.Length > 1)
             {
                 CSStr = ProvStr[0] + "省" + ProvStr[1] + "市";
             }
-            txtJiedao.Text = CSStr + mlis.Street;
-            Jiedao.Value = CSStr + mlis.Street;
-            txtEmail.Text = mlis.Email;
-            Email.Value = mlis.Email;
-            if (!string.IsNullOrEmpty(mlis.phone) && mlis.phone.Trim() != "-")
+            txtJiedao.Text = CSStr + mrecei.Street;
+            Jiedao.Value = CSStr + mrecei.Street;
+            txtEmail.Text = mrecei.Email;
+            Email.Value = mrecei.Email;
+            if (!string.IsNullOrEmpty(mrecei.phone) && mrecei.phone.Trim() != "-")
             {
-                txtPhone.Text = mlis.phone;
-                Phone.Value = mlis.phone;
+                txtPhone.Text = mrecei.phone;
+                Phone.Value = mrecei.phone;
             }
-            if (!string.IsNullOrEmpty(mlis.MobileNum))
+            if (!string.IsNullOrEmpty(mrecei.MobileNum))
             {
-                txtMobile.Text = mlis.MobileNum;
-                Mobile.Value = mlis.MobileNum;
+                txtMobile.Text = mrecei.MobileNum;
+                Mobile.Value = mrecei.MobileNum;
             }
-            txtZipCode.Text = mlis.Zipcode;
-            ZipCode.Value = mlis.Zipcode;
+            txtZipCode.Text = mrecei.Zipcode;
+            ZipCode.Value = mrecei.Zipcode;
         }
         //处理商品
         if (Pronum > 0 && pid > 0 && bll.GetProductByUid(pid).Rows.Count > 0)
@@ -225,7 +225,7 @@ public partial class PointCartinfo : System.Web.UI.Page
             int Pronums = 0;
             int Puserid = 0;
             //获取用户ID
-            if (username != nulls)
+            if (username != guestName)
             {
                 M_UserInfo ModelUser;
                 ModelUser = buser.GetUserByName(username);
@@ -238,13 +238,13 @@ public partial class PointCartinfo : System.Web.UI.Page
             {
                 string cartids = "";
                 cartids = "CT" + System.Convert.ToString(System.DateTime.Now.Year) + System.Convert.ToString(System.DateTime.Now.Month) + System.Convert.ToString(System.DateTime.Now.Day) + System.Convert.ToString(System.DateTime.Now.Hour) + System.Convert.ToString(System.DateTime.Now.Minute) + System.Convert.ToString(System.DateTime.Now.Second) + System.Convert.ToString(System.DateTime.Now.Millisecond);
-                string str2 = StringHelper.MD5A(cartids, 10, 6);
+                string codeMd5 = StringHelper.MD5A(cartids, 10, 6);
                 DateTime dt = DateTime.Now;
-                string str3 = dt.ToString();
-                string str4 = StringHelper.MD5A(str3, 5, 10);
+                string timeStr = dt.ToString();
+                string timeMd5 = StringHelper.MD5A(timeStr, 5, 10);
 
-                string str5 = StringHelper.MD5A(username, 5, 10);
-                Cookieid = str2 + "-" + str4 + "-" + str5;
+                string nameMd5 = StringHelper.MD5A(username, 5, 10);
+                Cookieid = codeMd5 + "-" + timeMd5 + "-" + nameMd5;
                 Response.Cookies["PointShopby"]["PointOrderNo"] = Cookieid;
                 Request.Cookies.Set(Response.Cookies["PointShopby"]);
             }
@@ -264,17 +264,17 @@ public partial class PointCartinfo : System.Web.UI.Page
                 pcart.AllMoney = 0;
                 pcart.Pronum = 0;
                 ACl.Add(pcart);
-                DataTable cartbll = ACl.FondCartno(CookieStr);
+                DataTable newcartdt = ACl.FondCartno(CookieStr);
 
-                if (cartbll != null && cartbll.Rows.Count > 0)
+                if (newcartdt != null && newcartdt.Rows.Count > 0)
                 {
-                    CID = DataConverter.CLng(cartbll.Rows[0]["id"].ToString());
-                    Username = cartbll.Rows[0]["Username"].ToString();
-                    Cartid = cartbll.Rows[0]["Cartid"].ToString();
-                    Userid = DataConverter.CLng(cartbll.Rows[0]["Userid"].ToString());
-                    Add_time = DataConverter.CDate(cartbll.Rows[0]["Addtime"].ToString());
-                    AllMoney = DataConverter.CDouble(cartbll.Rows[0]["AllMoney"].ToString());
-                    Pronums = DataConverter.CLng(cartbll.Rows[0]["Pronum"].ToString());
+                    CID = DataConverter.CLng(newcartdt.Rows[0]["id"].ToString());
+                    Username = newcartdt.Rows[0]["Username"].ToString();
+                    Cartid = newcartdt.Rows[0]["Cartid"].ToString();
+                    Userid = DataConverter.CLng(newcartdt.Rows[0]["Userid"].ToString());
+                    Add_time = DataConverter.CDate(newcartdt.Rows[0]["Addtime"].ToString());
+                    AllMoney = DataConverter.CDouble(newcartdt.Rows[0]["AllMoney"].ToString());
+                    Pronums = DataConverter.CLng(newcartdt.Rows[0]["Pronum"].ToString());
                 }
 
             }
@@ -298,9 +298,9 @@ public partial class PointCartinfo : System.Web.UI.Page
             //判断是否按批发价格来处理批发价格必须多一种价格
             int Pronum1 = Pronum;
             //取商品的原价格
-            double Cuprice1 = 0;
-            double Cuprice2 = 0;
-            double Cuprice3 = 0;
+            double tiernum1 = 0;
+            double tiernum2 = 0;
+            double tiernum3 = 0;
             //本次加入商品的金额
             double ProMoney = 0;
             double Shijia = 0;
@@ -328,63 +328,63 @@ public partial class PointCartinfo : System.Web.UI.Page
                         ErrMsg = msg2 + Pronum1 + "! ";
                     }
                 }
-                int isope = mpro.Wholesales;
-                string ope = mpro.Wholesalesinfo;
-                string[] opestr = ope.Split(',');
-                string price1 = "";
-                string price2 = "";
-                string price3 = "";
-                if (opestr != null && opestr.Length > 0)
+                int isWholesale = mpro.Wholesales;
+                string wholesaleinfo = mpro.Wholesalesinfo;
+                string[] tiers = wholesaleinfo.Split(',');
+                string tier1 = "";
+                string tier2 = "";
+                string tier3 = "";
+                if (tiers != null && tiers.Length > 0)
                 {
-                    price1 = opestr[0];
+                    tier1 = tiers[0];
                 }
-                if (opestr != null && opestr.Length > 1)
+                if (tiers != null && tiers.Length > 1)
                 {
-                    price2 = opestr[1];
+                    tier2 = tiers[1];
                 }
-                if (opestr != null && opestr.Length > 2)
+                if (tiers != null && tiers.Length > 2)
                 {
-                    price3 = opestr[2];
+                    tier3 = tiers[2];
                 }
-                string[] strprice1 = price1.Split('|');
-                string[] strprice2 = price2.Split('|');
-                string[] strprice3 = price3.Split('|');
-                if (strprice1 != null && strprice1.Length > 0)
+                string[] tierinfo1 = tier1.Split('|');
+                string[] tierinfo2 = tier2.Split('|');
+                string[] tierinfo3 = tier3.Split('|');
+                if (tierinfo1 != null && tierinfo1.Length > 0)
                 {
-                    Cuprice1 = DataConverter.CDouble(strprice1[0]);
+                    tiernum1 = DataConverter.CDouble(tierinfo1[0]);
                 }
-                if (strprice2 != null && strprice2.Length > 0)
+                if (tierinfo2 != null && tierinfo2.Length > 0)
                 {
-                    Cuprice2 = DataConverter.CDouble(strprice2[0]);
+                    tiernum2 = DataConverter.CDouble(tierinfo2[0]);
                 }
-                if (strprice3 != null && strprice3.Length > 0)
+                if (tierinfo3 != null && tierinfo3.Length > 0)
                 {
-                    Cuprice3 = DataConverter.CDouble(strprice3[0]);
+                    tiernum3 = DataConverter.CDouble(tierinfo3[0]);
                 }
-                if (isope == 1)
+                if (isWholesale == 1)
                 {
-                    if (Pronum1 < Cuprice3 || strprice3.Length < 2)//未设的批发档不会达到
+                    if (Pronum1 < tiernum3 || tierinfo3.Length < 2)//未设的批发档不会达到
                     {
-                        if (Pronum1 < Cuprice2 || strprice2.Length < 2)
+                        if (Pronum1 < tiernum2 || tierinfo2.Length < 2)
                         {
-                            if (Pronum1 < Cuprice1 || strprice1.Length < 2)
+                            if (Pronum1 < tiernum1 || tierinfo1.Length < 2)
                             {
                                 Shijia = DataConverter.CDouble(Shijia);
 
                             }
                             else
                             {
-                                Shijia = DataConverter.CDouble(strprice1[1]);
+                                Shijia = DataConverter.CDouble(tierinfo1[1]);
                             }
                         }
                         else
                         {
-                            Shijia = DataConverter.CDouble(strprice2[1]);
+                            Shijia = DataConverter.CDouble(tierinfo2[1]);
                         }
                     }
                     else
                     {
-                        Shijia = DataConverter.CDouble(strprice3[1]);
+                        Shijia = DataConverter.CDouble(tierinfo3[1]);
                     }
 
                 }
@@ -395,10 +395,10 @@ public partial class PointCartinfo : System.Web.UI.Page
                 Shijia = 0;
                 if (prolist.IndexOf(",") > -1)
                 {
-                    string[] aa = prolist.Split(new string[] { "," }, StringSplitOptions.None);
-                    for (int i = 0; i < aa.Length; i++)
+                    string[] bindids = prolist.Split(new string[] { "," }, StringSplitOptions.None);
+                    for (int i = 0; i < bindids.Length; i++)
                     {
-                        Shijia += bll.GetproductByid(DataConverter.CLng(aa[i])).LinPrice;
+                        Shijia += bll.GetproductByid(DataConverter.CLng(bindids[i])).LinPrice;
                     }
                 }
                 else
@@ -410,18 +410,18 @@ public partial class PointCartinfo : System.Web.UI.Page
             Shijia = Shijia - (Shijia * ((double)mpro.Recommend / 100));
             //计算金额:
             double cuAllmoney = Shijia * Pronum1;
-            int Proisave = mpro.Rateset;
-            double Prosave = mpro.Rate;
-            switch (Proisave)
+            int rateset = mpro.Rateset;
+            double prorate = mpro.Rate;
+            switch (rateset)
             {
                 case 1:
-                    ProMoney = cuAllmoney - cuAllmoney * (Prosave / 100);
+                    ProMoney = cuAllmoney - cuAllmoney * (prorate / 100);
                     break;
                 case 2:
                     ProMoney = cuAllmoney;
                     break;
                 case 3:
-                    ProMoney = cuAllmoney + cuAllmoney * (Prosave / 100);
+                    ProMoney = cuAllmoney + cuAllmoney * (prorate / 100);
                     break;
                 case 4:
                     ProMoney = cuAllmoney;
@@ -485,7 +485,7 @@ public partial class PointCartinfo : System.Web.UI.Page
                         inf = msg3 + ErrMsg + msg5;
 
                     }
-                    else if (mpro.Wholesales == 1 && Pronum1 >= Cuprice1)
+                    else if (mpro.Wholesales == 1 && Pronum1 >= tiernum1)
                     {
                         if (preupdate)
                         {
@@ -539,7 +539,7 @@ public partial class PointCartinfo : System.Web.UI.Page
                     inf = msg3 + ErrMsg + msg5;
 
                 }
-                else if (mpro.Wholesales == 1 && Pronum1 >= Cuprice1)
+                else if (mpro.Wholesales == 1 && Pronum1 >= tiernum1)
                 {
                     if (preupdate)
                     {
@@ -613,16 +613,16 @@ public partial class PointCartinfo : System.Web.UI.Page
             if (pttable.Rows.Count > 0)
             {
                 int cid = DataConverter.CLng(pttable.Rows[0]["id"]);
-                DataTable cartprobll = bpro.GetCartProCartID(cid);
+                DataTable cartprodt = bpro.GetCartProCartID(cid);
                 PagedDataSource PageDataSource = new PagedDataSource();
 
-                PageDataSource.DataSource = cartprobll.DefaultView;
+                PageDataSource.DataSource = cartprodt.DefaultView;
                 PageDataSource.AllowPaging = true;
                 PageDataSource.PageSize = 10;
                 PageDataSource.CurrentPageIndex = CurrentPage - 1;
                 cartinfo.DataSource = PageDataSource;
                 cartinfo.DataBind();
-                Allnum.Text = cartprobll.DefaultView.Count.ToString();
+                Allnum.Text = cartprodt.DefaultView.Count.ToString();
                 int num = PageDataSource.PageCount;
                 int UpPage = CurrentPage - 1;
                 int NextPage = CurrentPage + 1;
@@ -662,88 +662,88 @@ public partial class PointCartinfo : System.Web.UI.Page
 
 
                 //获取总金额
-                int n1 = cartprobll.Rows.Count;
+                int n1 = cartprodt.Rows.Count;
                 double AllMoneys = 0;
                 for (int i = 0; i < n1; i++)
                 {
                     //计算商品
-                    AllMoneys += Convert.ToDouble(cartprobll.Rows[i]["AllMoney"]);
+                    AllMoneys += Convert.ToDouble(cartprodt.Rows[i]["AllMoney"]);
                 }
                 AllMoneys = Math.Round(AllMoneys, 2);
-                string Str1 = AllMoneys.ToString();
-                if (Str1.IndexOf(".") == -1)
+                string allMoneyStr = AllMoneys.ToString();
+                if (allMoneyStr.IndexOf(".") == -1)
                 {
-                    Str1 += ".00";
+                    allMoneyStr += ".00";
                 }
-                alljiage.Text = Str1;
-                alljiage2.Text = Str1;
+                alljiage.Text = allMoneyStr;
+                alljiage2.Text = allMoneyStr;
 
 
-                string projectname = "";
+                string proPreferential = "";
                 //订单优惠
-                string project1 = "";
-                string str2 = "";
-                string str1 = "";
-                for (int i = 0; i < cartprobll.Rows.Count; i++)
+                string orderPreferential = "";
+                string promoids = "";
+                string giftpros = "";
+                for (int i = 0; i < cartprodt.Rows.Count; i++)
                 {
-                    int Proid2 = DataConverter.CLng(cartprobll.Rows[i]["ProID"].ToString());
+                    int Proid2 = DataConverter.CLng(cartprodt.Rows[i]["ProID"].ToString());
                     M_Product mpx = bll.GetproductByid(Proid2);
-                    int prokai = mpx.ProjectType;
-                    switch (prokai)
+                    int protype = mpx.ProjectType;
+                    switch (protype)
                     {
 
                         case (2)://指定商品送商品
-                            projectname += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　买 " + mpx.ProjectPronum + " 件" + mpx.Proname + " 可以送一件" + mpx.Proname + "</font></ul>";
+                            proPreferential += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　买 " + mpx.ProjectPronum + " 件" + mpx.Proname + " 可以送一件" + mpx.Proname + "</font></ul>";
                             break;
 
                         case (3)://指定商品送同一商品类
-                            projectname += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　买 " + mpx.ProjectPronum + " 件" + mpx.Proname + " 可以送一件" + mpx.PesentNames + "</font></ul>";
+                            proPreferential += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　买 " + mpx.ProjectPronum + " 件" + mpx.Proname + " 可以送一件" + mpx.PesentNames + "</font></ul>";
                             break;
 
                         case (4)://指定商品送指定商品
-                            projectname += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　送 " + mpx.ProjectPronum + " 件同样商品:" + mpx.Proname + "</font></ul>";
+                            proPreferential += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　送 " + mpx.ProjectPronum + " 件同样商品:" + mpx.Proname + "</font></ul>";
                             break;
 
                         case (5)://指定商品送指定商品类
-                            projectname += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　送 " + mpx.ProjectPronum + " 件" + mpx.PesentNames + "</font></ul>";
+                            proPreferential += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　送 " + mpx.ProjectPronum + " 件" + mpx.PesentNames + "</font></ul>";
                             break;
 
                         case (6)://加价送商品
 
-                            projectname += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　加 " + mpx.ProjectMoney + " 元钱 送一件" + mpx.PesentNames + "</font></ul>";
+                            proPreferential += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　加 " + mpx.ProjectMoney + " 元钱 送一件" + mpx.PesentNames + "</font></ul>";
                             break;
 
                         case (7)://满额送商品
-                            projectname += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　满 " + mpx.ProjectMoney + " 元钱 送一件" + mpx.PesentNames + "</font></ul>";
+                            proPreferential += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　满 " + mpx.ProjectMoney + " 元钱 送一件" + mpx.PesentNames + "</font></ul>";
                             break;
 
                     }
                     //根据商品购买数量赠送对应数量的积分值start
-                    if (mpx.IntegralNum > 0 && mpx.IntegralNum <= DataConverter.CLng(cartprobll.Rows[i]["Pronum"].ToString()))
+                    if (mpx.IntegralNum > 0 && mpx.IntegralNum <= DataConverter.CLng(cartprodt.Rows[i]["Pronum"].ToString()))
                     {
-                        projectname += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　购买" + mpx.IntegralNum + "件 " + mpx.Proname + " 可以得到 " + mpx.Integral + " 积分</font></ul>";
-                        integral += DataConverter.CLng(cartprobll.Rows[i]["Pronum"]) / mpx.IntegralNum * mpx.Integral;
+                        proPreferential += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　购买" + mpx.IntegralNum + "件 " + mpx.Proname + " 可以得到 " + mpx.Integral + " 积分</font></ul>";
+                        integral += DataConverter.CLng(cartprodt.Rows[i]["Pronum"]) / mpx.IntegralNum * mpx.Integral;
                     }
                     //根据商品购买数量赠送对应数量的积分值end
 
                     B_Promotions bpromot = new B_Promotions();
-                    string Str = mpx.Preset;
-                    string[] StrArr = Str.Split(new string[] { "," }, StringSplitOptions.None);
-                    string projectstr = "";
+                    string presets = mpx.Preset;
+                    string[] StrArr = presets.Split(new string[] { "," }, StringSplitOptions.None);
+                    string promoword = "";
                     for (int j = 0; j < StrArr.Length; j++)
                     {
-                        string bb = "," + str2 + ",";
-                        if (bb.IndexOf("," + StrArr[j] + ",") == -1)
+                        string promoidstr = "," + promoids + ",";
+                        if (promoidstr.IndexOf("," + StrArr[j] + ",") == -1)
                         {
-                            str2 = str2 + StrArr[j] + ",";
+                            promoids = promoids + StrArr[j] + ",";
                             M_Promotions m = bpromot.GetPromotionsByid(DataConverter.CLng(StrArr[j]));
                             double Pricetop = m.Pricetop;
                             double Priceend = m.Priceend;
-                            int getpres = m.GetPresent;
-                            double presmon = m.Presentmoney;
-                            int integrals = m.IntegralTure;
+                            int presentflag = m.GetPresent;
+                            double presentmoney = m.Presentmoney;
+                            int integralture = m.IntegralTure;
                             int Integral = m.Integral;
-                            string proname1 = m.PromoProlist;
+                            string promoprolist = m.PromoProlist;
 
                             DateTime promostart = m.Promostart;
                             DateTime promoend = m.Promoend;
@@ -751,22 +751,22 @@ public partial class PointCartinfo : System.Web.UI.Page
                             {
                                 if (Pricetop < AllMoneys && Priceend > AllMoneys)
                                 {
-                                    if (!string.IsNullOrEmpty(proname1))
+                                    if (!string.IsNullOrEmpty(promoprolist))
                                     {
 
-                                        projectstr = "可以获得下礼品中任一款";
-                                        if (!string.IsNullOrEmpty(proname1))
+                                        promoword = "可以获得下礼品中任一款";
+                                        if (!string.IsNullOrEmpty(promoprolist))
                                         {
-                                            if (proname1.IndexOf(",") > -1)
+                                            if (promoprolist.IndexOf(",") > -1)
                                             {
-                                                string[] str3 = proname1.Split(new string[] { "," }, StringSplitOptions.None);
-                                                for (int c = 0; c < str3.Length; c++)
+                                                string[] giftids = promoprolist.Split(new string[] { "," }, StringSplitOptions.None);
+                                                for (int c = 0; c < giftids.Length; c++)
                                                 {
 
-                                                    string str4 = "," + str1 + ",";
-                                                    if (str4.IndexOf("," + str3[c] + ",") == -1)
+                                                    string giftprostr = "," + giftpros + ",";
+                                                    if (giftprostr.IndexOf("," + giftids[c] + ",") == -1)
                                                     {
-                                                        str1 = str1 + str3[c] + ",";
+                                                        giftpros = giftpros + giftids[c] + ",";
                                                     }
 
 
@@ -774,35 +774,35 @@ public partial class PointCartinfo : System.Web.UI.Page
                                             }
                                             else
                                             {
-                                                string str4 = "," + str1 + ",";
-                                                if (str4.IndexOf("," + proname1 + ",") == -1)
+                                                string giftprostr = "," + giftpros + ",";
+                                                if (giftprostr.IndexOf("," + promoprolist + ",") == -1)
                                                 {
-                                                    str1 = str1 + proname1 + ",";
+                                                    giftpros = giftpros + promoprolist + ",";
                                                 }
                                             }
                                         }
 
 
                                     }
-                                    if (presmon > 0 && getpres == 1)
+                                    if (presentmoney > 0 && presentflag == 1)
                                     {
-                                        projectstr = "可以" + string.Format("{0:C}", presmon) + "元超值换购以下礼品中任一款";
+                                        promoword = "可以" + string.Format("{0:C}", presentmoney) + "元超值换购以下礼品中任一款";
 
                                     }
 
-                                    if (integrals == 1)
+                                    if (integralture == 1)
                                     {
-                                        if (!string.IsNullOrEmpty(projectstr))
+                                        if (!string.IsNullOrEmpty(promoword))
                                         {
-                                            projectstr = projectstr + "并";
+                                            promoword = promoword + "并";
                                         }
-                                        projectstr = projectstr + "获得 " + Integral + " 积分";
+                                        promoword = promoword + "获得 " + Integral + " 积分";
                                         integral += Integral;
                                     }
 
-                                    if (!string.IsNullOrEmpty(projectstr))
+                                    if (!string.IsNullOrEmpty(promoword))
                                     {
-                                        project1 += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　" + Pricetop + "≤订单总价格＜" + Priceend + " 可享受 [" + m.Promoname + "]: " + projectstr + "</font></ul>";
+                                        orderPreferential += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　" + Pricetop + "≤订单总价格＜" + Priceend + " 可享受 [" + m.Promoname + "]: " + promoword + "</font></ul>";
 
                                     }
 
@@ -814,24 +814,24 @@ public partial class PointCartinfo : System.Web.UI.Page
 
 
                 }
-                project.Value = str2;
+                project.Value = promoids;
                 jifen.Value = integral.ToString();
 
-                if (cartprobll != null && cartprobll.Rows.Count > 0)
+                if (cartprodt != null && cartprodt.Rows.Count > 0)
                 {
-                    hfproclass.Value = cartprobll.Rows[0]["proclass"].ToString();
+                    hfproclass.Value = cartprodt.Rows[0]["proclass"].ToString();
                 }
 
-                str1 = str1.TrimStart(',');
-                str1 = str1.TrimEnd(',');
+                giftpros = giftpros.TrimStart(',');
+                giftpros = giftpros.TrimEnd(',');
 
-                if (!string.IsNullOrEmpty(str1))
+                if (!string.IsNullOrEmpty(giftpros))
                 {
-                    DataTable dt2 = bll.Souchprolist(str1);
+                    DataTable dt2 = bll.Souchprolist(giftpros);
                     Repeater1.DataSource = dt2.DefaultView;
                     Repeater1.DataBind();
                 }
-                Label2.InnerHtml = projectname + project1;
+                Label2.InnerHtml = proPreferential + orderPreferential;
 
             }
 
@@ -845,15 +845,15 @@ public partial class PointCartinfo : System.Web.UI.Page
         {
             case "del":
                 M_CartPro modelcpro = Cll.GetCartProByid(cids);
-                int Pid = modelcpro.CartID;
+                int fcartid = modelcpro.CartID;
                 int Pnum = modelcpro.Pronum;
-                M_Cart modelcart = ACl.GetCartByid(Pid);
+                M_Cart modelcart = ACl.GetCartByid(fcartid);
                 if (Request.Cookies["PointShopby"] == null || modelcart.Cartid != Request.Cookies["PointShopby"]["PointOrderNo"])
                 {
                     break;//只删除本访客购物车(PointShopby)中的商品
                 }
-                int copnum = modelcart.Pronum;
-                int currentpronum = copnum - Pnum;
+                int cartcount = modelcart.Pronum;
+                int currentpronum = cartcount - Pnum;
                 if (currentpronum < 0)
                 {
                     currentpronum = 0;
@@ -923,7 +923,7 @@ public partial class PointCartinfo : System.Web.UI.Page
     }
 
 
-    #region zhucounction
+    #region 购物车显示格式化
     /// <summary>
     /// 返回商品的图片
     /// </summary>
@@ -931,21 +931,21 @@ public partial class PointCartinfo : System.Web.UI.Page
     /// <returns></returns>
     public string getproimg(string proid)
     {
-        int aa = DataConverter.CLng(proid);
-        M_Product mp = bll.GetproductByid(aa);
-        string prostr = "";
+        int proId = DataConverter.CLng(proid);
+        M_Product mp = bll.GetproductByid(proId);
+        string imghtml = "";
         string proimg = mp.Thumbnails;
-        string dd = EvreTix.Components.SiteConfig.SiteInfo.SiteUrl;
-        if (dd.Substring(dd.Length - 1) == "/")
+        string siteurl = EvreTix.Components.SiteConfig.SiteInfo.SiteUrl;
+        if (siteurl.Substring(siteurl.Length - 1) == "/")
         {
-            dd = dd.Substring(0, dd.Length - 1);
+            siteurl = siteurl.Substring(0, siteurl.Length - 1);
         }
-        if (dd.LastIndexOf('\\') > -1)
+        if (siteurl.LastIndexOf('\\') > -1)
         {
-            dd = dd.Substring(0, dd.Length - 1);
+            siteurl = siteurl.Substring(0, siteurl.Length - 1);
         }
 
-        dd = dd + "/Shop.aspx?ItemID=" + proid;
+        siteurl = siteurl + "/Shop.aspx?ItemID=" + proid;
         if (!string.IsNullOrEmpty(proimg))
         {
             proimg = proimg.ToLower();
@@ -954,18 +954,18 @@ public partial class PointCartinfo : System.Web.UI.Page
         {
             if (proimg.IndexOf(".gif") > -1 || proimg.IndexOf(".jpg") > -1 || proimg.IndexOf(".png") > -1)
             {
-                prostr = "<a href='" + dd + "'  target='_blank'><img src=../../" + proimg + " width=60 height=45></a>";
+                imghtml = "<a href='" + siteurl + "'  target='_blank'><img src=../../" + proimg + " width=60 height=45></a>";
             }
             else
             {
-                prostr = "<a href='" + dd + "'  target='_blank'><img src=../../UploadFiles/nopic.gif width=60 height=45></a>";
+                imghtml = "<a href='" + siteurl + "'  target='_blank'><img src=../../UploadFiles/nopic.gif width=60 height=45></a>";
             }
         }
         else
         {
-            prostr = "<a href='" + dd + "'  target='_blank'><img src=../../UploadFiles/nopic.gif width=60 height=45></a>";
+            imghtml = "<a href='" + siteurl + "'  target='_blank'><img src=../../UploadFiles/nopic.gif width=60 height=45></a>";
         }
-        return prostr;
+        return imghtml;
 
     }
     /// <summary>
@@ -975,9 +975,9 @@ public partial class PointCartinfo : System.Web.UI.Page
     /// <returns></returns>
     public string GetProtype(string id)
     {
-        int aa = DataConverter.CLng(id);
+        int proId = DataConverter.CLng(id);
 
-        if (bll.GetproductByid(aa).Priority == 1 && bll.GetproductByid(aa).Propeid > 0)
+        if (bll.GetproductByid(proId).Priority == 1 && bll.GetproductByid(proId).Propeid > 0)
         {
             return "<font color=green>[绑]</font>";
         }
@@ -986,56 +986,56 @@ public partial class PointCartinfo : System.Web.UI.Page
     public string Getprojectjia(string proid)
     {
         EvreTix.BLL.B_Promotions bpromot = new EvreTix.BLL.B_Promotions();
-        string project = this.project.Value;
-        project = project.TrimEnd(',').TrimStart(',');
-        string str2 = "";
-        if (!string.IsNullOrEmpty(project))
+        string promolist = this.project.Value;
+        promolist = promolist.TrimEnd(',').TrimStart(',');
+        string selecthtml = "";
+        if (!string.IsNullOrEmpty(promolist))
         {
-            str2 = "<select name=\"projiectjiage" + proid + "\">";
-            if (project.IndexOf(",") > -1)
+            selecthtml = "<select name=\"projiectjiage" + proid + "\">";
+            if (promolist.IndexOf(",") > -1)
             {
-                string[] aa = project.Split(new string[] { "," }, StringSplitOptions.None);
-                for (int i = 0; i < aa.Length; i++)
+                string[] promoids = promolist.Split(new string[] { "," }, StringSplitOptions.None);
+                for (int i = 0; i < promoids.Length; i++)
                 {
-                    EvreTix.Model.M_Promotions mpro = bpromot.GetPromotionsByid(DataConverter.CLng(aa[i]));
+                    EvreTix.Model.M_Promotions mpro = bpromot.GetPromotionsByid(DataConverter.CLng(promoids[i]));
 
-                    string str = "," + mpro.PromoProlist + ",";
-                    if (str.IndexOf("," + proid + ",") > -1)
+                    string giftlist = "," + mpro.PromoProlist + ",";
+                    if (giftlist.IndexOf("," + proid + ",") > -1)
                     {
-                        str2 += "<option value=" + mpro.Presentmoney + ">" + string.Format("{0:C}", mpro.Presentmoney) + "</option>";
+                        selecthtml += "<option value=" + mpro.Presentmoney + ">" + string.Format("{0:C}", mpro.Presentmoney) + "</option>";
                     }
                 }
             }
             else
             {
-                EvreTix.Model.M_Promotions mpro = bpromot.GetPromotionsByid(DataConverter.CLng(project));
-                string str = "," + mpro.PromoProlist + ",";
-                if (str.IndexOf("," + proid + ",") > -1)
+                EvreTix.Model.M_Promotions mpro = bpromot.GetPromotionsByid(DataConverter.CLng(promolist));
+                string giftlist = "," + mpro.PromoProlist + ",";
+                if (giftlist.IndexOf("," + proid + ",") > -1)
                 {
-                    str2 += "<option value=" + mpro.Presentmoney + ">" + string.Format("{0:C}", mpro.Presentmoney) + "</option>";
+                    selecthtml += "<option value=" + mpro.Presentmoney + ">" + string.Format("{0:C}", mpro.Presentmoney) + "</option>";
                 }
             }
-            str2 += "</select>";
+            selecthtml += "</select>";
         }
-        return str2;
+        return selecthtml;
     }
 
 
     public string getProUnit(string proid)
     {
-        int aa = DataConverter.CLng(proid);
-        M_Product mp = bll.GetproductByid(aa);
+        int proId = DataConverter.CLng(proid);
+        M_Product mp = bll.GetproductByid(proId);
         return mp.ProUnit;
     }
     public string getjiage(string proclass, string type, string proid)
     {
-        int aa = DataConverter.CLng(proid);
-        M_Product mp = bll.GetproductByid(aa);
+        int proId = DataConverter.CLng(proid);
+        M_Product mp = bll.GetproductByid(proId);
         string jiage = "";
         if (type == "1")
         {
-            double dd = Math.Round(mp.ShiPrice, 2);
-            jiage = dd.ToString();
+            double roundShiPrice = Math.Round(mp.ShiPrice, 2);
+            jiage = roundShiPrice.ToString();
 
         }
         else if (type == "2")
@@ -1062,26 +1062,26 @@ public partial class PointCartinfo : System.Web.UI.Page
     /// <returns></returns>
     public string formatnewstype(string proid)
     {
-        int aa = DataConverter.CLng(proid);
-        M_Product mp = bll.GetproductByid(aa);
-        int i = mp.ProClass;
-        string Strphtml = "";
+        int proId = DataConverter.CLng(proid);
+        M_Product mp = bll.GetproductByid(proId);
+        int pclass = mp.ProClass;
+        string classhtml = "";
 
-        if (i == 2)
+        if (pclass == 2)
         {
-            Strphtml = "<font color=red>" + infotable.Rows[0]["message20"].ToString() + "</font>";
+            classhtml = "<font color=red>" + infotable.Rows[0]["message20"].ToString() + "</font>";
 
         }
-        else if (i == 1)
+        else if (pclass == 1)
         {
-            Strphtml = "<font color=blue>" + infotable.Rows[0]["message21"].ToString() + "</font>";
+            classhtml = "<font color=blue>" + infotable.Rows[0]["message21"].ToString() + "</font>";
         }
-        else if (i == 3)
+        else if (pclass == 3)
         {
-            Strphtml = "<font color=blue>" + infotable.Rows[0]["message33"].ToString() + "</font>";
+            classhtml = "<font color=blue>" + infotable.Rows[0]["message33"].ToString() + "</font>";
         }
 
-        return Strphtml;
+        return classhtml;
 
     }
 
@@ -1090,81 +1090,81 @@ public partial class PointCartinfo : System.Web.UI.Page
     {
         int cids = DataConverter.CLng(cid);
         M_CartPro mcartpro = Cll.GetCartProByid(cids);
-        M_Product mpp = bll.GetproductByid(mcartpro.ProID);
+        M_Product lineproduct = bll.GetproductByid(mcartpro.ProID);
         EvreTix.BLL.B_Scheme bscheme = new EvreTix.BLL.B_Scheme();
         EvreTix.BLL.B_SchemeInfo bschemeinfo = new EvreTix.BLL.B_SchemeInfo();
-        DataTable schemed = new DataTable();
-        int returnStr = 0;
-        DataTable dt = bscheme.GetID(mpp.ID.ToString());
+        DataTable agiotable = new DataTable();
+        int agio = 0;
+        DataTable dt = bscheme.GetID(lineproduct.ID.ToString());
         if (dt.Rows.Count > 0)
         {
-            schemed = bschemeinfo.SelectAgioList(dt.Rows[0]["ID"].ToString(), mcartpro.Pronum);
+            agiotable = bschemeinfo.SelectAgioList(dt.Rows[0]["ID"].ToString(), mcartpro.Pronum);
         }
         else
         {
-            dt = bscheme.GetID(mpp.ModelID.ToString());
+            dt = bscheme.GetID(lineproduct.ModelID.ToString());
             if (dt.Rows.Count > 0)
             {
-                schemed = bschemeinfo.SelectAgioList(dt.Rows[0]["ID"].ToString(), mcartpro.Pronum);
+                agiotable = bschemeinfo.SelectAgioList(dt.Rows[0]["ID"].ToString(), mcartpro.Pronum);
             }
         }
-        if (schemed.Rows.Count > 0)
+        if (agiotable.Rows.Count > 0)
         {
-            returnStr = DataConverter.CLng(schemed.Rows[0]["SIAgio"].ToString());
+            agio = DataConverter.CLng(agiotable.Rows[0]["SIAgio"].ToString());
         }
-        return (returnStr / 10.0).ToString();
+        return (agio / 10.0).ToString();
 
     }
 
     public string getprojia(string cid)
     {
         int cids = DataConverter.CLng(cid);
-        string xj = "";
+        string projiastr = "";
         M_CartPro mcartpro = Cll.GetCartProByid(cids);
-        M_Product mpp = bll.GetproductByid(mcartpro.ProID);
-        double rate = DataConverter.CDouble(mpp.Rate);//取得该商品的销售税率
-        if (mpp.Rateset != 3) rate = mpp.Rateset == 1 ? -rate : 0;//同加入购物车:1减去税率,3加上税率,其余不计
+        M_Product lineproduct = bll.GetproductByid(mcartpro.ProID);
+        double rate = DataConverter.CDouble(lineproduct.Rate);//取得该商品的销售税率
+        if (lineproduct.Rateset != 3) rate = lineproduct.Rateset == 1 ? -rate : 0;//同加入购物车:1减去税率,3加上税率,其余不计
 
 
         double shopruku = 0.01;//商城入库折扣 若不需入库折扣 则为1 （利润翻倍）
         double Allmoney = Math.Round(mcartpro.Shijia * mcartpro.Pronum + mcartpro.Shijia * mcartpro.Pronum * rate * shopruku, 2);//计算出商品总金额
-        if (mpp.ProClass == 3)
+        if (lineproduct.ProClass == 3)
         {
             Allmoney = mcartpro.Shijia * mcartpro.Pronum;
 
         }
         //会员的方案折扣取得
 
-        double scher = double.Parse(getproscheme(cid));
+        double agio = double.Parse(getproscheme(cid));
         //根据会员的方案和购买商品的数量总和来取得折扣值
-        if (scher > 0)
+        if (agio > 0)
         {
-            Allmoney = Allmoney * scher * 0.1;
+            Allmoney = Allmoney * agio * 0.1;
         }
 
-        xj = Allmoney.ToString();
-        if (xj.IndexOf(".") == -1)
+        projiastr = Allmoney.ToString();
+        if (projiastr.IndexOf(".") == -1)
         {
-            xj += ".00";
+            projiastr += ".00";
 
 
         }
 
-        return xj;
+        return projiastr;
     }
 
     public string shijia(string jiage)
     {
-        double ss = DataConverter.CDouble(jiage);
-        double ss2 = Math.Round(ss, 2);
-        string cd = ss2.ToString();
-        if (cd.IndexOf(".") == -1)
+        double money = DataConverter.CDouble(jiage);
+        double roundmoney = Math.Round(money, 2);
+        string moneystr = roundmoney.ToString();
+        if (moneystr.IndexOf(".") == -1)
         {
-            cd += ".00";
+            moneystr += ".00";
 
 
         }
-        return cd;
+        return moneystr;
 
 
     }
@@ -1187,8 +1187,8 @@ public partial class PointCartinfo : System.Web.UI.Page
     protected void Button1_Click(object sender, EventArgs e)
     {
 
-        ExpOrderMan ACalc = new ExpOrderMan();
-        Dictionary<string, int> userExpDic = ACalc.GetUserPoint();
+        ExpOrderMan expOrder = new ExpOrderMan();
+        Dictionary<string, int> userExpDic = expOrder.GetUserPoint();
         int allScore = 0;
         if (userExpDic != null) allScore = userExpDic["userpoint"] + userExpDic["blogpoint"] + userExpDic["dizpoint"];
         if (userExpDic == null || DataConverter.CDouble(alljiage.Text) > allScore)//实际金额大于所有账户可用积分总和提示积分不够
@@ -1217,17 +1217,17 @@ public partial class PointCartinfo : System.Web.UI.Page
         double projectjiage = DataConverter.CDouble(Request.Form["projectjiage"]);
         if (prodectid > 0 && Getprojectjia(prodectid.ToString()).IndexOf("<option value=" + projectjiage + ">") > -1)//换购价须为页面为该礼品所列的价格
         {
-            string str11 = System.Web.HttpContext.Current.Request.Cookies["PointShopby"]["PointOrderNo"].ToString();
-            M_Product ooo = bll.GetproductByid(prodectid);
+            string giftcartno = System.Web.HttpContext.Current.Request.Cookies["PointShopby"]["PointOrderNo"].ToString();
+            M_Product giftinfo = bll.GetproductByid(prodectid);
             M_CartPro ifcartpro = new M_CartPro();
             ifcartpro.Addtime = System.DateTime.Now;
-            ifcartpro.CartID = DataConverter.CLng(ACl.FondCartno(str11).Rows[0]["ID"]);
+            ifcartpro.CartID = DataConverter.CLng(ACl.FondCartno(giftcartno).Rows[0]["ID"]);
             ifcartpro.ProID = prodectid;
             ifcartpro.Pronum = 1;
             ifcartpro.Shijia = projectjiage;
-            ifcartpro.Danwei = ooo.ProUnit;
+            ifcartpro.Danwei = giftinfo.ProUnit;
 
-            ifcartpro.Proname = ooo.Proname;
+            ifcartpro.Proname = giftinfo.Proname;
             ifcartpro.AllMoney = projectjiage;
             ifcartpro.Username = username;
             ifcartpro.Bindpro = "";
@@ -1236,7 +1236,7 @@ public partial class PointCartinfo : System.Web.UI.Page
         }
 
 
-        int statu = 0;
+        int soldoutnum = 0;
         string proname = "";
         int userid = 0;
         if (buser.GetLogin().UserName != null)
@@ -1249,8 +1249,8 @@ public partial class PointCartinfo : System.Web.UI.Page
         {
             username = "";
         }
-        string Check = System.Web.HttpContext.Current.Request.Cookies["PointShopby"]["PointOrderNo"];
-        DataTable dt2 = ACl.FondCartno(Check);
+        string cartno = System.Web.HttpContext.Current.Request.Cookies["PointShopby"]["PointOrderNo"];
+        DataTable dt2 = ACl.FondCartno(cartno);
         if (dt2.Rows.Count > 0)
         {
             int cid = DataConverter.CLng(dt2.Rows[0]["id"]);
@@ -1259,19 +1259,19 @@ public partial class PointCartinfo : System.Web.UI.Page
             {
                 int pronum = DataConverter.CLng(dt3.Rows[i]["Pronum"]);
                 int proid = DataConverter.CLng(dt3.Rows[i]["ProID"]);
-                M_Product mm = bll.GetproductByid(proid);
-                int allowed = mm.Allowed;
-                if (mm.JisuanFs == 1 && allowed == 0)
+                M_Product stockpro = bll.GetproductByid(proid);
+                int allowed = stockpro.Allowed;
+                if (stockpro.JisuanFs == 1 && allowed == 0)
                 {
-                    int Nprostock = mm.Stock - pronum;
+                    int Nprostock = stockpro.Stock - pronum;
                     if (Nprostock < 0)
                     {
-                        statu++;
+                        soldoutnum++;
                         proname += dt3.Rows[i]["Proname"] + "、";
                     }
                 }
             }
-            if (statu == 0)
+            if (soldoutnum == 0)
             {
                 int cid1 = DataConverter.CLng(dt2.Rows[0]["id"].ToString());
                 double AllMoney = DataConverter.CDouble(dt2.Rows[0]["AllMoney"].ToString());
@@ -1345,11 +1345,11 @@ public partial class PointCartinfo : System.Web.UI.Page
                     {
                         int borderid = DataConverter.CLng(dtOrder.Rows[0]["id"]);
                         int mcartid = DataConverter.CLng(dt2.Rows[0]["id"]);
-                        DataTable cartprobll1 = Cll.GetCartProCartID(mcartid);
-                        for (int j = 0; j < cartprobll1.Rows.Count; j++)
+                        DataTable cartprodt = Cll.GetCartProCartID(mcartid);
+                        for (int j = 0; j < cartprodt.Rows.Count; j++)
                         {
-                            int Pronum2 = DataConverter.CLng(cartprobll1.Rows[j]["Pronum"].ToString());
-                            int Proid3 = DataConverter.CLng(cartprobll1.Rows[j]["ProID"].ToString());
+                            int Pronum2 = DataConverter.CLng(cartprodt.Rows[j]["Pronum"].ToString());
+                            int Proid3 = DataConverter.CLng(cartprodt.Rows[j]["ProID"].ToString());
                             M_Product mspro = bll.GetproductByid(Proid3);
                             Integral += mspro.Integral;
                             if (mspro.JisuanFs == 1)
@@ -1374,9 +1374,9 @@ public partial class PointCartinfo : System.Web.UI.Page
 
                                 if (dr["FieldType"].ToString() == "FileType")
                                 {
-                                    string[] nstr = dr["Content"].ToString().Split(',');
-                                    bool isbig = EvreTix.Common.DataConverter.CBool(nstr[0].Split('=')[1]);
-                                    string bigfieldName = nstr[1].Split('=')[1];
+                                    string[] attrs = dr["Content"].ToString().Split(',');
+                                    bool isbig = EvreTix.Common.DataConverter.CBool(attrs[0].Split('=')[1]);
+                                    string bigfieldName = attrs[1].Split('=')[1];
 
                                     if (isbig && bigfieldName != "")
                                     {
@@ -1389,9 +1389,9 @@ public partial class PointCartinfo : System.Web.UI.Page
                                 }
                                 if (dr["FieldType"].ToString() == "MultiPicType")
                                 {
-                                    string[] nstr = dr["Content"].ToString().Split(',');
-                                    bool isthumb = EvreTix.Common.DataConverter.CBool(nstr[0].Split('=')[1]);
-                                    string thumbfieldname = nstr[1].Split('=')[1];
+                                    string[] attrs = dr["Content"].ToString().Split(',');
+                                    bool isthumb = EvreTix.Common.DataConverter.CBool(attrs[0].Split('=')[1]);
+                                    string thumbfieldname = attrs[1].Split('=')[1];
                                     if (isthumb && thumbfieldname != "")
                                     {
                                         DataRow dr1 = dt1.NewRow();
@@ -1454,14 +1454,14 @@ public partial class PointCartinfo : System.Web.UI.Page
     }
     protected string getprono(string poid)
     {
-        int aa = DataConverter.CLng(poid);
-        M_Product mp = bll.GetproductByid(aa);
+        int proId = DataConverter.CLng(poid);
+        M_Product mp = bll.GetproductByid(proId);
         return mp.ProCode;
     }
     protected string getproinfo(string poid)
     {
-        int aa = DataConverter.CLng(poid);
-        M_Product mp = bll.GetproductByid(aa);
+        int proId = DataConverter.CLng(poid);
+        M_Product mp = bll.GetproductByid(proId);
         return mp.Proinfo;
     }
 }
