@@ -230,16 +230,16 @@ public class WebShop_UserCartOne : System.Web.UI.Page
         #region 添加商品到购物车
         if ((ProCount > 0) && (ProId > 0) && (bll.GetProductByUid(ProId).Rows.Count > 0))
         {
-            M_Product proid1 = bll.GetproductByid(ProId);
-            M_Cart macrt2 = new M_Cart();
+            M_Product addpro = bll.GetproductByid(ProId);
+            M_Cart addcart = new M_Cart();
             M_CartPro mpro = new M_CartPro();
             if (!IsPostBack)
             {
-                hfproclass.Value = proid1.ProClass.ToString();
+                hfproclass.Value = addpro.ProClass.ToString();
             }
             #region 绑定商品验证
-            int bindProNum = proid1.Propeid;
-            if (proid1.Priority == 1 && proid1.Propeid > 0)
+            int bindProNum = addpro.Propeid;
+            if (addpro.Priority == 1 && addpro.Propeid > 0)
             {
                 if (bindProNum > 0)
                 {
@@ -296,10 +296,10 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                 bindList = "";
             }
             #endregion
-            int CartUserID = 0;
+            int CartRowid = 0;
             string CartUser = "";
             string CartCno = "";
-            int CartUserIDm = 0;
+            int CartUserid = 0;
             DateTime CartDate;
             double CartAll = 0;
             int CartPronum = 0;
@@ -317,137 +317,137 @@ public class WebShop_UserCartOne : System.Web.UI.Page
 
                 string code = "";
                 code = "CT" + System.Convert.ToString(System.DateTime.Now.Year) + System.Convert.ToString(System.DateTime.Now.Month) + System.Convert.ToString(System.DateTime.Now.Day) + System.Convert.ToString(System.DateTime.Now.Hour) + System.Convert.ToString(System.DateTime.Now.Minute) + System.Convert.ToString(System.DateTime.Now.Second) + System.Convert.ToString(System.DateTime.Now.Millisecond);
-                string Eshopby = StringHelper.MD5A(code, 10, 6);
-                string numRandom = System.DateTime.Now.ToString();
-                string strTemp2 = StringHelper.MD5A(numRandom, 5, 10);
-                string dl = StringHelper.MD5A(UserName, 5, 10);
-                string CardNumber = Eshopby + "-" + strTemp2 + "-" + dl;
-                System.Web.HttpContext.Current.Response.Cookies["Shopby"]["OrderNo"] = CardNumber;
+                string codeMd5 = StringHelper.MD5A(code, 10, 6);
+                string timeStr = System.DateTime.Now.ToString();
+                string timeMd5 = StringHelper.MD5A(timeStr, 5, 10);
+                string nameMd5 = StringHelper.MD5A(UserName, 5, 10);
+                string cartNo = codeMd5 + "-" + timeMd5 + "-" + nameMd5;
+                System.Web.HttpContext.Current.Response.Cookies["Shopby"]["OrderNo"] = cartNo;
                 Request.Cookies.Set(Response.Cookies["Shopby"]);
             }
             string Cartno = System.Web.HttpContext.Current.Request.Cookies["Shopby"]["OrderNo"];
             DataTable Cartnodt = ACl.FondCartno(Cartno);
             if (Cartnodt.Rows.Count < 1)
             {
-                macrt2.ID = 0;
-                macrt2.Username = UserName;
-                macrt2.Cartid = Cartno;
-                macrt2.userid =uid;
-                macrt2.Addtime = System.DateTime.Now;
-                macrt2.Getip = getIP();
-                macrt2.AllMoney = 0;
-                macrt2.Pronum = 0;
-                ACl.Add(macrt2);
+                addcart.ID = 0;
+                addcart.Username = UserName;
+                addcart.Cartid = Cartno;
+                addcart.userid =uid;
+                addcart.Addtime = System.DateTime.Now;
+                addcart.Getip = getIP();
+                addcart.AllMoney = 0;
+                addcart.Pronum = 0;
+                ACl.Add(addcart);
 
-                DataTable miy = ACl.FondCartno(Cartno);
-                if (miy != null && miy.Rows.Count > 0)
+                DataTable newcartdt = ACl.FondCartno(Cartno);
+                if (newcartdt != null && newcartdt.Rows.Count > 0)
                 {
-                    CartUserID = DataConverter.CLng(miy.Rows[0]["id"].ToString());
-                    CartUser = miy.Rows[0]["Username"].ToString();
-                    CartCno = miy.Rows[0]["Cartid"].ToString();
-                    CartUserIDm = DataConverter.CLng(miy.Rows[0]["Userid"].ToString());
-                    CartDate = DataConverter.CDate(miy.Rows[0]["Addtime"].ToString());
-                    CartAll = DataConverter.CDouble(miy.Rows[0]["AllMoney"].ToString());
-                    CartPronum = DataConverter.CLng(miy.Rows[0]["Pronum"].ToString());
+                    CartRowid = DataConverter.CLng(newcartdt.Rows[0]["id"].ToString());
+                    CartUser = newcartdt.Rows[0]["Username"].ToString();
+                    CartCno = newcartdt.Rows[0]["Cartid"].ToString();
+                    CartUserid = DataConverter.CLng(newcartdt.Rows[0]["Userid"].ToString());
+                    CartDate = DataConverter.CDate(newcartdt.Rows[0]["Addtime"].ToString());
+                    CartAll = DataConverter.CDouble(newcartdt.Rows[0]["AllMoney"].ToString());
+                    CartPronum = DataConverter.CLng(newcartdt.Rows[0]["Pronum"].ToString());
                 }
             }
             else
             {
                 if (Cartnodt != null && Cartnodt.Rows.Count > 0)
                 {
-                    CartUserID = DataConverter.CLng(Cartnodt.Rows[0]["id"].ToString());
+                    CartRowid = DataConverter.CLng(Cartnodt.Rows[0]["id"].ToString());
                     CartUser = Cartnodt.Rows[0]["Username"].ToString();
                     CartCno = Cartnodt.Rows[0]["Cartid"].ToString();
-                    CartUserIDm = DataConverter.CLng(Cartnodt.Rows[0]["Userid"].ToString());
+                    CartUserid = DataConverter.CLng(Cartnodt.Rows[0]["Userid"].ToString());
                     CartDate = DataConverter.CDate(Cartnodt.Rows[0]["Addtime"].ToString());
                     CartAll = DataConverter.CDouble(Cartnodt.Rows[0]["AllMoney"].ToString());
                     CartPronum = DataConverter.CLng(Cartnodt.Rows[0]["Pronum"].ToString());
                 }
             }
             //表单读取商品信息          
-            double pricemoey = 0;   //批发折扣商品价格
+            double pricemoney = 0;   //批发折扣商品价格
             double allmoney = 0;    //折扣后的总价
-            double Wholesalesinfo1 = 0;  //第一批发价
-            double Wholesalesinfo2 = 0;  //第二批发价
-            double Wholesalesinfo3 = 0;  //第三批发价
+            double tiernum1 = 0;  //第一批发档的数量
+            double tiernum2 = 0;  //第二批发档的数量
+            double tiernum3 = 0;  //第三批发档的数量
             int ProIDnum = ProCount;
-            int shopprice = proid1.ID;
-            double shopp = GetShiPrice(shopprice.ToString());
-            if (proid1.ProClass == 3)
+            int shopproid = addpro.ID;
+            double shopp = GetShiPrice(shopproid.ToString());
+            if (addpro.ProClass == 3)
             {
-                shopp = proid1.PointVal;
+                shopp = addpro.PointVal;
             }
         if (bindList == "")
         {
-            if (proid1.Quota < ProCount)
+            if (addpro.Quota < ProCount)
             {
-                if (proid1.Quota != -1)
+                if (addpro.Quota != -1)
                 {
-                    ProIDnum = proid1.Quota;
+                    ProIDnum = addpro.Quota;
                     messager = message1 + ProIDnum + "! ";
                 }
             }
-            else if (proid1.DownQuota > ProCount && proid1.DownQuota != -1)
+            else if (addpro.DownQuota > ProCount && addpro.DownQuota != -1)
             {
-                ProIDnum = proid1.DownQuota;
+                ProIDnum = addpro.DownQuota;
                 messager = message2 + ProIDnum + "! ";
             }
             #region 系统批发
-            int Wholesales = proid1.Wholesales;
-            string Wholesalesinfo = proid1.Wholesalesinfo;
-            string[] str = Wholesalesinfo.Split(',');
-            string str1 = "", str2 = "", str3 = "";
-            if (str != null && str.Length > 0)
+            int Wholesales = addpro.Wholesales;
+            string Wholesalesinfo = addpro.Wholesalesinfo;
+            string[] tiers = Wholesalesinfo.Split(',');
+            string tier1 = "", tier2 = "", tier3 = "";
+            if (tiers != null && tiers.Length > 0)
             {
-                str1 = str[0];
+                tier1 = tiers[0];
             }
-            if (str != null && str.Length > 1)
+            if (tiers != null && tiers.Length > 1)
             {
-                str2 = str[1];
+                tier2 = tiers[1];
             }
-            if (str != null && str.Length > 2)
+            if (tiers != null && tiers.Length > 2)
             {
-                str3 = str[2];
+                tier3 = tiers[2];
             }
-            string[] info1 = str1.Split('|');
-            string[] info2 = str2.Split('|');
-            string[] info3 = str3.Split('|');
-            if (info1 != null && info1.Length > 0)
+            string[] tierinfo1 = tier1.Split('|');
+            string[] tierinfo2 = tier2.Split('|');
+            string[] tierinfo3 = tier3.Split('|');
+            if (tierinfo1 != null && tierinfo1.Length > 0)
             {
-                Wholesalesinfo1 = DataConverter.CDouble(info1[0]);
+                tiernum1 = DataConverter.CDouble(tierinfo1[0]);
             }
-            if (info2 != null && info2.Length > 0)
+            if (tierinfo2 != null && tierinfo2.Length > 0)
             {
-                Wholesalesinfo2 = DataConverter.CDouble(info2[0]);
+                tiernum2 = DataConverter.CDouble(tierinfo2[0]);
             }
-            if (info3 != null && info3.Length > 0)
+            if (tierinfo3 != null && tierinfo3.Length > 0)
             {
-                Wholesalesinfo3 = DataConverter.CDouble(info3[0]);
+                tiernum3 = DataConverter.CDouble(tierinfo3[0]);
             }
             //判断做批发促销规则
             if (Wholesales == 1)
             {
-                if (ProIDnum < Wholesalesinfo3 || info3.Length < 2)//未设的批发档不会达到
+                if (ProIDnum < tiernum3 || tierinfo3.Length < 2)//未设的批发档不会达到
                 {
-                    if (ProIDnum < Wholesalesinfo2 || info2.Length < 2)
+                    if (ProIDnum < tiernum2 || tierinfo2.Length < 2)
                     {
-                        if (ProIDnum < Wholesalesinfo1 || info1.Length < 2)
+                        if (ProIDnum < tiernum1 || tierinfo1.Length < 2)
                         {
                             shopp = DataConverter.CDouble(shopp);
                         }
                         else
                         {
-                            shopp = DataConverter.CDouble(info1[1]);
+                            shopp = DataConverter.CDouble(tierinfo1[1]);
                         }
                     }
                     else
                     {
-                        shopp = DataConverter.CDouble(info2[1]);
+                        shopp = DataConverter.CDouble(tierinfo2[1]);
                     }
                 }
                 else
                 {
-                    shopp = DataConverter.CDouble(info3[1]);
+                    shopp = DataConverter.CDouble(tierinfo3[1]);
                 }
             }
             #endregion
@@ -470,38 +470,38 @@ public class WebShop_UserCartOne : System.Web.UI.Page
         }
         
             //会员折扣
-            shopp = shopp - (shopp * (proid1.Recommend / 100d));
+            shopp = shopp - (shopp * (addpro.Recommend / 100d));
 
             //数量计算
-            pricemoey = shopp * ProIDnum;
-            int sf = proid1.Rateset;
-            double baoliu = proid1.Rate;
-            switch (sf)
+            pricemoney = shopp * ProIDnum;
+            int rateset = addpro.Rateset;
+            double prorate = addpro.Rate;
+            switch (rateset)
             {
                 case 1:
                     //按比例减
-                    allmoney = pricemoey - ((pricemoey) * (baoliu / 100));
+                    allmoney = pricemoney - ((pricemoney) * (prorate / 100));
                     break;
                 case 2:
-                    allmoney = pricemoey;
+                    allmoney = pricemoney;
                     break;
                 case 3:
                     //按比例加
-                    allmoney = pricemoey + ((pricemoey) * (baoliu / 100));
+                    allmoney = pricemoney + ((pricemoney) * (prorate / 100));
                     break;
                 case 4:
                     //用做积分
-                    allmoney = pricemoey;
+                    allmoney = pricemoney;
                     break;
             }
 
-            mpro = Cll.GetSelect(proid1.ID, CartUserID);
+            mpro = Cll.GetSelect(addpro.ID, CartRowid);
             mpro.Addtime = System.DateTime.Now;
-            mpro.CartID = CartUserID;
-            mpro.ProID = proid1.ID;    //这里要注意的，前台修改要注意修改cartproid的值
+            mpro.CartID = CartRowid;
+            mpro.ProID = addpro.ID;    //这里要注意的，前台修改要注意修改cartproid的值
             mpro.Shijia = shopp;
-            mpro.Danwei = proid1.ProUnit;
-            mpro.Proname = proid1.Proname;
+            mpro.Danwei = addpro.ProUnit;
+            mpro.Proname = addpro.Proname;
             mpro.Username = UserName;
             mpro.Bindpro = bindList;
             mpro.Attribute = Request.Form["Attribute"];
@@ -517,16 +517,16 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                 mpro.AllMoney = mpro.AllMoney + allmoney;
                 flag = true;
             }
-            int currStock = proid1.Stock;
-            if (proid1.Sales == 1)
+            int currStock = addpro.Stock;
+            if (addpro.Sales == 1)
             {
-                if ((proid1.Stock <= 1) && (currStock < 1))
+                if ((addpro.Stock <= 1) && (currStock < 1))
                 {
-                    if (proid1.Allowed != 1)
+                    if (addpro.Allowed != 1)
                     {
                         messager2 = message4;
                     }
-                    else if (proid1.Wholesaleone == 1 && ProIDnum >= 1 && bindList == "")
+                    else if (addpro.Wholesaleone == 1 && ProIDnum >= 1 && bindList == "")
                     {
 
                         if (flag)
@@ -538,20 +538,20 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                             Cll.Add(mpro);
                         }
                       
-                        bll.ProUpStock(proid1.ID, currStock);
-                        macrt2.ID = CartUserID;
-                        macrt2.Username = CartUser;
-                        macrt2.Cartid = CartCno;
-                        macrt2.userid =CartUserIDm;
-                        macrt2.Addtime = CartDate;
-                        macrt2.Getip = getIP();
-                        macrt2.AllMoney = CartAll + allmoney;
-                        macrt2.Pronum = CartPronum + ProIDnum;
-                        ACl.Update(macrt2);
+                        bll.ProUpStock(addpro.ID, currStock);
+                        addcart.ID = CartRowid;
+                        addcart.Username = CartUser;
+                        addcart.Cartid = CartCno;
+                        addcart.userid =CartUserid;
+                        addcart.Addtime = CartDate;
+                        addcart.Getip = getIP();
+                        addcart.AllMoney = CartAll + allmoney;
+                        addcart.Pronum = CartPronum + ProIDnum;
+                        ACl.Update(addcart);
                         messager2 = message3 + messager + message5;
 
                     }
-                    else if (proid1.Wholesales == 1 && ProIDnum >= Wholesalesinfo1)
+                    else if (addpro.Wholesales == 1 && ProIDnum >= tiernum1)
                     {
 
                         if (flag)
@@ -562,16 +562,16 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                         {
                             Cll.Add(mpro);
                         }
-                        bll.ProUpStock(proid1.ID, currStock);
-                        macrt2.ID = CartUserID;
-                        macrt2.Username = CartUser;
-                        macrt2.Cartid = CartCno;
-                        macrt2.userid =CartUserIDm;
-                        macrt2.Addtime = CartDate;
-                        macrt2.Getip = getIP();
-                        macrt2.AllMoney = CartAll + allmoney;
-                        macrt2.Pronum = CartPronum + ProIDnum;
-                        ACl.Update(macrt2);
+                        bll.ProUpStock(addpro.ID, currStock);
+                        addcart.ID = CartRowid;
+                        addcart.Username = CartUser;
+                        addcart.Cartid = CartCno;
+                        addcart.userid =CartUserid;
+                        addcart.Addtime = CartDate;
+                        addcart.Getip = getIP();
+                        addcart.AllMoney = CartAll + allmoney;
+                        addcart.Pronum = CartPronum + ProIDnum;
+                        ACl.Update(addcart);
                         messager2 = message3 + messager + message6;
                     }
                     else
@@ -581,7 +581,7 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                 }
                 else
                 {
-                    if (proid1.Wholesaleone == 1 && ProIDnum >= 1)
+                    if (addpro.Wholesaleone == 1 && ProIDnum >= 1)
                     {
 
                         if (flag)
@@ -593,19 +593,19 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                             addPromotionShop(Cll.GetInsert(mpro));
                         }
                         
-                        bll.ProUpStock(proid1.ID, currStock);
-                        macrt2.ID = CartUserID;
-                        macrt2.Username = CartUser;
-                        macrt2.Cartid = CartCno;
-                        macrt2.userid =CartUserIDm;
-                        macrt2.Addtime = CartDate;
-                        macrt2.Getip = getIP();
-                        macrt2.AllMoney = CartAll + allmoney;
-                        macrt2.Pronum = CartPronum + ProIDnum;
-                        ACl.Update(macrt2);
+                        bll.ProUpStock(addpro.ID, currStock);
+                        addcart.ID = CartRowid;
+                        addcart.Username = CartUser;
+                        addcart.Cartid = CartCno;
+                        addcart.userid =CartUserid;
+                        addcart.Addtime = CartDate;
+                        addcart.Getip = getIP();
+                        addcart.AllMoney = CartAll + allmoney;
+                        addcart.Pronum = CartPronum + ProIDnum;
+                        ACl.Update(addcart);
                         messager2 = message3 + messager + message5;
                     }
-                    else if (proid1.Wholesales == 1 && ProIDnum >= Wholesalesinfo1)
+                    else if (addpro.Wholesales == 1 && ProIDnum >= tiernum1)
                     {
 
                         if (flag)
@@ -616,16 +616,16 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                         {
                             Cll.Add(mpro);
                         }
-                        bll.ProUpStock(proid1.ID, currStock);
-                        macrt2.ID = CartUserID;
-                        macrt2.Username = CartUser;
-                        macrt2.Cartid = CartCno;
-                        macrt2.userid =CartUserIDm;
-                        macrt2.Addtime = CartDate;
-                        macrt2.Getip = getIP();
-                        macrt2.AllMoney = CartAll + allmoney;
-                        macrt2.Pronum = CartPronum + ProIDnum;
-                        ACl.Update(macrt2);
+                        bll.ProUpStock(addpro.ID, currStock);
+                        addcart.ID = CartRowid;
+                        addcart.Username = CartUser;
+                        addcart.Cartid = CartCno;
+                        addcart.userid =CartUserid;
+                        addcart.Addtime = CartDate;
+                        addcart.Getip = getIP();
+                        addcart.AllMoney = CartAll + allmoney;
+                        addcart.Pronum = CartPronum + ProIDnum;
+                        ACl.Update(addcart);
                         messager2 = message3 + messager + message9;
                     }
                     else
@@ -732,10 +732,10 @@ public class WebShop_UserCartOne : System.Web.UI.Page
 
 
                 #region 活动优惠
-                string xhms = "";
-                string zkhd = "";
-                string prolist = "";
-                string proids = "";
+                string proPreferential = "";
+                string orderPreferential = "";
+                string giftpros = "";
+                string promoids = "";
                 for (int i = 0; i < cartdt.Rows.Count; i++)
                 {
 
@@ -745,75 +745,75 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                     switch (ProjectType)
                     {
                         case 2:
-                            xhms = xhms+"<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　买 " + mpro.ProjectPronum + " 件" + mpro.Proname + " 可以送一件" + mpro.Proname + "</font></ul>";
+                            proPreferential = proPreferential+"<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　买 " + mpro.ProjectPronum + " 件" + mpro.Proname + " 可以送一件" + mpro.Proname + "</font></ul>";
                             break;
                         case 3:
-                            xhms = xhms + "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　买 " + mpro.ProjectPronum + " 件" + mpro.Proname + " 可以送一件" + mpro.PesentNames + "</font></ul>";
+                            proPreferential = proPreferential + "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　买 " + mpro.ProjectPronum + " 件" + mpro.Proname + " 可以送一件" + mpro.PesentNames + "</font></ul>";
                             break;
                         case 4:
-                            xhms = xhms + "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　送 " + mpro.ProjectPronum + " 件同样商品:" + mpro.Proname + "</font></ul>";
+                            proPreferential = proPreferential + "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　送 " + mpro.ProjectPronum + " 件同样商品:" + mpro.Proname + "</font></ul>";
                             break;
                         case 5:
-                            xhms = xhms + "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　送 " + mpro.ProjectPronum + " 件" + mpro.PesentNames + "</font></ul>";
+                            proPreferential = proPreferential + "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　送 " + mpro.ProjectPronum + " 件" + mpro.PesentNames + "</font></ul>";
                             break;
                         case 6:
-                            xhms = xhms + "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　加 " + mpro.ProjectMoney + " 元钱 送一件" + mpro.PesentNames + "</font></ul>";
+                            proPreferential = proPreferential + "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　加 " + mpro.ProjectMoney + " 元钱 送一件" + mpro.PesentNames + "</font></ul>";
                             break;
                         case 7:
-                            xhms =xhms+ "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　满 " + mpro.ProjectMoney + " 元钱 送一件" + mpro.PesentNames + "</font></ul>";
+                            proPreferential =proPreferential+ "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　满 " + mpro.ProjectMoney + " 元钱 送一件" + mpro.PesentNames + "</font></ul>";
                             break;
                         default:
                             break;
                     }
                     if (mpro.IntegralNum > 0 && mpro.IntegralNum <= DataConverter.CLng(cartdt.Rows[i]["Pronum"].ToString()))
                     {
-                        xhms = xhms + "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　购买" + mpro.IntegralNum + "件 " + mpro.Proname + " 可以得到 " + mpro.Integral + " 积分</font></ul>";
+                        proPreferential = proPreferential + "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　购买" + mpro.IntegralNum + "件 " + mpro.Proname + " 可以得到 " + mpro.Integral + " 积分</font></ul>";
                         jiangfenjisuan = jiangfenjisuan + (DataConverter.CLng(cartdt.Rows[i]["Pronum"]) / mpro.IntegralNum) * mpro.Integral;
 
                     }
-                    B_Promotions bll4 = new B_Promotions();
-                    string[] pdrcdrandom2 = mpro.Preset.Split(new string[] { "," }, StringSplitOptions.None);
+                    B_Promotions promobll = new B_Promotions();
+                    string[] presetids = mpro.Preset.Split(new string[] { "," }, StringSplitOptions.None);
                     string promotionword = "";
-                    for (int k = 0; k < pdrcdrandom2.Length; k++)
+                    for (int k = 0; k < presetids.Length; k++)
                     {
 
-                        string ini = "," + proids + ",";
-                        if (ini.IndexOf("," + pdrcdrandom2[k] + ",") == -1)
+                        string promoidstr = "," + promoids + ",";
+                        if (promoidstr.IndexOf("," + presetids[k] + ",") == -1)
                         {
-                            proids = proids + pdrcdrandom2[k] + ",";
+                            promoids = promoids + presetids[k] + ",";
                         }
                         else
                         {
                             continue;
                         }
-                        M_Promotions MPromotions2 = bll4.GetPromotionsByid(DataConverter.CLng(pdrcdrandom2[k]));
+                        M_Promotions MPromotions2 = promobll.GetPromotionsByid(DataConverter.CLng(presetids[k]));
                         double Promopricetop = MPromotions2.Pricetop;  //读取区间下限
-                        double Promoprlow = MPromotions2.Priceend;  //读取区间上限
+                        double Promopriceend = MPromotions2.Priceend;  //读取区间上限
                         int GetPresent = MPromotions2.GetPresent;  //读取是否换购
                         double Presentmoney = MPromotions2.Presentmoney;   //读取赠金额
-                        int integral = MPromotions2.IntegralTure;     //读取是否积分
+                        int integralture = MPromotions2.IntegralTure;     //读取是否积分
                         int integrals = MPromotions2.Integral;       //读取积分值
-                        string Promoprofit = MPromotions2.PromoProlist;  //读取礼品
+                        string promoprolist = MPromotions2.PromoProlist;  //读取礼品
                         DateTime Promostart = MPromotions2.Promostart;   //读取开始时间
                         DateTime Promoend = MPromotions2.Promoend;    //读取结束时间
                         if (System.DateTime.Now > Promostart && System.DateTime.Now < Promoend)
                         {
-                            if (pjia > Promopricetop && pjia < Promoprlow)
+                            if (pjia > Promopricetop && pjia < Promopriceend)
                             {
-                                if (!string.IsNullOrEmpty(Promoprofit))
+                                if (!string.IsNullOrEmpty(promoprolist))
                                 {
                                     promotionword = "可以获得下礼品中任一款";
-                                    if (!string.IsNullOrEmpty(Promoprofit))
+                                    if (!string.IsNullOrEmpty(promoprolist))
                                     {
-                                        if (Promoprofit.IndexOf(",") > -1)
+                                        if (promoprolist.IndexOf(",") > -1)
                                         {
-                                            string[] clope1 = Promoprofit.Split(new string[] { "," }, StringSplitOptions.None);
-                                            for (int p = 0; p < clope1.Length; p++)
+                                            string[] giftids = promoprolist.Split(new string[] { "," }, StringSplitOptions.None);
+                                            for (int p = 0; p < giftids.Length; p++)
                                             {
-                                                string ipro1 = "," + prolist + ",";
-                                                if (ipro1.IndexOf("," + clope1[p] + ",") == -1)
+                                                string giftprostr = "," + giftpros + ",";
+                                                if (giftprostr.IndexOf("," + giftids[p] + ",") == -1)
                                                 {
-                                                    prolist = prolist + clope1[p] + ",";
+                                                    giftpros = giftpros + giftids[p] + ",";
                                                 }
                                                 else
                                                 {
@@ -823,10 +823,10 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                                         }
                                         else
                                         {
-                                            string ipro1 = "," + prolist + ",";
-                                            if (ipro1.IndexOf("," + Promoprofit + ",") == -1)
+                                            string giftprostr = "," + giftpros + ",";
+                                            if (giftprostr.IndexOf("," + promoprolist + ",") == -1)
                                             {
-                                                prolist = prolist + Promoprofit + ",";
+                                                giftpros = giftpros + promoprolist + ",";
                                             }
                                         }
                                     }
@@ -835,7 +835,7 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                                 {
                                     promotionword = "可以" + string.Format("{0:C}", Presentmoney) + "元超值换购以下礼品中任一款";
                                 }
-                                if (integral == 1)
+                                if (integralture == 1)
                                 {
                                     if (!string.IsNullOrEmpty(promotionword))
                                     {
@@ -846,7 +846,7 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                                 }
                                 if (!string.IsNullOrEmpty(promotionword))
                                 {
-                                    zkhd = zkhd + "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　" + (Promopricetop) + "≤订单总价格＜" + (Promoprlow) + " 可享受 [" + MPromotions2.Promoname + "]: " + promotionword + "</font></ul>";
+                                    orderPreferential = orderPreferential + "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　" + (Promopricetop) + "≤订单总价格＜" + (Promopriceend) + " 可享受 [" + MPromotions2.Promoname + "]: " + promotionword + "</font></ul>";
                                 }
                             }
                         }
@@ -854,21 +854,21 @@ public class WebShop_UserCartOne : System.Web.UI.Page
 
                 }
         
-                project.Value = proids;
+                project.Value = promoids;
 
                 jifen.Value = jiangfenjisuan.ToString();
                 if (cartdt != null && cartdt.Rows.Count > 0)
                 {
                     hfproclass.Value = cartdt.Rows[0]["proclass"].ToString();
                 }
-                prolist = prolist.TrimStart(',').TrimEnd(',');
-                if (!string.IsNullOrEmpty(prolist))
+                giftpros = giftpros.TrimStart(',').TrimEnd(',');
+                if (!string.IsNullOrEmpty(giftpros))
                 {
-                    DataTable prodt = bll.Souchprolist(prolist);
+                    DataTable prodt = bll.Souchprolist(giftpros);
                     Repeater1.DataSource = prodt.DefaultView;
                     Repeater1.DataBind();
                 }
-                Label2.InnerHtml = xhms + zkhd;
+                Label2.InnerHtml = proPreferential + orderPreferential;
                 #endregion
             }
         }
@@ -876,9 +876,9 @@ public class WebShop_UserCartOne : System.Web.UI.Page
 
 
         #endregion
-        string opype = Request.QueryString["menu"];
+        string optype = Request.QueryString["menu"];
         int cid = DataConverter.CLng(Request.QueryString["cid"]);
-        switch (opype)
+        switch (optype)
         {
             case "del":
                 M_CartPro mprodel = Cll.GetCartProByid(cid);
@@ -957,47 +957,47 @@ public class WebShop_UserCartOne : System.Web.UI.Page
     public string getproimg(string proid)
     {
         int a_proid = DataConverter.CLng(proid);
-        M_Product deproid2 = bll.GetproductByid(a_proid);
-        string a_imgn = "";
-        string a_img = deproid2.Thumbnails;
-        string a_imgurl = EvreTix.Components.SiteConfig.SiteInfo.SiteUrl;
-        if (a_imgurl.Substring(a_imgurl.Length-1) == "/")
+        M_Product imgpro = bll.GetproductByid(a_proid);
+        string imghtml = "";
+        string thumbpath = imgpro.Thumbnails;
+        string prourl = EvreTix.Components.SiteConfig.SiteInfo.SiteUrl;
+        if (prourl.Substring(prourl.Length-1) == "/")
         {
-            a_imgurl =a_imgurl.Substring(0, a_imgurl.Length - 1);
+            prourl =prourl.Substring(0, prourl.Length - 1);
         }
-        if (a_imgurl.LastIndexOf('\\') > -1)
+        if (prourl.LastIndexOf('\\') > -1)
         {
-            a_imgurl = a_imgurl.Substring(0, a_imgurl.Length - 1);
+            prourl = prourl.Substring(0, prourl.Length - 1);
         }
-        a_imgurl =a_imgurl + "/Shop.aspx?ItemID=" + proid;
-        if (!string.IsNullOrEmpty(a_img))
+        prourl =prourl + "/Shop.aspx?ItemID=" + proid;
+        if (!string.IsNullOrEmpty(thumbpath))
         {
-            a_img = a_img.ToLower();
+            thumbpath = thumbpath.ToLower();
         }
         
-        if (!string.IsNullOrEmpty(a_img))
+        if (!string.IsNullOrEmpty(thumbpath))
         {
-            if (a_img.IndexOf(".gif") > -1 || a_img.IndexOf(".jpg") > -1 || a_img.IndexOf(".png") > -1)
+            if (thumbpath.IndexOf(".gif") > -1 || thumbpath.IndexOf(".jpg") > -1 || thumbpath.IndexOf(".png") > -1)
             {
-                a_imgn = "<a href='" + a_imgurl + "'  target='_blank'><img src=../../" + a_img + " width=60 height=45></a>";
+                imghtml = "<a href='" + prourl + "'  target='_blank'><img src=../../" + thumbpath + " width=60 height=45></a>";
             }
             else
             {
-                a_imgn = "<a href='" + a_imgurl + "'  target='_blank'><img src=../../UploadFiles/nopic.gif width=60 height=45></a>";
+                imghtml = "<a href='" + prourl + "'  target='_blank'><img src=../../UploadFiles/nopic.gif width=60 height=45></a>";
             }
         }
         else
         {
-            a_imgn = "<a href='" + a_imgurl + "'  target='_blank'><img src=../../UploadFiles/nopic.gif width=60 height=45></a>";
+            imghtml = "<a href='" + prourl + "'  target='_blank'><img src=../../UploadFiles/nopic.gif width=60 height=45></a>";
         }
 
-        return a_imgn;
+        return imghtml;
     }
     public string GetProtype(string id)
     {
         int a_id = DataConverter.CLng(id);
-        EvreTix.Model.M_Product mproid = bll.GetproductByid(a_id);
-        if (mproid.Priority == 1 && mproid.Propeid > 0)
+        EvreTix.Model.M_Product prodinfo = bll.GetproductByid(a_id);
+        if (prodinfo.Priority == 1 && prodinfo.Propeid > 0)
         {
             return "<font color=green>[绑]</font>";
         }
@@ -1006,22 +1006,22 @@ public class WebShop_UserCartOne : System.Web.UI.Page
     }
     public string Getprojectjia(string proid)
     {
-        B_Promotions smp = new B_Promotions();
-        string cl = project.Value;
-        cl = cl.TrimEnd(',');
-        cl = cl.TrimStart(',');
+        B_Promotions promobll = new B_Promotions();
+        string promolist = project.Value;
+        promolist = promolist.TrimEnd(',');
+        promolist = promolist.TrimStart(',');
         string priceSelect = "";
-        if (!string.IsNullOrEmpty(cl))
+        if (!string.IsNullOrEmpty(promolist))
         {
             priceSelect = "<select name=\"projiectjiage" + proid + "\">";
-            if (cl.IndexOf(",") > -1)
+            if (promolist.IndexOf(",") > -1)
             {
-                string[] cl1 = cl.Split(new string[] { "," }, StringSplitOptions.None);
-                for (int i = 0; i < cl1.Length; i++)
+                string[] promoids = promolist.Split(new string[] { "," }, StringSplitOptions.None);
+                for (int i = 0; i < promoids.Length; i++)
                 {
-                    M_Promotions mprom = smp.GetPromotionsByid(DataConverter.CLng(cl1[i]));
-                    string ip = "," + mprom.PromoProlist + ",";
-                    if (ip.IndexOf("," + proid + ",") > -1)
+                    M_Promotions mprom = promobll.GetPromotionsByid(DataConverter.CLng(promoids[i]));
+                    string giftlist = "," + mprom.PromoProlist + ",";
+                    if (giftlist.IndexOf("," + proid + ",") > -1)
                     {
                         priceSelect = priceSelect + "<option value=" + mprom.Presentmoney + ">" + string.Format("{0:C}", mprom.Presentmoney) + "</option>";
                     }
@@ -1031,9 +1031,9 @@ public class WebShop_UserCartOne : System.Web.UI.Page
             }
             else
             {
-                M_Promotions mprom = smp.GetPromotionsByid(DataConverter.CLng(cl));
-                string ip = "," + mprom.PromoProlist + ",";
-                if (ip.IndexOf("," + proid + ",") > -1)
+                M_Promotions mprom = promobll.GetPromotionsByid(DataConverter.CLng(promolist));
+                string giftlist = "," + mprom.PromoProlist + ",";
+                if (giftlist.IndexOf("," + proid + ",") > -1)
                 {
                     priceSelect = priceSelect + "<option value=" + mprom.Presentmoney + ">" + string.Format("{0:C}", mprom.Presentmoney) + "</option>";
                 }
@@ -1046,23 +1046,23 @@ public class WebShop_UserCartOne : System.Web.UI.Page
     public string getProUnit(string proid)
     {
         int a_proid = DataConverter.CLng(proid);
-        M_Product deproid2 = bll.GetproductByid(a_proid);
-        return deproid2.ProUnit;
+        M_Product prodinfo = bll.GetproductByid(a_proid);
+        return prodinfo.ProUnit;
     }
     public string getjiage(string proclass, string type, string proid)
     {
         int a_proid = DataConverter.CLng(proid);
-        M_Product deproid = bll.GetproductByid(a_proid);
+        M_Product prodinfo = bll.GetproductByid(a_proid);
         string jiage = "";
 
         if (type == "1")
         {
-            double jiage2 = Math.Round(deproid.ShiPrice, 2);
+            double jiage2 = Math.Round(prodinfo.ShiPrice, 2);
             jiage = jiage2.ToString();
         }
         else if (type == "2")
         {
-            double jiage2 = Math.Round(GetShiPrice(deproid.ID.ToString()), 2);
+            double jiage2 = Math.Round(GetShiPrice(prodinfo.ID.ToString()), 2);
             jiage = jiage2.ToString();
         }
         if (jiage.IndexOf(".") == -1)
@@ -1071,15 +1071,15 @@ public class WebShop_UserCartOne : System.Web.UI.Page
         }
         if (proclass == "3")
         {
-            jiage = deproid.PointVal.ToString();
+            jiage = prodinfo.PointVal.ToString();
         }
         return jiage;
     }
     public string formatnewstype(string proid)
     {
         int a_proid = DataConverter.CLng(proid);
-        M_Product deproid = bll.GetproductByid(a_proid);
-        int newstype = deproid.ProClass;
+        M_Product prodinfo = bll.GetproductByid(a_proid);
+        int newstype = prodinfo.ProClass;
         //判断商品类型,即普通还是推荐商品
         string strclass = "";
         if (newstype == 2)
@@ -1100,19 +1100,19 @@ public class WebShop_UserCartOne : System.Web.UI.Page
     {
         int cartproid = DataConverter.CLng(cid);
         M_CartPro mcartpro = Cll.GetCartProByid(cartproid);
-        M_Product mproid = bll.GetproductByid(mcartpro.ProID);
+        M_Product lineproduct = bll.GetproductByid(mcartpro.ProID);
         B_Scheme b_Scheme = new B_Scheme();
         B_SchemeInfo b_Schemeinfo = new B_SchemeInfo();
         DataTable dt = new DataTable();
         int siagio = 0;
-        DataTable dtscheme = b_Scheme.GetID(mproid.ID.ToString());
+        DataTable dtscheme = b_Scheme.GetID(lineproduct.ID.ToString());
         if (dtscheme.Rows.Count > 0)
         {
             dt = b_Schemeinfo.SelectAgioList(dtscheme.Rows[0]["ID"].ToString(), mcartpro.Pronum);
         }
         else
         {
-            dtscheme = b_Scheme.GetID(mproid.ModelID.ToString());
+            dtscheme = b_Scheme.GetID(lineproduct.ModelID.ToString());
             if (dtscheme.Rows.Count > 0)
             {
                 dt = b_Schemeinfo.SelectAgioList(dtscheme.Rows[0]["ID"].ToString(), mcartpro.Pronum);
@@ -1131,22 +1131,22 @@ public class WebShop_UserCartOne : System.Web.UI.Page
     {
         int a_cid = DataConverter.CLng(cid);
         string mjiage = "";
-        M_CartPro mprojiage = Cll.GetCartProByid(a_cid);
-        M_Product mprojiage2 = bll.GetproductByid(mprojiage.ProID);
-        double xj = DataConverter.CDouble(mprojiage2.Rate);
-        if (mprojiage2.Rateset != 3) xj = mprojiage2.Rateset == 1 ? -xj : 0;//同加入购物车:1减去税率,3加上税率,其余不计
-        double cessa = 0.01;
-        double jage = Math.Round(mprojiage.Shijia * mprojiage.Pronum + (((mprojiage.Shijia * mprojiage.Pronum) * xj) * cessa), 2);
-        if (mprojiage2.ProClass == 3)        //说明为积分模式
+        M_CartPro cartline = Cll.GetCartProByid(a_cid);
+        M_Product lineproduct = bll.GetproductByid(cartline.ProID);
+        double linerate = DataConverter.CDouble(lineproduct.Rate);
+        if (lineproduct.Rateset != 3) linerate = lineproduct.Rateset == 1 ? -linerate : 0;//同加入购物车:1减去税率,3加上税率,其余不计
+        double ratepercent = 0.01;
+        double linemoney = Math.Round(cartline.Shijia * cartline.Pronum + (((cartline.Shijia * cartline.Pronum) * linerate) * ratepercent), 2);
+        if (lineproduct.ProClass == 3)        //说明为积分模式
         {
-            jage = (mprojiage.Shijia * mprojiage.Pronum);
+            linemoney = (cartline.Shijia * cartline.Pronum);
         }
         double taocan = double.Parse(getproscheme(cid));
         if (taocan > 0)
         {
-            jage = jage * taocan * 0.1;
+            linemoney = linemoney * taocan * 0.1;
         }
-        mjiage = jage.ToString();
+        mjiage = linemoney.ToString();
         if (mjiage.IndexOf(".") == -1)
         {
             mjiage += ".00";
@@ -1160,12 +1160,12 @@ public class WebShop_UserCartOne : System.Web.UI.Page
     {
         double jia = DataConverter.CDouble(jiage);
         double jiage2 = Math.Round(jia, 2);
-        string shang = jiage2.ToString();
-        if (shang.IndexOf(".") == -1)
+        string moneystr = jiage2.ToString();
+        if (moneystr.IndexOf(".") == -1)
         {
-            shang += ".00";
+            moneystr += ".00";
         }
-        return shang;
+        return moneystr;
     }
     /// <summary>
     /// 显示购物车绑定商品
@@ -1192,12 +1192,12 @@ public class WebShop_UserCartOne : System.Web.UI.Page
 
         if (DataConverter.CLng(hfproclass.Value) == 3)
         {
-            ExpOrderMan exoman = new ExpOrderMan();
-            Dictionary<string, int> allpoint = exoman.GetUserPoint();
+            ExpOrderMan expOrder = new ExpOrderMan();
+            Dictionary<string, int> allpoint = expOrder.GetUserPoint();
             if (allpoint != null)
             {
-                int allp = allpoint["userpoint"] + allpoint["blogpoint"] + allpoint["dizpoint"];
-                if (DataConverter.CDouble(alljiage.Text) > (allp))
+                int allpointsum = allpoint["userpoint"] + allpoint["blogpoint"] + allpoint["dizpoint"];
+                if (DataConverter.CDouble(alljiage.Text) > (allpointsum))
                 {
                     ClientScript.RegisterClientScriptBlock(this.GetType(), "scri", "<script>alert('对不起,您积分不够,赶快去充值吧！');</script>");
                     return;
@@ -1218,26 +1218,26 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                         else
                             if (yhqtext.Text != "" && yhqpwd.Text != "")
                             {
-                                string sta = yhqtext.Text.Trim();
+                                string couponno = yhqtext.Text.Trim();
                                 string password = yhqpwd.Text.Trim();
-                                B_Arrive Bll = new B_Arrive();
-                                M_UserInfo Model = buser.GetLogin();
-                                decimal AT = Bll.GetArriveByuaa(Model.UserID, sta, password);
-                                if (AT == 0)
+                                B_Arrive barrive = new B_Arrive();
+                                M_UserInfo couponuser = buser.GetLogin();
+                                decimal arrivemoney = barrive.GetArriveByuaa(couponuser.UserID, couponno, password);
+                                if (arrivemoney == 0)
                                 {
                                     Response.Write("<script>alert('优惠券编号或密码错误！')</script>");
                                     yhqtext.Text = null;
                                     yhqpwd.Text = null;
                                 }
                                 else
-                                    if (Convert.ToDecimal(alljiage.Text) >= AT)
+                                    if (Convert.ToDecimal(alljiage.Text) >= arrivemoney)
                                     {
-                                        decimal ted = Convert.ToDecimal(alljiage.Text) - AT;
-                                        string sdfds = "优惠券使用成功！您的优惠券面值为：" + AT + "。商品原价为：" + alljiage.Text + "。现价为：" + ted;
-                                        Response.Write("<script>alert('" + sdfds + "'); location=' /User/Shopfee/UserOrderinfo.aspx?ProClass=';</script>");
-                                        Bll.UpdateState(sta);
-                                        Bll.UpdateUseTime(sta);
-                                        ACl.Update("AllMoney=@AllMoney", "Cartid=@Cartid", new SqlParameter[] { new SqlParameter("@AllMoney", ted), new SqlParameter("@Cartid", Request.Cookies["Shopby"]["OrderNo"]) });   //优惠后的价格存为购物车总价,订单页按它下单
+                                        decimal nowprice = Convert.ToDecimal(alljiage.Text) - arrivemoney;
+                                        string alertmsg = "优惠券使用成功！您的优惠券面值为：" + arrivemoney + "。商品原价为：" + alljiage.Text + "。现价为：" + nowprice;
+                                        Response.Write("<script>alert('" + alertmsg + "'); location=' /User/Shopfee/UserOrderinfo.aspx?ProClass=';</script>");
+                                        barrive.UpdateState(couponno);
+                                        barrive.UpdateUseTime(couponno);
+                                        ACl.Update("AllMoney=@AllMoney", "Cartid=@Cartid", new SqlParameter[] { new SqlParameter("@AllMoney", nowprice), new SqlParameter("@Cartid", Request.Cookies["Shopby"]["OrderNo"]) });   //优惠后的价格存为购物车总价,订单页按它下单
                                         Response.Redirect("UserOrderlist.aspx?Proclass=" + hfproclass.Value);
                                     }
                                     else
@@ -1262,8 +1262,8 @@ public class WebShop_UserCartOne : System.Web.UI.Page
         #region 生成订单
         string UserName = buser.GetLogin().UserName;
         //必填的订单扩展字段在写入任何数据之前检查
-        DataTable dt22 = borderBaseField.Select_Type(0);
-        foreach (DataRow dr in dt22.Rows)
+        DataTable orderfields = borderBaseField.Select_Type(0);
+        foreach (DataRow dr in orderfields.Rows)
         {
             if (DataConverter.CBool(dr["IsNotNull"].ToString()))
             {
@@ -1281,19 +1281,19 @@ public class WebShop_UserCartOne : System.Web.UI.Page
         {
             string Cartno = System.Web.HttpContext.Current.Request.Cookies["Shopby"]["OrderNo"].ToString();
             M_Product Pro = bll.GetproductByid(id);
-            M_CartPro cpromode = new M_CartPro();
-            cpromode.Addtime = System.DateTime.Now;
-            cpromode.CartID = DataConverter.CLng(ACl.FondCartno(Cartno).Rows[0]["ID"]);
-            cpromode.ProID = id;
-            cpromode.Pronum = 1;
-            cpromode.Shijia = giftjia;
-            cpromode.Danwei = Pro.ProUnit;
-            cpromode.Proname = Pro.Proname;
-            cpromode.AllMoney = giftjia;
-            cpromode.Username = UserName;
-            cpromode.Attribute = Request.Form["Attribute"];
-            cpromode.Bindpro = "";
-            Cll.Add(cpromode);
+            M_CartPro giftline = new M_CartPro();
+            giftline.Addtime = System.DateTime.Now;
+            giftline.CartID = DataConverter.CLng(ACl.FondCartno(Cartno).Rows[0]["ID"]);
+            giftline.ProID = id;
+            giftline.Pronum = 1;
+            giftline.Shijia = giftjia;
+            giftline.Danwei = Pro.ProUnit;
+            giftline.Proname = Pro.Proname;
+            giftline.AllMoney = giftjia;
+            giftline.Username = UserName;
+            giftline.Attribute = Request.Form["Attribute"];
+            giftline.Bindpro = "";
+            Cll.Add(giftline);
         }
 
 
@@ -1315,35 +1315,35 @@ public class WebShop_UserCartOne : System.Web.UI.Page
 
 
 
-        string ssscartno = System.Web.HttpContext.Current.Request.Cookies["Shopby"]["OrderNo"];
-        DataTable ssscart = ACl.FondCartno(ssscartno);
-        if (ssscart.Rows.Count > 0)
+        string cartno = System.Web.HttpContext.Current.Request.Cookies["Shopby"]["OrderNo"];
+        DataTable ordercart = ACl.FondCartno(cartno);
+        if (ordercart.Rows.Count > 0)
         {
-            int ssCartid = DataConverter.CLng(ssscart.Rows[0]["id"]);
-            DataTable ssdt = Cll.GetCartProCartID(ssCartid);
-            for (int a = 0; a < ssdt.Rows.Count; a++)
+            int ordercartid = DataConverter.CLng(ordercart.Rows[0]["id"]);
+            DataTable ordercartpros = Cll.GetCartProCartID(ordercartid);
+            for (int a = 0; a < ordercartpros.Rows.Count; a++)
             {
 
-                int Pronum1 = DataConverter.CLng(ssdt.Rows[a]["Pronum"]);
-                int procartid = DataConverter.CLng(ssdt.Rows[a]["ProID"]);
-                M_Product deproid4 = bll.GetproductByid(procartid);
-                int soldout = deproid4.Allowed;
+                int Pronum1 = DataConverter.CLng(ordercartpros.Rows[a]["Pronum"]);
+                int procartid = DataConverter.CLng(ordercartpros.Rows[a]["ProID"]);
+                M_Product stockpro = bll.GetproductByid(procartid);
+                int soldout = stockpro.Allowed;
 
-                if (deproid4.JisuanFs == 1 && soldout == 0)
+                if (stockpro.JisuanFs == 1 && soldout == 0)
                 {
-                    int shengyu2 = deproid4.Stock - Pronum1;
+                    int shengyu2 = stockpro.Stock - Pronum1;
                     if (shengyu2 < 0)
                     {
                         snum++;
-                        SoldOutinfo += ssdt.Rows[a]["Proname"] + "、";
+                        SoldOutinfo += ordercartpros.Rows[a]["Proname"] + "、";
                     }
                 }
             }
             if (snum == 0)      //判断是否有下架产品
             {
                 //写入订单
-                int CartUserID = DataConverter.CLng(ssscart.Rows[0]["id"].ToString());
-                double CartAll = DataConverter.CDouble(ssscart.Rows[0]["AllMoney"].ToString());
+                int CartRowid = DataConverter.CLng(ordercart.Rows[0]["id"].ToString());
+                double CartAll = DataConverter.CDouble(ordercart.Rows[0]["AllMoney"].ToString());
                 string OrderCode = B_OrderList.CreateOrderNo(M_OrderList.OrderEnum.OrderList);     //创建唯一订单号
 
 
@@ -1436,35 +1436,35 @@ public class WebShop_UserCartOne : System.Web.UI.Page
                     {
                         int OrderID = DataConverter.CLng(dtOrder.Rows[0]["id"]);
                         //循环把订单中的产品加到产品表
-                        int Cartsid = DataConverter.CLng(ssscart.Rows[0]["id"]);
+                        int Cartsid = DataConverter.CLng(ordercart.Rows[0]["id"]);
                         DataTable Cartpro = Cll.GetCartProCartID(Cartsid);
                         for (int i = 1; i <= Cartpro.Rows.Count; i++)
                         {
-                            int Nmun = DataConverter.CLng(Cartpro.Rows[i-1]["Pronum"].ToString());
+                            int buynum = DataConverter.CLng(Cartpro.Rows[i-1]["Pronum"].ToString());
                             int proid2 = DataConverter.CLng(Cartpro.Rows[i-1]["ProID"].ToString());
-                            M_Product dtpro2 = bll.GetproductByid(proid2);
-                            Integralsum = Integralsum + dtpro2.Integral; //获取积分值总和
+                            M_Product orderpro = bll.GetproductByid(proid2);
+                            Integralsum = Integralsum + orderpro.Integral; //获取积分值总和
                             //如果计算方式为下单减库存（JisuanFs为1），则减去库存
-                            if (dtpro2.JisuanFs == 1)
+                            if (orderpro.JisuanFs == 1)
                             {
-                                int jsnum = dtpro2.Stock - Nmun;
+                                int jsnum = orderpro.Stock - buynum;
                                 bll.ProUpStock(proid2, jsnum);  //减去库存表
 
                             }
                         }
 
                         OrderID = DataConverter.CLng(dtOrder.Rows[0]["id"]);
-                        Cll.UpCartProorcode(OrderID, CartUserID);
-                        ACl.DeleteByID(CartUserID);
+                        Cll.UpCartProorcode(OrderID, CartRowid);
+                        ACl.DeleteByID(CartRowid);
 
                         //读取订单扩展字段并写入(必填项已在生成订单前检查)
                         DataTable dtfile = new DataTable();
                         dtfile.Columns.Add(new DataColumn("FieldName", typeof(string)));
                         dtfile.Columns.Add(new DataColumn("FieldType", typeof(string)));
                         dtfile.Columns.Add(new DataColumn("FieldValue", typeof(string)));
-                        if (dt22 != null && dt22.Rows.Count > 0)
+                        if (orderfields != null && orderfields.Rows.Count > 0)
                         {
-                            foreach (DataRow dr in dt22.Rows)
+                            foreach (DataRow dr in orderfields.Rows)
                             {
                                 if (dr["FieldType"].ToString() == "FileType")
                                 {
