@@ -706,8 +706,8 @@ ClearCache();
 
                             /*----获取促销实体-----*/
                             M_Promotions modelpro = bpromotion.GetPromotionsByid(DataConverter.CLng(array[k]));
-                            double maxprice = modelpro.Pricetop;//获取订单最小价格
-                            double minprice = modelpro.Priceend;//订单最高价格
+                            double pricelow = modelpro.Pricetop;//获取订单最小价格
+                            double pricehigh = modelpro.Priceend;//订单最高价格
                             int getPresent = modelpro.GetPresent;//是否赠送礼品
                             double Presentmoney = modelpro.Presentmoney;//换购金额
                             int IntegralTure = modelpro.IntegralTure;//启用积分
@@ -717,7 +717,7 @@ ClearCache();
                             DateTime getdateEnd = modelpro.Promoend;        ///时间段2
                             if (DateTime.Now > getdateStart && DateTime.Now < getdateEnd)//判断活动时间内
                             {
-                                if (Cprice1 > maxprice && Cprice1 < minprice)//判断价格区间
+                                if (Cprice1 > pricelow && Cprice1 < pricehigh)//判断价格区间
                                 {
                                     if (!string.IsNullOrEmpty(Prolist))
                                     {
@@ -762,7 +762,7 @@ ClearCache();
 
                                     if (!string.IsNullOrEmpty(PresetPrice))
                                     {
-                                        zPreferential2 += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　" + maxprice + "≤订单总价格＜" + minprice + " 可享受 [" + modelpro.Promoname + "]: " + PresetPrice + "</font></ul>";
+                                        zPreferential2 += "<ul style=\"width:100%;text-align:left; height:22px\"><font color=green>●　" + pricelow + "≤订单总价格＜" + pricehigh + " 可享受 [" + modelpro.Promoname + "]: " + PresetPrice + "</font></ul>";
                                     }
                                 }
                             }
@@ -911,29 +911,29 @@ ClearCache();
     public string getproimg(string proid)
     {
         int id = DataConverter.CLng(proid);
-        EvreTix.Model.M_Product dr = bll.GetproductByid(id);
-        string thumbnails = dr.Thumbnails;
+        EvreTix.Model.M_Product prodinfo = bll.GetproductByid(id);
+        string thumbnails = prodinfo.Thumbnails;
         return getproimgs(thumbnails);
     }
 
-    public string getproimgs(string type)
+    public string getproimgs(string thumbpath)
     {
         string proimg = "";
-        if (!string.IsNullOrEmpty(type)) { type = type.ToLower(); }
-        if (!string.IsNullOrEmpty(type))
+        if (!string.IsNullOrEmpty(thumbpath)) { thumbpath = thumbpath.ToLower(); }
+        if (!string.IsNullOrEmpty(thumbpath))
         {
             //判断是否为图片
-            if (type.IndexOf(".gif") > -1 || type.IndexOf(".jpg") > -1 || type.IndexOf(".png") > -1)
+            if (thumbpath.IndexOf(".gif") > -1 || thumbpath.IndexOf(".jpg") > -1 || thumbpath.IndexOf(".png") > -1)
             {
                 string path = SiteConfig.SiteOption.UploadDir.Replace("/", "") + "/";//定义上传目录,判断是否已经加入本机目录了
-                if (type.StartsWith("http://", true, CultureInfo.CurrentCulture) || type.StartsWith("/", true, CultureInfo.CurrentCulture)
-                     || type.StartsWith(path, true, CultureInfo.CurrentCulture))
+                if (thumbpath.StartsWith("http://", true, CultureInfo.CurrentCulture) || thumbpath.StartsWith("/", true, CultureInfo.CurrentCulture)
+                     || thumbpath.StartsWith(path, true, CultureInfo.CurrentCulture))
                 {
-                    proimg = "<img src=../../" + type + " width=60 height=45>";
+                    proimg = "<img src=../../" + thumbpath + " width=60 height=45>";
                 }
                 else
                 {
-                    proimg = "<img src=../../" + SiteConfig.SiteOption.UploadDir + "/" + type + " width=60 height=45>";
+                    proimg = "<img src=../../" + SiteConfig.SiteOption.UploadDir + "/" + thumbpath + " width=60 height=45>";
                 }
             }
             else { proimg = "<img src=../../UploadFiles/nopic.gif width=60 height=45>"; }
@@ -979,8 +979,8 @@ ClearCache();
                 for (int k = 0; k < parray.Length; k++)
                 {
                     M_Promotions modelpro = bpromotion.GetPromotionsByid(DataConverter.CLng(parray[k]));
-                    var array123 = "," + modelpro.PromoProlist + ",";
-                    if (array123.IndexOf("," + proid + ",") > -1)
+                    var giftlist = "," + modelpro.PromoProlist + ",";
+                    if (giftlist.IndexOf("," + proid + ",") > -1)
                     {
                         listsstr += "<option value=" + modelpro.Presentmoney + ">" + string.Format("{0:C}", modelpro.Presentmoney) + "</option>";
                     }
@@ -989,8 +989,8 @@ ClearCache();
             else
             {
                 M_Promotions modelpro = bpromotion.GetPromotionsByid(DataConverter.CLng(prjectstr));
-                var array123 = "," + modelpro.PromoProlist + ",";
-                if (array123.IndexOf("," + proid + ",") > -1)
+                var giftlist = "," + modelpro.PromoProlist + ",";
+                if (giftlist.IndexOf("," + proid + ",") > -1)
                 {
                     listsstr += "<option value=" + modelpro.Presentmoney + ">" + string.Format("{0:C}", modelpro.Presentmoney) + "</option>";
                 }
@@ -1009,8 +1009,8 @@ ClearCache();
     public string getProUnit(string proid)
     {
         int ids = DataConverter.CLng(proid);
-        EvreTix.Model.M_Product dr = bll.GetproductByid(ids);
-        return dr.ProUnit;
+        EvreTix.Model.M_Product prodinfo = bll.GetproductByid(ids);
+        return prodinfo.ProUnit;
     }
 
     /// <summary>
@@ -1025,21 +1025,21 @@ ClearCache();
     {
         //接收数据
         int ids = DataConverter.CLng(proid);
-        EvreTix.Model.M_Product dr = bll.GetproductByid(ids);
+        EvreTix.Model.M_Product prodinfo = bll.GetproductByid(ids);
         string pricestr = "";
         //此末位数为商品市价,该参数从数据库里获取
         if (type == "1")
         {
-            double marketprice = Math.Round(dr.ShiPrice, 2);
+            double marketprice = Math.Round(prodinfo.ShiPrice, 2);
             pricestr = marketprice.ToString();
         }
         else if (type == "2")
         {
             //本站价
             pricestr = Math.Round(GetShiPrice(proid), 2).ToString();
-            if (dr.Wholesales == 1)
+            if (prodinfo.Wholesales == 1)
             {
-                string wholesalesinfo = dr.Wholesalesinfo; //批发属性
+                string wholesalesinfo = prodinfo.Wholesalesinfo; //批发属性
                 string[] strsplit = (wholesalesinfo + ",,").Split(',');//不足三级时，缺少的级别为空
                 string[] wholesalesinfoOneSplit = strsplit[0].Split('|');//一级属性
                 string[] wholesalesinfoTwoSplit = strsplit[1].Split('|');
@@ -1062,7 +1062,7 @@ ClearCache();
         if (proclass == "3")
         {
             //当前商品为积分商品
-            pricestr = dr.PointVal.ToString();
+            pricestr = prodinfo.PointVal.ToString();
         }
 
         if (pricestr.IndexOf(".") == -1)//补齐全部以两位小数显示
@@ -1161,11 +1161,11 @@ ClearCache();
     public string formatnewstype(string proid)
     {
         int id = DataConverter.CLng(proid);
-        EvreTix.Model.M_Product dr = bll.GetproductByid(id);
+        EvreTix.Model.M_Product prodinfo = bll.GetproductByid(id);
 
         //以下代码用于,显示当前商品所属类型
         //type的意思是，１为普通商品，２为秒杀商品　３为积分商城
-        int type = dr.ProClass;
+        int type = prodinfo.ProClass;
         //申明
         string str = "";
         if (type == 2)
@@ -1267,10 +1267,10 @@ ClearCache();
             //当前商品为积分商品
             midjiage = cartProInfo.Shijia * cartProInfo.Pronum;
         }
-        double aa = double.Parse(getproscheme(cid));
-        if (aa > 0)
+        double agio = double.Parse(getproscheme(cid));
+        if (agio > 0)
         {
-            midjiage = midjiage * aa * 0.1;
+            midjiage = midjiage * agio * 0.1;
             
         }
 
@@ -1385,7 +1385,7 @@ ClearCache();
 
 
         string username = buser.GetLogin().UserName;
-        int Wltxg = 0;
+        int shortnum = 0;
         string strmsg = "";
         int p_userid = 0;
 
@@ -1417,7 +1417,7 @@ ClearCache();
                
             }
 
-            if (Wltxg == 0)
+            if (shortnum == 0)
             {    
                 DataTable mydt = bpro.GetCartProCartID(CartID, (int)EvreTix.Model.M_Product.ClassType.Cart);
                 double zprice = 0;//总价格
