@@ -75,14 +75,14 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
         string sysNumber = "CT" + Convert.ToString(DateTime.Now.Year) + Convert.ToString(DateTime.Now.Month) + Convert.ToString(DateTime.Now.Day) +
                         Convert.ToString(DateTime.Now.Hour) + Convert.ToString(DateTime.Now.Minute) + Convert.ToString(DateTime.Now.Second) +
                         Convert.ToString(DateTime.Now.Millisecond);
-        string str1 = StringHelper.MD5A(sysNumber, 10, 6);
-        string str2 = StringHelper.MD5A(DateTime.Now.ToString(), 5, 10);
-        string str3 = StringHelper.MD5A(buser.GetLogin().UserName, 5, 10);
-        string str4 = str1 + "-" + str2 + "-" + str3;
+        string codeMd5 = StringHelper.MD5A(sysNumber, 10, 6);
+        string timeMd5 = StringHelper.MD5A(DateTime.Now.ToString(), 5, 10);
+        string nameMd5 = StringHelper.MD5A(buser.GetLogin().UserName, 5, 10);
+        string cartNo = codeMd5 + "-" + timeMd5 + "-" + nameMd5;
 
         // 将随机生成的订单号保存到cookie中和orderno中
-        HttpContext.Current.Response.Cookies["Shopby"]["OrderNo"] = str4;
-        HttpContext.Current.Response.Cookies["Shopby"]["Reuser"] = str4;
+        HttpContext.Current.Response.Cookies["Shopby"]["OrderNo"] = cartNo;
+        HttpContext.Current.Response.Cookies["Shopby"]["Reuser"] = cartNo;
 
 
         M_Cart aCart = new M_Cart();
@@ -121,29 +121,29 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
                             aCart.AllMoney = Currentprice - model.Deposit;
                             aCart.Pronum = 0;
                             aCart.Username = buser.GetLogin().UserName;
-                            aCart.Cartid = str4;
+                            aCart.Cartid = cartNo;
                             aCart.userid = buser.GetLogin().UserID;
                             aCart.Getip = getIP();
                             aCart.Addtime = System.DateTime.Now;
                             ACl.Add(aCart);
 
-                            DataTable Carttable = ACl.FondCartno(str4);
+                            DataTable Carttable = ACl.FondCartno(cartNo);
                             int Cartid = DataConverter.CLng(Carttable.Rows[0]["ID"].ToString());
 
                             DataTable CartProdt = Cll.GetCartProOrderID(gid);
 
-                            M_Cart cuttpms = ACl.GetCartByid(Cartid);
-                            cuttpms.Pronum = CartProdt.Rows.Count;
-                            ACl.Update(cuttpms);
+                            M_Cart savedcart = ACl.GetCartByid(Cartid);
+                            savedcart.Pronum = CartProdt.Rows.Count;
+                            ACl.Update(savedcart);
 
                             aCart.AllMoney = Currentprice - model.Deposit;
                             aCart.Pronum = 0;
                             aCart.Username = buser.GetLogin().UserName;
-                            aCart.Cartid = str4;
+                            aCart.Cartid = cartNo;
                             aCart.userid = buser.GetLogin().UserID;
                             aCart.Getip = getIP();
                             aCart.Addtime = System.DateTime.Now;
-                            if (ACl.FondCartno(str4).Rows.Count == 0) { ACl.Add(aCart); }//该单号的购物车已建立,不再重复添加
+                            if (ACl.FondCartno(cartNo).Rows.Count == 0) { ACl.Add(aCart); }//该单号的购物车已建立,不再重复添加
 
                             // 将购物车商品加入产品购物车中
                             for (int i = 0; i < CartProdt.Rows.Count; i++)
@@ -290,13 +290,13 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
                 dddizhi.SelectedValue = receimodelid.ToString();
                 Receiver.Text = tempaddressModel.ReceivName;
                 string[] provinces = tempaddressModel.Provinces.Split(' ');
-                string proinces = "";
+                string citystr = "";
                 if (provinces != null && provinces.Length > 1)
                 {
                     DropDownList1.SelectedValue = provinces[0];
-                    proinces = provinces[1] + "市";
+                    citystr = provinces[1] + "市";
                 }
-                Jiedao.Text = proinces + tempaddressModel.Street;
+                Jiedao.Text = citystr + tempaddressModel.Street;
                 Email.Text = tempaddressModel.Email;
                 if (!string.IsNullOrEmpty(tempaddressModel.phone) && tempaddressModel.phone.Trim() != "--" && tempaddressModel.phone.Trim() != "-")
                 {
@@ -404,13 +404,13 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
         }
         #region 判断一些产品余量，并扣掉
         int countnum = 0;
-        string productnumber = "";
+        string productnames = "";
         //获取username
-        int tempusernum = 0;
+        int tempuserid = 0;
         if (buser.GetLogin().UserName != null)
         {
             M_UserInfo tempusermode = buser.GetUserByName(buser.GetLogin().UserName);
-            tempusernum = tempusermode.UserID;
+            tempuserid = tempusermode.UserID;
         }
         else
         {
@@ -444,11 +444,11 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
                 int allowed = proModel.Allowed;
                 if (proModel.JisuanFs == 1 && allowed == 0)
                 {
-                    int ABC = proModel.Stock - Pronum;
-                    if (ABC < 0)
+                    int remainstock = proModel.Stock - Pronum;
+                    if (remainstock < 0)
                     {
                         countnum++;
-                        productnumber += tempDT.Rows[i]["Proname"] + "、";
+                        productnames += tempDT.Rows[i]["Proname"] + "、";
                     }
                 }
             }
@@ -499,9 +499,9 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
                 M_Card userCard = bc.SelectUser(tempUser.UserID);
                 if ((userCard.Card_ID > 0) && (userCard.CardState == (int)EnumStatus.CardStatus.Success) && (userCard.CircumscribeTime >= DateTime.Now) && (tempUser.UserID > 0))
                 {
-                    M_CardType index = bcType.SelectType(userCard.VIPType);
-                    Response.Write("<script language=javascript>alert('你已激活VIP卡，享受优惠:" + index.typename + tempUser.UserID + "'); </script>");
-                    AllMoney = AllMoney * (1 - DataConverter.CDouble(index.iscount));
+                    M_CardType cardtype = bcType.SelectType(userCard.VIPType);
+                    Response.Write("<script language=javascript>alert('你已激活VIP卡，享受优惠:" + cardtype.typename + tempUser.UserID + "'); </script>");
+                    AllMoney = AllMoney * (1 - DataConverter.CDouble(cardtype.iscount));
                     aOrderList.IsCount = true;
                 }
                 else
@@ -529,7 +529,7 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
                 }
                 aOrderList.AddTime = DateTime.Now;
                 aOrderList.AddUser = userName;
-                aOrderList.Userid = tempusernum;
+                aOrderList.Userid = tempuserid;
                 aOrderList.Integral = jifen;
                 aOrderList.Freight_remark = " ";
                 aOrderList.Balance_remark = "";
@@ -541,10 +541,10 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
                     DataTable tempTable = OCl.GetOrderbyOrderNo(sysNumber);
                     if (tempTable.Rows.Count > 0)
                     {
-                        int OrderEnbled = DataConverter.CLng(tempTable.Rows[0]["id"]);
-                        int CartEnbled = DataConverter.CLng(tempDT1.Rows[0]["id"]);
+                        int orderid = DataConverter.CLng(tempTable.Rows[0]["id"]);
+                        int ordercartid = DataConverter.CLng(tempDT1.Rows[0]["id"]);
 
-                        DataTable CartProdt = Cll.GetCartProCartID(CartEnbled);
+                        DataTable CartProdt = Cll.GetCartProCartID(ordercartid);
                        
 
                         
@@ -561,8 +561,8 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
                                 bll.ProUpStock(proid, pronum);
                             }
                         }
-                        OrderEnbled = DataConverter.CLng(tempTable.Rows[0]["id"]);
-                        Cll.UpCartProorcode(OrderEnbled, cartID);
+                        orderid = DataConverter.CLng(tempTable.Rows[0]["id"]);
+                        Cll.UpCartProorcode(orderid, cartID);
 
                         ACl.DeleteByID(cartID);
                         //处理附件属性项
@@ -578,10 +578,10 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
                                 //处理大附件或单图或多副图
                                 if (dr["FieldType"].ToString() == "FileType")
                                 {
-                                    string[] vv1 = dr["Content"].ToString().Split(',');
-                                    bool SIsSys = DataConverter.CBool(vv1[0].Split('=')[1]);
-                                    string FileField = vv1[1].Split('=')[1];
-                                    if (SIsSys && FileField != "")
+                                    string[] attrs = dr["Content"].ToString().Split(',');
+                                    bool isgenerate = DataConverter.CBool(attrs[0].Split('=')[1]);
+                                    string FileField = attrs[1].Split('=')[1];
+                                    if (isgenerate && FileField != "")
                                     {
                                         DataRow drr = Ptable.NewRow();
                                         drr[0] = FileField;//FileField
@@ -592,10 +592,10 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
                                 }
                                 if (dr["FieldType"].ToString() == "MultiPicType")
                                 {
-                                    string[] vv1 = dr["Content"].ToString().Split(',');
-                                    bool SIsSys = DataConverter.CBool(vv1[0].Split('=')[1]);
-                                    string FileField = vv1[1].Split('=')[1];
-                                    if (SIsSys && FileField != "")
+                                    string[] attrs = dr["Content"].ToString().Split(',');
+                                    bool isgenerate = DataConverter.CBool(attrs[0].Split('=')[1]);
+                                    string FileField = attrs[1].Split('=')[1];
+                                    if (isgenerate && FileField != "")
                                     {
                                         DataRow drr = Ptable.NewRow();
                                         drr[0] = FileField;//FileField
@@ -623,7 +623,7 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
                         }
                         if (Ptable != null && Ptable.Rows.Count > 0)
                         {
-                            borderBaseField.UpdateOrderFile(OrderEnbled, 0, Ptable);
+                            borderBaseField.UpdateOrderFile(orderid, 0, Ptable);
                         }
 
 
@@ -636,7 +636,7 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
                        
                         int fgid = DataConverter.CLng(Gid.Value);
                         M_GroupBuyList model1 = bgl.GetSelect(fgid);
-                        model1.OrderID = OrderEnbled;
+                        model1.OrderID = orderid;
                         bgl.GetUpdate(model1);
 
                         Response.Write("<script language=javascript>location.href='UserGroupBuy.aspx?id=" + model1.id + "';</script>");
@@ -656,7 +656,7 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
             }
             else
             {
-                Label1.Text = infotable.Rows[0]["message25"].ToString() + productnumber + infotable.Rows[0]["message26"].ToString();
+                Label1.Text = infotable.Rows[0]["message25"].ToString() + productnames + infotable.Rows[0]["message26"].ToString();
                 Button1.Enabled = false;
             }
         }
@@ -729,13 +729,13 @@ public class ColoneOrderCart : System.Web.UI.Page, System.Web.SessionState.IRequ
             dddizhi.SelectedValue = dzmodelid.ToString();
             Receiver.Text = dzmodel.ReceivName;
             string[] provinces = dzmodel.Provinces.Split(' ');
-            string proinces = "";
+            string citystr = "";
             if (provinces != null && provinces.Length > 1)
             {
                 DropDownList1.SelectedValue = provinces[0];
-                proinces = provinces[1] + "市";
+                citystr = provinces[1] + "市";
             }
-            Jiedao.Text = proinces + dzmodel.Street;
+            Jiedao.Text = citystr + dzmodel.Street;
             Email.Text = dzmodel.Email;
             if (!string.IsNullOrEmpty(dzmodel.phone) && dzmodel.phone.Trim() != "-" && dzmodel.phone.Trim() != "--")
             {

@@ -299,13 +299,13 @@ public partial class WebShop_UserOrderlist : System.Web.UI.Page
             cpinfo.Attribute = Request.Form["Attribute"];
             Cll.Add(cpinfo);
         }
-        int btsno = 0;
+        int shortnum = 0;
         string bpronames = "";
         int UserID = 0;
         if (buser.GetLogin().UserName != null)
         {
-            M_UserInfo NameStr = buser.GetUserByName(buser.GetLogin().UserName);
-            UserID = NameStr.UserID;
+            M_UserInfo nameuser = buser.GetUserByName(buser.GetLogin().UserName);
+            UserID = nameuser.UserID;
         }
         else
         {
@@ -332,18 +332,18 @@ public partial class WebShop_UserOrderlist : System.Web.UI.Page
                 int proid = DataConverter.CLng(cartdt.Rows[i]["ProID"]);
                 M_Product prinfo = bll.GetproductByid(proid);
                 pintegral = pintegral + prinfo.Integral;
-                int secv = prinfo.Allowed;//缺货时是否允许购买 0：不允许 1，允许
-                if (prinfo.JisuanFs == 1 && secv == 0)//判断商品是否减库存 1，减 0 不减
+                int allowflag = prinfo.Allowed;//缺货时是否允许购买 0：不允许 1，允许
+                if (prinfo.JisuanFs == 1 && allowflag == 0)//判断商品是否减库存 1，减 0 不减
                 {
                     int kcsl = prinfo.Stock - pronum;
                     if (kcsl < 0)
                     {
-                        btsno++;
+                        shortnum++;
                         bpronames = bpronames + cartdt.Rows[i]["Proname"] + "、";
                     }
                 }
             }
-            if (btsno == 0)
+            if (shortnum == 0)
             {
                 //得到购物车订单信息
                 int Carts = DataConverter.CLng(dt.Rows[0]["id"].ToString());
@@ -462,10 +462,10 @@ public partial class WebShop_UserOrderlist : System.Web.UI.Page
                             {
                                 if (dr["FieldType"].ToString() == "FileType")
                                 {
-                                    string[] ff = dr["Content"].ToString().Split(',');
-                                    bool NotNull = DataConverter.CBool(ff[0].Split('=')[1]);
-                                    string field = ff[1].Split('=')[1];
-                                    if (NotNull && field != "")
+                                    string[] attrs = dr["Content"].ToString().Split(',');
+                                    bool isgenerate = DataConverter.CBool(attrs[0].Split('=')[1]);
+                                    string field = attrs[1].Split('=')[1];
+                                    if (isgenerate && field != "")
                                     {
                                         DataRow ndr = sqldt.NewRow();
                                         ndr[0] = field;
@@ -476,10 +476,10 @@ public partial class WebShop_UserOrderlist : System.Web.UI.Page
                                 }
                                 if (dr["FieldType"].ToString() == "MultiPicType")
                                 {
-                                    string[] ff = dr["Content"].ToString().Split(',');
-                                    bool NotNull = DataConverter.CBool(ff[0].Split('=')[1]);
-                                    string field = ff[1].Split('=')[1];
-                                    if (NotNull && field != "")
+                                    string[] attrs = dr["Content"].ToString().Split(',');
+                                    bool isgenerate = DataConverter.CBool(attrs[0].Split('=')[1]);
+                                    string field = attrs[1].Split('=')[1];
+                                    if (isgenerate && field != "")
                                     {
                                         DataRow ndr = sqldt.NewRow();
                                         ndr[0] = field;
