@@ -43,20 +43,20 @@ public partial class ColonePay : System.Web.UI.Page
                                 {
                                     Diverror.Visible = false;
                                     Divpay.Visible = true;
-                                    M_GroupBuyList zm = new M_GroupBuyList();
-                                    zm.Btime = System.DateTime.Now;
-                                    zm.Deposit = proinfo.ColoneDeposit * num;
-                                    zm.DepositTime = System.DateTime.Now;
-                                    zm.buytime = System.DateTime.Now;
-                                    zm.ProID = proinfo.ID;
-                                    zm.UserID = buser.GetLogin().UserID;
-                                    zm.Snum = num;
-                                    int id = bgl.GetInsert(zm);
+                                    M_GroupBuyList groupbuy = new M_GroupBuyList();
+                                    groupbuy.Btime = System.DateTime.Now;
+                                    groupbuy.Deposit = proinfo.ColoneDeposit * num;
+                                    groupbuy.DepositTime = System.DateTime.Now;
+                                    groupbuy.buytime = System.DateTime.Now;
+                                    groupbuy.ProID = proinfo.ID;
+                                    groupbuy.UserID = buser.GetLogin().UserID;
+                                    groupbuy.Snum = num;
+                                    int id = bgl.GetInsert(groupbuy);
                                     hfGID.Value = id.ToString();
-                                    hfMoney.Value = zm.Deposit.ToString();
+                                    hfMoney.Value = groupbuy.Deposit.ToString();
                                     txtNum.Text = num.ToString();
                                     txtShopname.Text = proinfo.Proname;
-                                    TxtvMoney.Text = zm.Deposit.ToString();
+                                    TxtvMoney.Text = groupbuy.Deposit.ToString();
                                 }
                                 else
                                 {
@@ -141,9 +141,9 @@ public partial class ColonePay : System.Web.UI.Page
         //订金取本人团购报名记录中的金额
         M_GroupBuyList gbm = bgl.GetSelect(DataConverter.CLng(hfGID.Value));
         decimal Money = gbm.UserID == UserID ? DataConverter.CDecimal(gbm.Deposit) : 0;
-        M_PayPlat models = bll.GetPayPlatByid(PayWayID);
+        M_PayPlat payplat = bll.GetPayPlatByid(PayWayID);
         //计算收取的实际金额
-        decimal vMoney = Math.Round(Money + ((Money * DataConverter.CDecimal(models.Rate)) / 100), 2);
+        decimal vMoney = Math.Round(Money + ((Money * DataConverter.CDecimal(payplat.Rate)) / 100), 2);
         Money = Math.Round(Money, 2);
         if (Money < 0.01m)
         {

@@ -62,16 +62,16 @@ public partial class ShopAuction : System.Web.UI.Page
                 M_Product model = bll.GetproductByid(pid);
                 this.lblimg.Text = getproimg(model.ID.ToString());
                 this.lblProName.Text = model.Proname;
-                DateTime Idate;
+                DateTime startdate;
                 if (model.GuessType == 3 && !string.IsNullOrEmpty(model.GuessXML))
                 {
                     XmlDocument xmlDoc = new XmlDocument();
                     xmlDoc.XmlResolver = null;
                     xmlDoc.LoadXml(model.GuessXML);
                     XmlNodeList nodeList = xmlDoc.SelectSingleNode("GuessXML").ChildNodes;
-                    Idate = DataConverter.CDate(function.GetXmlNode(nodeList, "StartBiddingDate"));
+                    startdate = DataConverter.CDate(function.GetXmlNode(nodeList, "StartBiddingDate"));
                     edate = DataConverter.CDate(function.GetXmlNode(nodeList, "EndBiddingDate"));
-                    if (DateTime.Now > Idate)
+                    if (DateTime.Now > startdate)
                     {
                         if (edate < DateTime.Now)
                         {
@@ -154,19 +154,19 @@ public partial class ShopAuction : System.Web.UI.Page
     {
         string imgstr = "";
 
-        int con = DataConverter.CLng(proid);
+        int proId = DataConverter.CLng(proid);
 
-        M_Product model1 = bll.GetproductByid(con);
-        string sur = model1.Thumbnails;
-        if (!string.IsNullOrEmpty(sur))
+        M_Product model1 = bll.GetproductByid(proId);
+        string thumbpath = model1.Thumbnails;
+        if (!string.IsNullOrEmpty(thumbpath))
         {
-            sur = sur.ToLower();
+            thumbpath = thumbpath.ToLower();
         }
-        if (!string.IsNullOrEmpty(sur))
+        if (!string.IsNullOrEmpty(thumbpath))
         {
-            if (sur.IndexOf(".gif") > -1 || sur.IndexOf(".jpg") > -1 || sur.IndexOf(".png") > -1)
+            if (thumbpath.IndexOf(".gif") > -1 || thumbpath.IndexOf(".jpg") > -1 || thumbpath.IndexOf(".png") > -1)
             {
-                imgstr = "<img src=" + sur + " width=180 height=170>";
+                imgstr = "<img src=" + thumbpath + " width=180 height=170>";
             }
             else
             {
@@ -296,10 +296,10 @@ public partial class ShopAuction : System.Web.UI.Page
             if (flag && !FileSystemObject.IsExist(urpath, FsoMethod.File))
             {
                 FileSystemObject.Create(urpath, FsoMethod.File);
-                XmlNode lg =nodeList.SelectSingleNode("Comet");
-                XmlElement re = xmlDoc.CreateElement("UpdateTime");
-                lg.AppendChild(re);
-                string str =lg.OuterXml;
+                XmlNode cometnode =nodeList.SelectSingleNode("Comet");
+                XmlElement updatenode = xmlDoc.CreateElement("UpdateTime");
+                cometnode.AppendChild(updatenode);
+                string str =cometnode.OuterXml;
                 FileSystemObject.WriteAppend(urpath,str);
                 
             }

@@ -25,7 +25,7 @@ public partial class SetBid : System.Web.UI.Page
         M_CommonData info = cll.GetCommonData(contentId);     //根据内容ID调用结果
         if (info.GeneralID > 0)
         {
-            M_CommonData Conllinfo = cll.GetCommonData(contentId); //根据内容ID调用结果
+            M_CommonData bidcontent = cll.GetCommonData(contentId); //根据内容ID调用结果
             if (userId > 0)
             {
                 if (ull.FoundUser(userId) == true)
@@ -34,19 +34,19 @@ public partial class SetBid : System.Web.UI.Page
                     {
                         //允许投票
                         case "Comp":
-                            if (Conllinfo.IsBid > 0)
+                            if (bidcontent.IsBid > 0)
                             {//判断是否允许投票
                                 //判断是否有列表
-                                if (Conllinfo.ComplianceUserList != null && Conllinfo.ComplianceUserList != "")
+                                if (bidcontent.ComplianceUserList != null && bidcontent.ComplianceUserList != "")
                                 {
-                                    Conllinfo.ComplianceUserList = Conllinfo.ComplianceUserList + "," + userId.ToString();
+                                    bidcontent.ComplianceUserList = bidcontent.ComplianceUserList + "," + userId.ToString();
                                 }
                                 else
                                 {
-                                    Conllinfo.ComplianceUserList = userId.ToString();
+                                    bidcontent.ComplianceUserList = userId.ToString();
                                 }
                                 //添加用户ID
-                                cll.UpdateContent(null, Conllinfo);
+                                cll.UpdateContent(null, bidcontent);
                                 Response.Write("<script>alert('设置成功!');</script>");
                             }
                             else
@@ -56,20 +56,20 @@ public partial class SetBid : System.Web.UI.Page
                             break;
                         //竞标中标用户
                         case "Succ":
-                            if (Conllinfo.IsBid > 0)
+                            if (bidcontent.IsBid > 0)
                             {
-                                Conllinfo.SuccessfulUserID = userId;
-                                cll.UpdateContent(null, Conllinfo);
+                                bidcontent.SuccessfulUserID = userId;
+                                cll.UpdateContent(null, bidcontent);
                             }
                             Response.Write("<script>alert('设置成功!');</script>");
 
                             break;
                         //取消投票
                         case "NoComp":
-                            if (Conllinfo.IsBid > 0)
+                            if (bidcontent.IsBid > 0)
                             {
                                 string ComplianceUserList = "";
-                                string strSplitStr = Conllinfo.ComplianceUserList;
+                                string strSplitStr = bidcontent.ComplianceUserList;
                                 if (strSplitStr.IndexOf(',') > -1)
                                 {
                                     String[] strIds = strSplitStr.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
@@ -86,7 +86,7 @@ public partial class SetBid : System.Web.UI.Page
                                         ComplianceUserList = BaseClass.Left(ComplianceUserList, ComplianceUserList.Length - 1);
 
                                     }
-                                    Conllinfo.ComplianceUserList = ComplianceUserList;
+                                    bidcontent.ComplianceUserList = ComplianceUserList;
 
                                 }
                                 else
@@ -95,27 +95,27 @@ public partial class SetBid : System.Web.UI.Page
                                     {
                                         strSplitStr = "";
                                     }
-                                    Conllinfo.ComplianceUserList = strSplitStr;
+                                    bidcontent.ComplianceUserList = strSplitStr;
                                 }
-                                cll.UpdateContent(null, Conllinfo);
+                                cll.UpdateContent(null, bidcontent);
                             }
                             Response.Write("<script>alert('设置成功!');</script>");
 
                             break;
                         //取消竞标中标者
                         case "NoSucc":
-                            if (Conllinfo.IsBid > 0)
+                            if (bidcontent.IsBid > 0)
                             {
-                                Conllinfo.SuccessfulUserID = 0;
-                                cll.UpdateContent(null, Conllinfo);
+                                bidcontent.SuccessfulUserID = 0;
+                                cll.UpdateContent(null, bidcontent);
                             }
                             Response.Write("<script>alert('设置成功!');</script>");
 
                             break;
                         //设置竞标结束
                         case "Sett":
-                            Conllinfo.IsBid = 2;
-                            cll.UpdateContent(null, Conllinfo);
+                            bidcontent.IsBid = 2;
+                            cll.UpdateContent(null, bidcontent);
                             Response.Write("<script>alert('设置成功!');</script>");
                             break;
                         default:

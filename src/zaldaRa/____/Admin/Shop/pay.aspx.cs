@@ -31,20 +31,20 @@ public partial class pay : System.Web.UI.Page
                 {
                     num = DataConverter.CLng(Request.QueryString["num"]);
                     string name = Request.QueryString["name"];
-                    M_CommonData cll1 = cll.GetCommonData(id);
-                    mid = ull.GetUserIDByUserName(cll1.Inputer).UserID;
-                    cll1.BidMoney = cll1.BidMoney + num;
-                    cll.UpdateContent(null, cll1);
+                    M_CommonData contentinfo = cll.GetCommonData(id);
+                    mid = ull.GetUserIDByUserName(contentinfo.Inputer).UserID;
+                    contentinfo.BidMoney = contentinfo.BidMoney + num;
+                    cll.UpdateContent(null, contentinfo);
                     title = name + "加" + num + "元";
                 }
                 if (live == "add")
                 {
                     num = DataConverter.CLng(Request.QueryString["num"]);
                     string name = Request.QueryString["name"];
-                    M_CommonData cll1 = cll.GetCommonData(id);
-                    mid = ull.GetUserIDByUserName(cll1.Inputer).UserID;
-                    cll1.BidMoney = cll1.BidMoney - num;
-                    cll.UpdateContent(null, cll1);
+                    M_CommonData contentinfo = cll.GetCommonData(id);
+                    mid = ull.GetUserIDByUserName(contentinfo.Inputer).UserID;
+                    contentinfo.BidMoney = contentinfo.BidMoney - num;
+                    cll.UpdateContent(null, contentinfo);
                     title = name + "扣除" + num + "元";
                 }
                 M_BigLog blog = new M_BigLog();
