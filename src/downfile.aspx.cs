@@ -99,9 +99,6 @@ public partial class downfile : System.Web.UI.Page
                 }
                 rooturl = Request.Url.AbsoluteUri.Replace(Request.Url.PathAndQuery, "");
                 decode = decode.Replace(rooturl, "");
-                DataConverter.CLng(strmodid);
-                DataConverter.CLng(strItemId);
-                DataConverter.CLng(strFid);
                 BaseClass.DownloadFile(MapUploadPath(decode), "");
 
             }
@@ -111,9 +108,6 @@ public partial class downfile : System.Web.UI.Page
             url1 = url;
             url2 = Request.Url.AbsoluteUri.Replace(Request.Url.PathAndQuery, "");
             url1 = url1.Replace(url2, "");
-            DataConverter.CLng(strmodid);
-            DataConverter.CLng(strItemId);
-            DataConverter.CLng(strFid);
             BaseClass.DownloadFile(MapUploadPath(url1), "");
         }
     }
