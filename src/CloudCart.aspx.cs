@@ -1320,7 +1320,7 @@ ClearCache();
         }
     }
 
-    #region++++
+    #region 页面对象与下单
 
     protected EvreTix.BLL.B_Product bll = new EvreTix.BLL.B_Product();
     protected EvreTix.BLL.B_User buser = new EvreTix.BLL.B_User();
